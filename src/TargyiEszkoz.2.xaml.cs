@@ -1,0 +1,105 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Ixnenex.Model;
+
+namespace Ixnenex
+{
+    public partial class TargyiEszkoz : Window
+    {
+        /// <summary>
+        /// Shared by both query buttons and dispatched on the button's Name, so renaming a button
+        /// in XAML silently turns its click into a no-op.
+        /// </summary>
+        private void Eszk_lekerdezese_Click(object sender, RoutedEventArgs e)
+        {
+            Button button = (Button)sender;
+            if (button.Name == "eszkoz_lekerd_btn")
+            {
+                // Clears the grid before rebinding, so the old rows are never shown next to the
+                // new result.
+                if (beruhDataGrid.ItemsSource != null)
+
+                    beruhDataGrid.ItemsSource = null;
+
+                // Runs only over entities already loaded into the context's Local collections; the
+                // database is not queried, so unloaded invoices or assets are missing.
+                var query = (from b in _context.BeolvSzamlakTetel.Local
+                             where b.MegjegyzesKieg == "4. IGEN"
+                             join s in _context.BeolvSzamlak.Local on b.BeolvSzamlakID equals s.BeolvSzamlakID
+
+                             join te in _context.TargyiEszk.Local
+                             on b.BeruhTetelID equals te.BeruhTetelID into gj
+                    from x in gj.DefaultIfEmpty()
+
+                    select new
+                             {
+                             // Left join: true when a TargyiEszk row shares this BeruhTetelID.
+                             // Several matching assets repeat the line in the grid.
+                             Rogzitve = x != null,
+                             BeruhTetelId = b.BeruhTetelID,
+                             Megnevezes = b.Megnevezes + " " + b.Jelleg,
+                             Tipus = b.Tipus,
+                             BeszKelt = s.Keltezes,
+                             BeszTelj = s.Teljesites,
+                             SzamlaSzama = s.SzamlaSzam,
+                             Mennyiseg = b.Mennyiseg,
+                             BruttoErtek = b.AFA != null && b.AFA != 0
+                                 ? Convert.ToDecimal(b.Mennyiseg * b.EgysegAr) * (Convert.ToDecimal(b.AFA / 100) + 1)
+                                 : Convert.ToDecimal(b.Mennyiseg * b.EgysegAr),
+                             BeruhID = b.BeruhazasID,
+                             Szall = s.Szallito,
+                             MegjegyzesKieg = b.MegjegyzesKieg
+                         }).ToList();
+
+                // ToList makes a snapshot, so later context changes need another click to appear.
+                // Grid columns bind to these property names.
+                beruhDataGrid.ItemsSource = query;
+
+
+
+            }
+
+            if (button.Name == "ert_eszkoz_lekerd_btn")
+            {
+
+                if (beruhDataGrid.ItemsSource != null)
+
+                    beruhDataGrid.ItemsSource = null;
+
+                // Lists every line of VEGSZ invoices, whatever its MegjegyzesKieg.
+                var query = (from b in _context.BeolvSzamlakTetel.Local
+                             join s in _context.BeolvSzamlak.Local.Where(sz => sz.SzamlaTipus == "VEGSZ")
+                             on b.BeolvSzamlakID equals s.BeolvSzamlakID
+    
+                             join te in _context.TargyiEszk.Local
+                             on b.BeruhTetelID equals te.BeruhTetelID into gj
+                             from x in gj.DefaultIfEmpty()
+
+                             select new
+                             {
+                                 Rogzitve = x != null,
+                                 BeruhTetelId = b.BeruhTetelID,
+                                 Megnevezes = b.Megnevezes + " " + b.Jelleg,
+                                 Tipus = b.Tipus,
+                                 BeszKelt = s.Keltezes,
+                                 BeszTelj = s.Teljesites,
+                                 SzamlaSzama = s.SzamlaSzam,
+                                 Mennyiseg = b.Mennyiseg,
+                                 BruttoErtek = b.AFA != null && b.AFA != 0
+                                     ? Convert.ToDecimal(b.Mennyiseg * b.EgysegAr) * (Convert.ToDecimal(b.AFA / 100) + 1)
+                                     : Convert.ToDecimal(b.Mennyiseg * b.EgysegAr),
+                                 BeruhID = b.BeruhazasID,
+                                 Szall = s.Szallito,
+                                 MegjegyzesKieg = b.MegjegyzesKieg
+                             }).ToList();
+
+                beruhDataGrid.ItemsSource = query;
+
+            }
+
+        }
+    }
+}

@@ -24,4 +24,10 @@ namespace Ixnenex
 
         public MintavetelTipus Tipus { get; set; }
     }
+
+    public enum MintavetelTipus
+    {
+        LenyegessegMiatt,
+        RandomMinta
+    }
 }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Ixnenex
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,5 +1,4 @@
 using HtmlAgilityPack;
-using Ixnenex.Helper;
 using Ixnenex.Model;
 using System;
 using System.Collections.Generic;

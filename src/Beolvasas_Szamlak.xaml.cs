@@ -1,13 +1,5 @@
 using DocumentFormat.OpenXml.Bibliography;
-using Ixnenex.Beolvasas;
-using Ixnenex.Exe_phelper;
-using Ixnenex.Fomenu;
-using Ixnenex.Ful;
-using Ixnenex.Impex.Beolvasas;
-using Ixnenex.Impex.Beolvasas.Bizonylat;
-using Ixnenex.Impex.Bizonylat;
 using Ixnenex.Model;
-using Ixnenex.Szotarak;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using PdfiumViewer;
 using Ixnenex.Model;
-using Ixnenex.My;
-using Ixnenex.PenzugyiFolyamat;
 using System;
 using System.Collections.Generic;
 using System.Data;

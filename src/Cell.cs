@@ -36,4 +36,34 @@ namespace Ixnenex
             }
         }
     }
+    /// <summary>
+    /// One sheet cell (c): its reference (r, e.g. "C7") gives the zero-based column index.
+    /// </summary>
+    public class Cell
+    {
+        [XmlIgnore]
+        public int ColumnIndex;
+
+        [XmlAttribute("r")]
+        public string Hivatkozas
+        {
+            get { return hivatkozas; }
+            set
+            {
+                hivatkozas = value;
+                int index = 0;
+                foreach (char ch in value)
+                {
+                    if (!char.IsLetter(ch))
+                        break;
+                    index = index * 26 + (char.ToUpperInvariant(ch) - 'A' + 1);
+                }
+                ColumnIndex = index - 1;
+            }
+        }
+        private string hivatkozas;
+
+        [XmlElement("v")]
+        public string Text;
+    }
 }

@@ -12,7 +12,7 @@ namespace Ixnenex
     /// </summary>
     public partial class CustomMessageBoxWindow : Window
     {
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
 
         /// <summary>
         /// A field initializer runs before the constructor body, so WindowStilus can be read when
@@ -34,7 +34,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Add(resourceDictionary);
 
 
-            this.viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            this.viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             this.Message = message;
             // With no image argument, the icon column stays empty.
@@ -52,7 +52,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Add(resourceDictionary);
 
 
-            this.viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            this.viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             this.Message = message;
             this.Caption = caption;
@@ -70,7 +70,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Add(resourceDictionary);
 
 
-            this.viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            this.viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             this.Message = message;
             this.Caption = caption;
@@ -88,7 +88,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Add(resourceDictionary);
 
 
-            this.viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            this.viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             this.Message = message;
             this.Caption = caption;
@@ -107,7 +107,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Clear();
             this.Resources.MergedDictionaries.Add(resourceDictionary);
 
-            this.viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            this.viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             this.Message = message;
             this.Caption = caption;

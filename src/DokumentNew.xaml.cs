@@ -89,7 +89,7 @@ namespace Ixnenex
         public static string MunkpSzoveg = "";
         public static string Eljaras = "";
         private UserPreferences userPrefs = new UserPreferences();
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
 
         private BackgroundWorker backgroundWorker = new BackgroundWorker();
 
@@ -171,7 +171,7 @@ namespace Ixnenex
             };
 
             //Font betöltése
-            viewModel = new ViewModel
+            viewModel = new Model.ViewModel
             {
                 FontSize = UserPreferences.BetuMeret
             };

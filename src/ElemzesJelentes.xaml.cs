@@ -14,8 +14,6 @@ using System.Windows.Media.Imaging;
 using Ixnenex.Model;
 using System.Data.Entity;
 using static Ixnenex.Model.ViewModel;
-using KoKimutatas;
-using EpplusReportViewer;
 using System.Windows.Threading;
 
 
@@ -99,7 +97,7 @@ namespace Ixnenex
             custbtn.Triggers.Add(trig);
             CloseButton.Style = custbtn;
 
-            viewModel = new ViewModel() { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };
 
             backgroundWorker.WorkerReportsProgress = true;
             backgroundWorker.DoWork += DoWork;

@@ -254,7 +254,7 @@ namespace Ixnenex
             backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BackgroundWorker_RunWorkerCompleted);
 
              }
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         private UserPreferences userPrefs = new UserPreferences();
         /// <summary>
         /// The hook is also added here; SourceInitialized adds it again, so each message may reach

@@ -51,7 +51,7 @@ namespace Ixnenex
             SourceInitialized += (s, e) => { IntPtr handle = (new System.Windows.Interop.WindowInteropHelper(this)).Handle; System.Windows.Interop.HwndSource.FromHwnd(handle).AddHook(WindowProc); };
             MinimizeButton.Click += (s, e) => WindowState = System.Windows.WindowState.Minimized;
             MaximizeButton.Click += (s, e) => WindowState = (WindowState == System.Windows.WindowState.Normal) ? System.Windows.WindowState.Maximized : System.Windows.WindowState.Normal;
-            MaximizeButton.Click += delegate { MaxImage.Source = (WindowState == System.Windows.WindowState.Maximized) ? new System.Windows.Media.Imaging.BitmapImage(new Uri("/DataIndex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new System.Windows.Media.Imaging.BitmapImage(new Uri("/DataIndex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
+            MaximizeButton.Click += delegate { MaxImage.Source = (WindowState == System.Windows.WindowState.Maximized) ? new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
                 MinimizeButton.Visibility = System.Windows.Visibility.Visible; wingombok.Margin = new Thickness(0, 0, 0, 0); };
             System.Windows.ResourceDictionary resourceDictionary = new System.Windows.ResourceDictionary { Source = new Uri($"/Ixnenex;component/Styles/{userPrefs.WindowStilus}.xaml", UriKind.RelativeOrAbsolute) }; 
             this.Resources.MergedDictionaries.Clear();

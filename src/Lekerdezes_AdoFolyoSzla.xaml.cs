@@ -16,7 +16,7 @@ namespace Ixnenex
 {
     public partial class Lekerdezes_AdoFolyoSzla : Window
     {
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
 
         UserPreferences userPrefs = new UserPreferences();
         private System.ComponentModel.BackgroundWorker backgroundWorker = new System.ComponentModel.BackgroundWorker();
@@ -65,7 +65,7 @@ namespace Ixnenex
             closeBtnStyle.Triggers.Add(closeBtnTrigger);
             CloseButton.Style = closeBtnStyle;
 
-            viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
 
             backgroundWorker.WorkerReportsProgress = true;
             backgroundWorker.DoWork += DoWork;

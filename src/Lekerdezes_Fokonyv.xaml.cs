@@ -28,7 +28,7 @@ namespace Ixnenex
         readonly UserPreferences userPrefs = new UserPreferences();
         readonly BackgroundWorker backgroundWorker = new BackgroundWorker();
         private readonly Context _context;
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         List<FokonyvSorok> VeglegesFkSorok = new List<FokonyvSorok>();
         DateTime kezdo_datum = new DateTime(DateTime.Now.Year, 1, 1);
         DateTime zaro_datum = new DateTime(DateTime.Now.Year, 12, 31);
@@ -83,7 +83,7 @@ namespace Ixnenex
             trigger.Setters.Add(triggerSetter);
             CloseButtonStyle.Triggers.Add(trigger);
             CloseButton.Style = CloseButtonStyle;
-            viewModel = new ViewModel() { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };
 
             backgroundWorker.WorkerReportsProgress = true;
             backgroundWorker.DoWork +=  DoWork;

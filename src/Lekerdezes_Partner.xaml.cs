@@ -2,8 +2,6 @@ using ExcelDataReader;
 using Microsoft.Win32;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using Ixnenex.Module;
-using Ixnenex.Szotárak;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-using EF.Ex;
 using Ixnenex.Model;
-using Ixnenex.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -48,7 +48,7 @@ namespace Ixnenex
                 this.Top = dpi.Y - this.ActualHeight;
             }));
 
-            viewModel = new ViewModel() { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };
         }
      
 

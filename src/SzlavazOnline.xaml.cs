@@ -1,8 +1,5 @@
 using OfficeOpenXml;
 using Ixnenex.Model;
-using Ixnenex.Model.DTO;
-using Ixnenex.Models;
-using Ixnenex.Setting;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Microsoft.Win32.TaskScheduler;
-using Ixnenex.ExcelFiles;
 using Ixnenex.Model;
 using System;
 using System.Collections.Generic;
@@ -9,9 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Ixnenex.ExcelFiles.EPEldalek;
-using Ixnenex.Adatszerkezet.TargyiEszk;
-using Ixnenex.Tolteles;
 
 namespace Ixnenex
 {

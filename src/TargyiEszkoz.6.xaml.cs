@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows;
 using System.Data.Entity;
-using Ixnenex.Services;
 using Ixnenex.Model;
 namespace Ixnenex
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Ixnenex.Classes;
 using Ixnenex.Model;
 
 namespace Ixnenex

@@ -18,7 +18,7 @@ namespace Ixnenex
     {
         private WindowsTaskScheduler _scheduler;
         private TaskManager _taskManager;
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         UserPreferences userPrefs = new UserPreferences();
         BackgroundWorker backgroundWorker = new BackgroundWorker();
 
@@ -48,7 +48,7 @@ namespace Ixnenex
             trigger.Setters.Add(setter);
             newStyle.Triggers.Add(trigger);
             CloseButton.Style = newStyle;
-            viewModel = new ViewModel
+            viewModel = new Model.ViewModel
             {
                 FontSize = UserPreferences.BetuMeret,
             };

@@ -1,4 +1,3 @@
-using DataIndex.AdatModell;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -181,7 +180,7 @@ namespace Ixnenex
             // attached in this order. The icon therefore reflects the new state.
             MaximizeButton.Click += (a, b) =>
             {
-                MaxImage.Source = WindowState == WindowState.Maximized ? new System.Windows.Media.Imaging.BitmapImage(new Uri("/DataIndex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new System.Windows.Media.Imaging.BitmapImage(new Uri("/DataIndex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
+                MaxImage.Source = WindowState == WindowState.Maximized ? new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
                 MinimizeButton.Visibility = Visibility.Visible;
                 wingombok.Margin = new Thickness(0, 0, 0, 0);
             };

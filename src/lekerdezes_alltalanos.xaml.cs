@@ -3,11 +3,7 @@ using Microsoft.Win32;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using PdfiumViewer;
-using Ixnenex.Egyszerusitett;
 using Ixnenex.Model;
-using Ixnenex.Rezső.MNB;
-using Ixnenex.Rezső.UserPrint;
-using Ixnenex.Rezső.WebViewPrint;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -39,7 +35,7 @@ namespace Ixnenex
     {
         private const int WM_SYSCOMMAND = 0x112;
         HwndSource hwndSource;
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         UserPreferences userPrefs = new UserPreferences();
         BackgroundWorker backgroundWorker = new BackgroundWorker();
         Context _context = new Context(Felvitel_Cegek.Connstring);
@@ -84,7 +80,7 @@ namespace Ixnenex
             trigger.Setters.Add(setter);
             CloseButtonStyle.Triggers.Add((TriggerBase)trigger);
             CloseButton.Style = CloseButtonStyle;
-            viewModel = new ViewModel { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
             if (!string.IsNullOrEmpty(bizonylat_szam))
             {
                 kapott_bizszam = bizonylat_szam;

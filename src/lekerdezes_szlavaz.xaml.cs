@@ -29,7 +29,7 @@ namespace Ixnenex
     public partial class Lekerdezes_Szlavaz : Window
     {
         private Context _context;
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         /// <summary>
         /// The parameterless constructor runs first and builds the UI. The context is stored
         /// afterwards, before Loaded starts the background load that needs it.
@@ -102,7 +102,7 @@ namespace Ixnenex
             CloseButtonStyle.Triggers.Add(trigger);
             CloseButton.Style = CloseButtonStyle;
 
-            viewModel = new ViewModel() { FontSize = UserPreferences.BetuMeret };
+            viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };
 
 
 

@@ -31,7 +31,7 @@ namespace Ixnenex
     /// </summary>
     public partial class WebBrowser : Window
     {
-        public ViewModel viewModel { get; set; }
+        public Model.ViewModel viewModel { get; set; }
         UserPreferences userPrefs = new UserPreferences();
         private string uri = "";
         public WebBrowser(string kapott_url)

@@ -1,4 +1,3 @@
-using Ixnenex.ConstClasses;
 using System;
 using System.Globalization;
 using System.Windows.Controls;

@@ -1,5 +1,3 @@
-using Ixnenex.Beallitasok;
-using Ixnenex.ConstClasses;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
 using System.Windows.Controls;
-using Ixnenex.Dokumentumok;
 using System.Windows.Media.TextFormatting;
 using OfficeOpenXml;
 

@@ -2,7 +2,6 @@ using OfficeOpenXml;
 using OfficeOpenXml.DataValidation;
 using OfficeOpenXml.Style;
 using Ixnenex.Model;
-using Ixnenex.Migrations;
 using Ixnenex.Modszerek;
 using Ixnenex.ViewModel;
 

@@ -78,7 +78,7 @@ namespace Ixnenex.View
             InitializeComponent();
             InitializeAsync();
             viewModel = new Ixnenex.Model.ViewModel();
-            viewModel.FontSize = Ixnenex.Model.UserPreferences.BetuMeret;
+            viewModel.FontSize = UserPreferences.BetuMeret;
       
         }
         #region "Main"

@@ -8,7 +8,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Ixnenex.Model;
-using Ixnenex.ViewModel.Merleg_Tetel_Elteres;
+using static Ixnenex.ViewModel.Merleg_Tetel_Elteres;
 
 namespace Ixnenex.View
 {

@@ -1,6 +1,6 @@
 using Ixnenex.Model;
 using Ixnenex.View;
-using Ixnenex.View.KockazatJelent;
+using static Ixnenex.View.KockazatJelent;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -14,7 +14,7 @@ namespace Ixnenex.ViewModel
     /// View model for the risk list: loads the rows, recomputes a level when a likelihood or
     /// magnitude toggle changes, saves it and refreshes the bound row.
     /// </summary>
-    internal class KockazatJelentVM : System.ComponentModel.INotifyPropertyChanged
+    internal partial class KockazatJelentVM : System.ComponentModel.INotifyPropertyChanged
     {
         private ObservableCollection<File_kockazat> _mainItems;
         private bool _isLoading;

@@ -1,4 +1,4 @@
-using Ixnenex.View.KockazatJelent;
+using static Ixnenex.View.KockazatJelent;
 using Ixnenex.View;
 using System;
 using System.Collections.ObjectModel;
@@ -16,7 +16,7 @@ namespace Ixnenex.ViewModel
     /// File_kockazat type, not as tracked entities. Whenever a toggle reports a change, it writes a
     /// single materiality field back to the database.
     /// </summary>
-    internal class KockazatLenyegVM: INotifyPropertyChanged
+    internal partial class KockazatLenyegVM: INotifyPropertyChanged
     {
         private ObservableCollection<File_kockazat> _mainItems;
         /// <summary>

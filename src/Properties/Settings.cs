@@ -1,0 +1,53 @@
+using System.Configuration;
+using System.Windows;
+
+namespace Ixnenex.Properties
+{
+    /// <summary>
+    /// The program's user settings (App.config holds their defaults).
+    /// </summary>
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        [UserScopedSetting, DefaultSettingValue("(LocalDb)\\sinf")]
+        public string DSource { get => (string)this[nameof(DSource)]; set => this[nameof(DSource)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string UserId { get => (string)this[nameof(UserId)]; set => this[nameof(UserId)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string Passw { get => (string)this[nameof(Passw)]; set => this[nameof(Passw)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string Elfemail { get => (string)this[nameof(Elfemail)]; set => this[nameof(Elfemail)] = value; }
+
+        /// <summary>Folder where the invoice download keeps the XML answers it could not process.</summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string Hibasxml { get => (string)this[nameof(Hibasxml)]; set => this[nameof(Hibasxml)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("DarkStyle")]
+        public string Style { get => (string)this[nameof(Style)]; set => this[nameof(Style)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("Kek")]
+        public string Alapszin { get => (string)this[nameof(Alapszin)]; set => this[nameof(Alapszin)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("12")]
+        public double AlapBetuMeret { get => (double)this[nameof(AlapBetuMeret)]; set => this[nameof(AlapBetuMeret)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("1280")]
+        public double WindowWidth { get => (double)this[nameof(WindowWidth)]; set => this[nameof(WindowWidth)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("800")]
+        public double WindowHeight { get => (double)this[nameof(WindowHeight)]; set => this[nameof(WindowHeight)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public double WindowLeft { get => (double)this[nameof(WindowLeft)]; set => this[nameof(WindowLeft)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public double WindowTop { get => (double)this[nameof(WindowTop)]; set => this[nameof(WindowTop)] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("Normal")]
+        public WindowState WindowState { get => (WindowState)this[nameof(WindowState)]; set => this[nameof(WindowState)] = value; }
+    }
+}

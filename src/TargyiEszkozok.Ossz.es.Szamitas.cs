@@ -1,5 +1,4 @@
 using ExcelDataReader;
-using Microsoft.Reporting.WinForms;
 using Microsoft.Win32;
 using Ixnenex.Model;
 using System;

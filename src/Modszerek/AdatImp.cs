@@ -9,11 +9,8 @@ using System.Windows;
 using System.Xml;
 using DataTable = System.Data.DataTable;
 using ExcelDataReader;
-using static Ixnenex.Okos.OkosAdatbazis;
 using static Ixnenex.Modszerek.AdatImp;
 using System.IO.Compression;
-using Microsoft.Office.Interop.Word;
-using static L10n.L10n;
 
 
 

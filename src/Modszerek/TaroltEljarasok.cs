@@ -11,19 +11,14 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
-using Ixnenex.Class;
-using Microsoft.Office.Interop.Word;
-using Application = Microsoft.Office.Interop.Word.Application;
 
 using DataTable = System.Data.DataTable;
 
-using VBIDE = Microsoft.Office.Interop.Word;
 using static System.Net.Mime.MediaTypeNames;
 using Task = System.Threading.Tasks.Task;
 using Microsoft.Win32.TaskScheduler;
 using System.Web.UI;
 using Microsoft.Web.WebView2.Core;
-using Ixnenex.Ablakok;
 
 namespace Ixnenex.Modszerek
 {

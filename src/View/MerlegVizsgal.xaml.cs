@@ -17,7 +17,6 @@ using System.Drawing.Imaging;
 using System.Collections.ObjectModel;
 using Ixnenex.Model;
 using System.Diagnostics;
-using PdfiumViewer;
 using OfficeOpenXml;
 using Microsoft.Win32;
 

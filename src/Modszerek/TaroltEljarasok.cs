@@ -11,12 +11,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
-using Microsoft.Office.Interop.Word;
-using Application = Microsoft.Office.Interop.Word.Application;
 
 using DataTable = System.Data.DataTable;
 
-using VBIDE = Microsoft.Office.Interop.Word;
 using static System.Net.Mime.MediaTypeNames;
 using Task = System.Threading.Tasks.Task;
 using Microsoft.Win32.TaskScheduler;

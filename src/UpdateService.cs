@@ -12,10 +12,10 @@ namespace Ixnenex
 {
     public class UpdateService
     {
-        private const string INSTALLER_URL = "https://downloads.example/AuditasszisztensUpdate.exe";
+        private static string INSTALLER_URL => Properties.Settings.Default.FrissitesUrl;
         private const string INSTALLER_FILENAME = "AuditasszisztensUpdate.exe";
 
-        private const string INSTALLER_URL_1 = "https://downloads.example/NAVConnectInstall.exe";
+        private static string INSTALLER_URL_1 => Properties.Settings.Default.NavConnectUrl;
         private const string INSTALLER_FILENAME_1= "NAVConnectInstall.exe";
 
         private const string EXPECTED_SUBJECT = "CN=Example Software Ltd";

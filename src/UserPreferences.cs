@@ -11,7 +11,11 @@ namespace Ixnenex
         public static double BetuMeret => Settings.Default.AlapBetuMeret;
 
         /// <summary>The style dictionary under Styles/ that the windows load.</summary>
-        public string WindowStilus => Settings.Default.Style;
+        public string WindowStilus
+        {
+            get => Settings.Default.Style;
+            set => Settings.Default.Style = value;
+        }
 
         /// <summary>Resource key of the theme colour (title bar and border).</summary>
         public string Alapszin => Settings.Default.Alapszin;

@@ -26,6 +26,14 @@ namespace Ixnenex.Properties
         [UserScopedSetting, DefaultSettingValue("")]
         public string Hibasxml { get => (string)this[nameof(Hibasxml)]; set => this[nameof(Hibasxml)] = value; }
 
+        /// <summary>Download address of the program's update installer.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://downloads.example/AuditasszisztensUpdate.exe")]
+        public string FrissitesUrl { get => (string)this[nameof(FrissitesUrl)]; set => this[nameof(FrissitesUrl)] = value; }
+
+        /// <summary>Download address of the automatic invoice downloader's installer.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://downloads.example/NAVConnectInstall.exe")]
+        public string NavConnectUrl { get => (string)this[nameof(NavConnectUrl)]; set => this[nameof(NavConnectUrl)] = value; }
+
         [UserScopedSetting, DefaultSettingValue("DarkStyle")]
         public string Style { get => (string)this[nameof(Style)]; set => this[nameof(Style)] = value; }
 

@@ -497,7 +497,7 @@ namespace Ixnenex
                             fkn = a.fa.fkn,
                             t = a.fa.t,
                             k = a.fa.k,
-                            sz = subAx != null ? subAx.sz : (int?)null
+                            sz = subAx != null ? subAx.sz : null
                         }).ToList();
         }
 
@@ -564,7 +564,7 @@ namespace Ixnenex
                             fkn = a.fa.fkn,
                             t = a.fa.t,
                             k = a.fa.k,
-                            sz = subAx != null ? subAx.sz : (int?)null
+                            sz = subAx != null ? subAx.sz : null
                         }).ToList();
         }
 

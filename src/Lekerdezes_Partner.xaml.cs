@@ -89,7 +89,7 @@ namespace Ixnenex
             this.Resources.MergedDictionaries.Clear();
             this.Resources.MergedDictionaries.Add(rd);
 
-            this.windowsborder.SetResourceReference(Border.BorderBrushProperty, userPrefs.Alapszin);
+            this.windowsborder.SetResourceReference(System.Windows.Controls.Border.BorderBrushProperty, userPrefs.Alapszin);
             this.windowtitle.SetResourceReference(Grid.BackgroundProperty, userPrefs.Alapszin);
 
             var btn_style = new Style(typeof(Button), CloseButton.Style);

@@ -1849,6 +1849,7 @@ namespace Ixnenex
         }
         private void Window_Closed(object sender, EventArgs e)
         {
+            MainWindow.JelentesKivalasztasrol = false;
         }
 
         private void Kivalasztott_click(object sender, RoutedEventArgs e)

@@ -594,6 +594,7 @@ namespace Ixnenex
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            MainWindow.LekerdezesBizonylatszamAlter = false;
 
         }
 

@@ -578,6 +578,7 @@ namespace Ixnenex
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            MainWindow.Teljesseg_a_Konyvelesben = false;
         }
         //-----------------Window méret ablak változtatáshoz-----------
 

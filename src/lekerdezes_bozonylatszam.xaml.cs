@@ -478,6 +478,7 @@ ORDER BY b.a DESC, a.VevoSzallJelzes,a.Szladatum,a.Szlasorszam";
         }
         private void Window_Closed(object sender, EventArgs e)
         {
+            MainWindow.LekerdezesBizonylatszam = false;
         }
         private void CsakaHianyzoChk(object sender, RoutedEventArgs e)
         {

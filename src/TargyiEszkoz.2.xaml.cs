@@ -27,31 +27,28 @@ namespace Ixnenex
                 // Runs only over entities already loaded into the context's Local collections; the
                 // database is not queried, so unloaded invoices or assets are missing.
                 var query = (from b in _context.BeolvSzamlakTetel.Local
-                             where b.MegjegyzesKieg == "4. IGEN"
-                             join s in _context.BeolvSzamlak.Local on b.BeolvSzamlakID equals s.BeolvSzamlakID
+                             join s in _context.BeolvSzamlak.Local.Where(sz => sz.VevoSzallJelzes == "S") on b.BeolvSzamlakId equals (int?)s.BeolvSzamlakId
 
                              join te in _context.TargyiEszk.Local
-                             on b.BeruhTetelID equals te.BeruhTetelID into gj
+                             on (int?)b.BeolvSzamlakTetelId equals te.BeoSzamlakTetelId into gj
                     from x in gj.DefaultIfEmpty()
 
                     select new
                              {
-                             // Left join: true when a TargyiEszk row shares this BeruhTetelID.
+                             // Left join: true when a TargyiEszk row points to this invoice line.
                              // Several matching assets repeat the line in the grid.
                              Rogzitve = x != null,
-                             BeruhTetelId = b.BeruhTetelID,
-                             Megnevezes = b.Megnevezes + " " + b.Jelleg,
-                             Tipus = b.Tipus,
-                             BeszKelt = s.Keltezes,
-                             BeszTelj = s.Teljesites,
-                             SzamlaSzama = s.SzamlaSzam,
-                             Mennyiseg = b.Mennyiseg,
-                             BruttoErtek = b.AFA != null && b.AFA != 0
-                                 ? Convert.ToDecimal(b.Mennyiseg * b.EgysegAr) * (Convert.ToDecimal(b.AFA / 100) + 1)
-                                 : Convert.ToDecimal(b.Mennyiseg * b.EgysegAr),
-                             BeruhID = b.BeruhazasID,
-                             Szall = s.Szallito,
-                             MegjegyzesKieg = b.MegjegyzesKieg
+                             BeoSzamlakTetelid = b.BeolvSzamlakTetelId,
+                             b.Termeknev,
+                             s.VevoSzallJelzes,
+                             s.Szladatum,
+                             s.Teljdatum,
+                             s.Szlasorszam,
+                             b.Menny,
+                             b.Mertekegys,
+                             b.Bruttoarhuf,
+                             s.Vegosszeghuf,
+                             s.EladoNev
                          }).ToList();
 
                 // ToList makes a snapshot, so later context changes need another click to appear.
@@ -69,31 +66,29 @@ namespace Ixnenex
 
                     beruhDataGrid.ItemsSource = null;
 
-                // Lists every line of VEGSZ invoices, whatever its MegjegyzesKieg.
+                // Lists every line of the sale invoices (V), for the asset's disposal.
                 var query = (from b in _context.BeolvSzamlakTetel.Local
-                             join s in _context.BeolvSzamlak.Local.Where(sz => sz.SzamlaTipus == "VEGSZ")
-                             on b.BeolvSzamlakID equals s.BeolvSzamlakID
+                             join s in _context.BeolvSzamlak.Local.Where(sz => sz.VevoSzallJelzes == "V")
+                             on b.BeolvSzamlakId equals (int?)s.BeolvSzamlakId
     
                              join te in _context.TargyiEszk.Local
-                             on b.BeruhTetelID equals te.BeruhTetelID into gj
+                             on (int?)b.BeolvSzamlakTetelId equals te.BeoSzamlakTetelId into gj
                              from x in gj.DefaultIfEmpty()
 
                              select new
                              {
                                  Rogzitve = x != null,
-                                 BeruhTetelId = b.BeruhTetelID,
-                                 Megnevezes = b.Megnevezes + " " + b.Jelleg,
-                                 Tipus = b.Tipus,
-                                 BeszKelt = s.Keltezes,
-                                 BeszTelj = s.Teljesites,
-                                 SzamlaSzama = s.SzamlaSzam,
-                                 Mennyiseg = b.Mennyiseg,
-                                 BruttoErtek = b.AFA != null && b.AFA != 0
-                                     ? Convert.ToDecimal(b.Mennyiseg * b.EgysegAr) * (Convert.ToDecimal(b.AFA / 100) + 1)
-                                     : Convert.ToDecimal(b.Mennyiseg * b.EgysegAr),
-                                 BeruhID = b.BeruhazasID,
-                                 Szall = s.Szallito,
-                                 MegjegyzesKieg = b.MegjegyzesKieg
+                                 BeoSzamlakTetelid = b.BeolvSzamlakTetelId,
+                                 b.Termeknev,
+                                 s.VevoSzallJelzes,
+                                 s.Szladatum,
+                                 s.Teljdatum,
+                                 s.Szlasorszam,
+                                 b.Menny,
+                                 b.Mertekegys,
+                                 b.Bruttoarhuf,
+                                 s.Vegosszeghuf,
+                                 s.EladoNev
                              }).ToList();
 
                 beruhDataGrid.ItemsSource = query;

@@ -169,10 +169,10 @@ namespace Ixnenex
             windowcontent.Children.Add(Eszkozok_felvitelScv);
 
             Eszkozok_felvitel_Grid.Children.Add(tipus_cmb = new ComboBox());
-            eszkoz_lekerd_btn = new Button();
+            eszkoz_lekerd_btn = new Button { Name = "eszkoz_lekerd_btn" };
             eszkoz_lekerd_btn.Click += Eszk_lekerdezese_Click;
             Eszkozok_felvitel_Grid.Children.Add(eszkoz_lekerd_btn);
-            ert_eszkoz_lekerd_btn = new Button();
+            ert_eszkoz_lekerd_btn = new Button { Name = "ert_eszkoz_lekerd_btn" };
             ert_eszkoz_lekerd_btn.Click += Eszk_lekerdezese_Click;
             Eszkozok_felvitel_Grid.Children.Add(ert_eszkoz_lekerd_btn);
             Eszkozok_felvitel_Grid.Children.Add(border_megnevezes = new Rectangle());

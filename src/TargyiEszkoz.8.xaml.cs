@@ -16,89 +16,27 @@ namespace Ixnenex
     ///
     public partial class TargyiEszkoz : Window
     {
-        public TargyiEszkoz()
+        /// <summary>
+        /// Like the other query windows, it opens at 95% of the primary screen, centred on it.
+        /// </summary>
+        private void TargyiEszkoz_Loaded(object sender, RoutedEventArgs e)
         {
-            InitializeComponent();
-            this.SizeChanged += TargyiEszkoz_SizeChanged;
-            this.Loaded += TargyiEszkoz_Loaded;
+            Width = SystemParameters.PrimaryScreenWidth * 0.95;
+            Height = SystemParameters.PrimaryScreenHeight * 0.95;
+            Left = (SystemParameters.PrimaryScreenWidth - Width) / 2;
+            Top = (SystemParameters.PrimaryScreenHeight - Height) / 2;
+        }
 
-            // Maximalizálás tiltása
-            SourceInitialized += (s, e) =>
-            {
-                IntPtr handle = (new WindowInteropHelper(this)).Handle;
-                HwndSource.FromHwnd(handle).AddHook(WindowProc);
-            };
+        /// <summary>
+        /// The maximize button's image follows the window state also when it changes without the
+        /// button (caption double-click, docking).
+        /// </summary>
+        private void TargyiEszkoz_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            MaxImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(WindowState == WindowState.Maximized ? "/Ixnenex;component/Images/NagyMeret.png" : "/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
         }
 
         #region MAINWINDOW NE MAXIMALIZÁLHATÓ
-
-        /// <summary>
-        /// Hooked into the window's message loop so two Win32 messages can be answered before WPF
-        /// sees them; any other message returns zero with handled left false, so WPF processes it
-        /// normally.
-        /// </summary>
-        private static IntPtr WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
-        {
-
-            switch (msg)
-            {
-                // The maximize size and position and the largest drag size are rewritten here, and
-                // handled is set so WPF does not overwrite the structure afterwards.
-                case 0x0024:/* WM_GETMINMAXINFO */
-                    WmGetMinMaxInfo(hwnd, lParam);
-                    handled = true;
-                    break;
-               
-                case 0x0084: // WM_NCHITTEST
-                    // Only results 1 to 8 are intercepted, which is the same numbering as
-                    // ResizeDirection; any other hit-test result falls through to WPF unchanged.
-                    IntPtr hit = WmNcHitTest(hwnd, lParam);
-
-                    // Ha a hit test ResizeDirection típusú érték 1-től 8-ig terjed, akkor HTTRANSPARENT (-1) visszatérni
-                    if ((int)hit >= 1 && (int)hit <= 8)
-                    {
-                        // HTTRANSPARENT (-1) makes the window ignore the pointer on those edges
-                        // and corners, so they cannot start a drag-resize.
-                        handled = true;
-                        return (IntPtr)(-1); // HTTRANSPARENT
-                    }
-
-                    break;
-            }
-            return IntPtr.Zero;
-        }
-
-        /// <summary>
-        /// lParam points to a MINMAXINFO owned by Windows; the copy is edited and written back with
-        /// StructureToPtr, because changes to the managed copy alone have no effect.
-        /// </summary>
-        static void WmGetMinMaxInfo(IntPtr hwnd, IntPtr lParam)
-        {
-            MINMAXINFO mmi = (MINMAXINFO)Marshal.PtrToStructure(lParam,
-                                 typeof(MINMAXINFO));
-            System.Windows.Forms.Screen PrimaryScreen =
-                   System.Windows.Forms.Screen.PrimaryScreen;
-            // A zero handle has no screen of its own, so the primary screen is used instead.
-            System.Windows.Forms.Screen CurrentScreen = (hwnd == new IntPtr(0)) ?
-               PrimaryScreen : GetScreenFromHandle(hwnd);
-
-            /* Adjust the maximized size and position to fit the work area
-             * of the correct monitor */
-            Rectangle WorkingArea = CurrentScreen.WorkingArea;
-            Rectangle MonitorArea = CurrentScreen.Bounds;
-            // The maximized position is relative to the monitor's own origin, so only the taskbar
-            // offset is stored. For example, a working area at (0,40) on a monitor at (0,0) gives
-            // (0,40).
-            mmi.ptMaxPosition.X = WorkingArea.Left - MonitorArea.Left;
-            mmi.ptMaxPosition.Y = WorkingArea.Top - MonitorArea.Top;
-            // The maximized size and the largest track size both come from the primary screen's
-            // working area, even when CurrentScreen is another monitor.
-            mmi.ptMaxSize.X = PrimaryScreen.WorkingArea.Width;
-            mmi.ptMaxSize.Y = PrimaryScreen.WorkingArea.Height;
-            mmi.ptMaxTrackSize.X = PrimaryScreen.WorkingArea.Width;
-            mmi.ptMaxTrackSize.Y = PrimaryScreen.WorkingArea.Height;
-            Marshal.StructureToPtr(mmi, lParam, true);
-        }
 
         private static System.Windows.Forms.Screen GetScreenFromHandle(IntPtr hWnd)
         {
@@ -107,20 +45,6 @@ namespace Ixnenex
             System.Windows.Forms.Screen.FromHandle(hWnd);
             return screen;
         }
-
-        /// <summary>
-        /// The field order and the sequential layout must match the Win32 MINMAXINFO exactly,
-        /// because PtrToStructure copies by position.
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential)]
-        public struct MINMAXINFO
-        {
-            public POINT ptReserved;
-            public POINT ptMaxSize;
-            public POINT ptMaxPosition;
-            public POINT ptMinTrackSize;
-            public POINT ptMaxTrackSize;
-        };
 
         // Folytatás a csak ablakméret változtatás miatt
 
@@ -151,16 +75,31 @@ namespace Ixnenex
             NOSENDCHANGING = 0x0400,
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        internal struct WINDOWPOS
+        private enum WM
         {
-            public IntPtr hwnd;
-            public IntPtr hwndInsertAfter;
-            public int x;
-            public int y;
-            public int cx;
-            public int cy;
-            public int flags;
+            GETMINMAXINFO = 0x0024,
+            WINDOWPOSCHANGING = 0x0046,
+        }
+
+        [DllImport("user32")]
+        private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+
+        /// <summary>
+        /// Tells which edge or corner of the window the pointer in lParam (screen coordinates) is
+        /// on, numbered as ResizeDirection, or 0 when it is inside.
+        /// </summary>
+        private static IntPtr WmNcHitTest(IntPtr hwnd, IntPtr lParam)
+        {
+            const int keret = 5;
+            int x = (short)(lParam.ToInt64() & 0xFFFF);
+            int y = (short)((lParam.ToInt64() >> 16) & 0xFFFF);
+            GetWindowRect(hwnd, out RECT r);
+            bool bal = x < r.left + keret, jobb = x >= r.right - keret;
+            bool fent = y < r.top + keret, lent = y >= r.bottom - keret;
+            ResizeDirection irany = fent ? (bal ? ResizeDirection.TopLeft : jobb ? ResizeDirection.TopRight : ResizeDirection.Top)
+                : lent ? (bal ? ResizeDirection.BottomLeft : jobb ? ResizeDirection.BottomRight : ResizeDirection.Bottom)
+                : bal ? ResizeDirection.Left : jobb ? ResizeDirection.Right : 0;
+            return (IntPtr)(int)irany;
         }
 
         #endregion MAINWINDOW NE MAXIMALIZÁLHATÓ      

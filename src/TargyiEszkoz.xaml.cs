@@ -44,6 +44,8 @@ namespace Ixnenex
         public TargyiEszkoz()
         {
             InitializeComponent();
+            this.SizeChanged += TargyiEszkoz_SizeChanged;
+            this.Loaded += TargyiEszkoz_Loaded;
 
             // The entry grid starts hidden and the asset list is moved to column 2.
             Eszkozok_felvitel_Grid.Visibility = Visibility.Hidden;
@@ -276,6 +278,22 @@ namespace Ixnenex
 
                 handled = true;
                 break;
+
+                case 0x0084: // WM_NCHITTEST
+                    // Only results 1 to 8 are intercepted, which is the same numbering as
+                    // ResizeDirection; any other hit-test result falls through to WPF unchanged.
+                    IntPtr hit = WmNcHitTest(hwnd, lParam);
+
+                    // Ha a hit test ResizeDirection típusú érték 1-től 8-ig terjed, akkor HTTRANSPARENT (-1) visszatérni
+                    if ((int)hit >= 1 && (int)hit <= 8)
+                    {
+                        // HTTRANSPARENT (-1) makes the window ignore the pointer on those edges
+                        // and corners, so they cannot start a drag-resize.
+                        handled = true;
+                        return (IntPtr)(-1); // HTTRANSPARENT
+                    }
+
+                    break;
             }
 
             return (IntPtr)0;
@@ -457,186 +475,6 @@ namespace Ixnenex
 
             public POINT ptMaxTrackSize;
 
-        }
-
-
-
-        [StructLayout(LayoutKind.Sequential)]
-
-        public class MONITORINFO
-
-        {
-
-            /// <summary>
-            /// cbSize must hold the structure's own size before GetMonitorInfo is called, or the
-            /// call fails.
-            /// </summary>
-            public int cbSize = Marshal.SizeOf(typeof(MONITORINFO));
-
-
-
-            public RECT rcMonitor = new RECT();
-
-
-
-            public RECT rcWork = new RECT();
-
-
-
-            public int dwFlags = 0;
-
-        }
-
-        [StructLayout(LayoutKind.Sequential, Pack = 0)]
-
-        public struct RECT
-
-        {
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int left;
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int top;
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int right;
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int bottom;
-
-
-
-            /// <summary>
-
-            /// Win32 Struct
-
-            /// </summary>            
-
-            public static readonly RECT Empty = new RECT();
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int Width
-
-            {
-
-                get { return Math.Abs(right - left); }  // Abs needed for BIDI OS
-
-            }
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int Height
-
-            {
-
-                get { return bottom - top; }
-
-            }
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public RECT(int left, int top, int right, int bottom)
-
-            {
-
-                this.left = left;
-
-                this.top = top;
-
-                this.right = right;
-
-                this.bottom = bottom;
-
-            }
-        }
-
-        [StructLayout(LayoutKind.Sequential, Pack = 0)]
-
-        public struct POINT
-
-        {
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int x;
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public int y;
-
-
-
-            /// <summary>
-
-            /// Win32
-
-            /// </summary>            
-
-            public POINT(int x, int y)
-
-            {
-
-                this.x = x;
-
-                this.y = y;
-
-            }
         }
     }
 }

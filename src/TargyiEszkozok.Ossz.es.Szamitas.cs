@@ -15,7 +15,7 @@ using System.Windows.Shell;
 
 namespace Ixnenex
 {
-    public partial class TargyiEszkoz : Window, IComponentConnector
+    public partial class TargyiEszkoz : Window
     {
         private void Tervenfeluli_ecs_elszamolas(object sender, RoutedEventArgs e)
         {

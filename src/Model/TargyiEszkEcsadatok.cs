@@ -41,6 +41,11 @@ namespace Ixnenex.Model
 
         public byte? Elszamolva { get; set; }
         /// <summary>
+        /// Values of Elszamolva: USER (1) is a row still to be posted, SYSTEM (2) one already
+        /// posted with a voucher.
+        /// </summary>
+        public enum Elszamolvatype2 : byte { USER = 1, SYSTEM = 2 }
+        /// <summary>
         /// Nullable foreign key, so a row may exist without a parent TargyiEszk.
         /// </summary>
         public int? TargyiEszkId { get; set; }

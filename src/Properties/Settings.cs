@@ -26,6 +26,10 @@ namespace Ixnenex.Properties
         [UserScopedSetting, DefaultSettingValue("")]
         public string Hibasxml { get => (string)this[nameof(Hibasxml)]; set => this[nameof(Hibasxml)] = value; }
 
+        /// <summary>Address the licence requests are posted to.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://www.update-host.example/LicencIgenyles")]
+        public string LicencSzerver { get => (string)this[nameof(LicencSzerver)]; set => this[nameof(LicencSzerver)] = value; }
+
         [UserScopedSetting, DefaultSettingValue("DarkStyle")]
         public string Style { get => (string)this[nameof(Style)]; set => this[nameof(Style)] = value; }
 

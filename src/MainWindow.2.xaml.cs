@@ -728,13 +728,15 @@ namespace Ixnenex
             var assembly = Assembly.GetExecutingAssembly();
             using (var stream = new MemoryStream())
             {
-                assembly.GetManifestResourceStream("Ixnenex.LicenseVerify.cer").CopyTo(stream);
+                assembly.GetManifestResourceStream("Ixnenex.LicenseVerify.cer")?.CopyTo(stream);
                 _certPublicKeyData = stream.ToArray();
             }
         }
 
         public static bool ValidalXML(byte[] certPubKeyData, string lisz_t_path)
         {
+            if (certPubKeyData.Length == 0)
+                return false;
             X509Certificate2 certPubKey = new X509Certificate2(certPubKeyData);
             RSACryptoServiceProvider pubKeyProv = (RSACryptoServiceProvider)certPubKey.PublicKey.Key;
             string xmlData;

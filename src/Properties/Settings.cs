@@ -34,6 +34,10 @@ namespace Ixnenex.Properties
         [UserScopedSetting, DefaultSettingValue("https://downloads.example/NAVConnectInstall.exe")]
         public string NavConnectUrl { get => (string)this[nameof(NavConnectUrl)]; set => this[nameof(NavConnectUrl)] = value; }
 
+        /// <summary>Address the licence requests are posted to.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://www.update-host.example/LicencIgenyles")]
+        public string LicencSzerver { get => (string)this[nameof(LicencSzerver)]; set => this[nameof(LicencSzerver)] = value; }
+
         [UserScopedSetting, DefaultSettingValue("DarkStyle")]
         public string Style { get => (string)this[nameof(Style)]; set => this[nameof(Style)] = value; }
 

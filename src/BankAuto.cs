@@ -190,7 +190,7 @@ namespace Ixnenex
                         _context.SaveChanges();
                         MainWindow.bank_tetel_darabszam++;
 
-                        int bizonylat_id = bizonylat.BizonylatId;
+                        int bizonylat_id = (int)bizonylat.BizonylatId;
 
                         teteldata.Clear();
                         // Lines are only created when BankCimke is null. A tagged row gets a

@@ -284,5 +284,65 @@ namespace Ixnenex
                 }
             }
         }
+    
+        /// <summary>
+        /// Reads the statement file named in pathTextBox into Bank rows of the chosen bank
+        /// account. Each CSV line holds date, type, partner account, partner name, notice and a
+        /// signed amount (positive: credited to the account, negative: debited); lines that do
+        /// not start with a date, such as a header, are skipped. With date checking on, only
+        /// lines dated after the last row already read for this account are taken.
+        /// </summary>
+        private void bankbizbeolvasasagomb_click(object sender, RoutedEventArgs e)
+        {
+            if (!File.Exists(pathTextBox.Text) || BankszlaszamComboBox.SelectedValue == null)
+            {
+                CustomMessageBox.ShowOK("Válassza ki a bankszámlát, és húzza be vagy írja be a bankkivonat fájlját.", "", "Értem");
+                return;
+            }
+            string bankszla = BankszlaszamComboBox.SelectedValue.ToString();
+            DateTime? utolsoDatum = chk_datumfigyeles.IsChecked == true
+                ? _context.Bank.Where(b => b.BankszlaSzam == bankszla).Max(b => b.Datum)
+                : null;
+            bankdata.Clear();
+            try
+            {
+                using (FileStream stream = File.OpenRead(pathTextBox.Text))
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding(DetectFileEncoding(stream))))
+                {
+                    string sor;
+                    while ((sor = reader.ReadLine()) != null)
+                    {
+                        string[] mezok = SplitCsv(sor);
+                        if (mezok.Length < 6 || !DateTime.TryParse(mezok[0], out DateTime datum) || datum <= utolsoDatum)
+                            continue;
+                        decimal osszeg = decimal.Parse(mezok[5].Replace(" ", "").Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                        bankdata.Add(new Model.Bank
+                        {
+                            BankszlaSzam = bankszla,
+                            BankNeve = bank_nev.Text,
+                            Azonosito = bankivonat_nev.Text,
+                            Datum = datum,
+                            Tipus = mezok[1].Trim(),
+                            PSzamla = mezok[2].Trim(),
+                            PNeve = mezok[3].Trim(),
+                            Kozlemeny = mezok[4].Trim(),
+                            Tartozik = osszeg > 0 ? osszeg : 0,
+                            Kovetel = osszeg < 0 ? -osszeg : 0,
+                            DevizaNem = txt_devnem.Text == "" ? "HUF" : txt_devnem.Text,
+                            Irany = osszeg > 0 ? "J" : "T"
+                        });
+                    }
+                }
+                _context.Bank.AddRange(bankdata);
+                _context.SaveChanges();
+                CustomMessageBox.ShowOK(bankdata.Count + " tételt olvastam be.", "", "Rendben");
+            }
+            catch (Exception ex)
+            {
+                CustomMessageBox.ShowOK("Nem tudtam beolvasni a bankkivonatot: " + ex.Message, "", "Értem");
+            }
+            kivalasztott_sor = 0;
+            BeolvasottBankBetoltese();
+        }
     }
 }

@@ -405,5 +405,54 @@ namespace Ixnenex
 
             }
         }
+    
+        /// <summary>
+        /// Books the selected row on the chosen debit and credit accounts: the pair becomes a rule
+        /// of the bank knowledge base, and BankAuto posts every unbooked row that a rule covers,
+        /// this one included. With "Nem lesz szabály" checked the rule is removed again after
+        /// the posting. A partner chosen in the partner box gets the row's account and name, so
+        /// the posting finds it.
+        /// </summary>
+        private void Konyveles_click(object sender, RoutedEventArgs e)
+        {
+            Model.Bank sorAdat = banktetelekDataGrid.SelectedItem as Model.Bank;
+            if (sorAdat == null || sorAdat.BizonylatId != 0 || tartozik_ComboBox.SelectedValue == null || kovetel_ComboBox.SelectedValue == null)
+            {
+                CustomMessageBox.ShowOK("Válasszon egy még nem könyvelt tételt, és adja meg a tartozik és a követel számlát.", "", "Értem");
+                return;
+            }
+            if (gridPartnerValasztas.Visibility == Visibility.Visible)
+            {
+                Partner partner = _context.Partner.Local.Where(ValasztottPartnerSzuro).FirstOrDefault();
+                if (partner != null)
+                {
+                    partner.Bank = sorAdat.PSzamla;
+                    partner.Bank1 = sorAdat.PNeve;
+                }
+            }
+            TudasBankkonyveles szabaly = new TudasBankkonyveles
+            {
+                TBankSzla = sorAdat.BankszlaSzam,
+                tranzakciotipus = sorAdat.Tipus,
+                partnerszlaszam = sorAdat.PSzamla,
+                partnerneve = sorAdat.PNeve,
+                tranzakciojeloles = string.IsNullOrEmpty(sorAdat.PSzamla) && string.IsNullOrEmpty(sorAdat.PNeve) ? "1" : "0",
+                kontir = "T " + FokonyviSzamKikereses((int)tartozik_ComboBox.SelectedValue) + " K " + FokonyviSzamKikereses((int)kovetel_ComboBox.SelectedValue),
+                TIrany = sorAdat.Irany
+            };
+            _context.TudasBankkonyveles.Add(szabaly);
+            _context.SaveChanges();
+
+            MainWindow.valasz_a_programozotttol = "";
+            new BankAuto().AutomatikusKonyveles(_context);
+            if (checkBoxNemLeszSzabaly.IsChecked == true)
+            {
+                _context.TudasBankkonyveles.Remove(szabaly);
+                _context.SaveChanges();
+            }
+            if (MainWindow.valasz_a_programozotttol != "")
+                CustomMessageBox.ShowOK(MainWindow.valasz_a_programozotttol, "", "Értem");
+            BeolvasottBankBetoltese();
+        }
     }
 }

@@ -15,6 +15,87 @@ namespace Ixnenex
 {
     public partial class Beolvasas_Bank : Window
     {
+        internal Border windowsborder;
+        internal Grid windowcontent;
+        internal Grid windowtitle;
+        internal TextBlock cimsor;
+        internal StackPanel wingombok;
+        internal Button MinimizeButton;
+        internal Image MaxImage;
+        internal Button MaximizeButton;
+        internal Button CloseButton;
+        internal TabControl FelsoTab;
+        internal ComboBox naploTipusComboBox;
+        internal TextBox iktatoSzamTextBox;
+        internal TextBox kereses_txt;
+        internal ComboBox mezoValasztocmb;
+        internal GroupBox segitofunkciok_csoport;
+        internal Button BankBeolvasasa;
+        internal CheckBox chk_napikivonat;
+        internal CheckBox chk_datumfigyeles;
+        internal TextBox pathTextBox;
+        internal ProgressBar betoltProgres;
+        internal TextBox bankivonat_nev;
+        internal TextBox bank_nev;
+        internal ComboBox BankszlaszamComboBox;
+        internal TextBox txt_devnem;
+        internal TextBox egyenleg;
+        internal XControls.ToggleButton Tortenet;
+        internal DataGrid banktetelekDataGrid;
+        internal DataGridTextColumn id;
+        internal DataGridTextColumn Bizid;
+        internal DataGridTextColumn date_col;
+        internal DataGridTextColumn tipus;
+        internal DataGridTextColumn pszla;
+        internal DataGridTextColumn pnev;
+        internal DataGridTextColumn kpnev;
+        internal DataGridTextColumn kozl;
+        internal DataGridTextColumn tart;
+        internal DataGridTextColumn kov;
+        internal DataGridCheckBoxColumn bizid;
+        internal DataGridTextColumn tudfokszam;
+        internal Grid griddatum;
+        internal Label labeldatum;
+        internal System.Windows.Shapes.Rectangle csikndatum;
+        internal TextBox datum;
+        internal Grid gridbTipus;
+        internal Label labelTipus;
+        internal System.Windows.Shapes.Rectangle csikTipus;
+        internal TextBox Tipus;
+        internal Grid gridbPszala;
+        internal Label labelPszala;
+        internal System.Windows.Shapes.Rectangle csikPszala;
+        internal TextBox Pszala;
+        internal Grid gridPneve;
+        internal TextBox Pneve;
+        internal Grid gridOsszeg;
+        internal TextBox Osszeg;
+        internal Grid gridKozlemeny;
+        internal TextBox Kozlemeny;
+        internal Grid gridtartozik;
+        internal TextBox tartoziktkjel;
+        internal System.Windows.Shapes.Rectangle Tartozik_border;
+        internal ComboBox tartozik_ComboBox;
+        internal Grid gridkovetel;
+        internal TextBox koveteltkjel;
+        internal System.Windows.Shapes.Rectangle Kovetel_border;
+        internal ComboBox kovetel_ComboBox;
+        internal StackPanel partnerPanel;
+        internal CheckBox checkBoxpartner;
+        internal Grid gridPartnerValasztas;
+        internal System.Windows.Shapes.Rectangle partvalaszt_border;
+        internal ComboBox partvalaszt_ComboBox;
+        internal Border ToolBarBorder;
+        internal Grid eszkoztar;
+        internal CheckBox check_csoportos_torles;
+        internal CheckBox check_szabalyt_is;
+        internal Button SorAtir;
+        internal StackPanel GombSor;
+        internal Button buttonVissza;
+        internal Button buttonKonyveles;
+        internal Button buttonElore;
+        internal CheckBox checkBoxNemLeszSzabaly;
+
         public void InitializeComponent()
         {
             AllowDrop = true;
@@ -208,7 +289,7 @@ namespace Ixnenex
             gridtartozik.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             tartoziktkjel = new TextBox { IsReadOnly = true };
             Tartozik_border = new System.Windows.Shapes.Rectangle { StrokeThickness = 2, Stroke = new SolidColorBrush(Colors.Transparent) };
-            tartozik_ComboBox = new ComboBox { IsEditable = true, Margin = new Thickness(2) };
+            tartozik_ComboBox = new ComboBox { Name = "tartozik_ComboBox", IsEditable = true, Margin = new Thickness(2), DisplayMemberPath = "Fokszam", SelectedValuePath = "FokonyviSzamlakId" };
             tartozik_ComboBox.PreviewTextInput += AfaBevSorComboBox_PreviewTextInput;
             tartozik_ComboBox.LostFocus += LostFocus_validating;
             tartozik_ComboBox.DropDownClosed += Kijeloles;
@@ -225,7 +306,7 @@ namespace Ixnenex
             gridkovetel.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             koveteltkjel = new TextBox { IsReadOnly = true };
             Kovetel_border = new System.Windows.Shapes.Rectangle { StrokeThickness = 2, Stroke = new SolidColorBrush(Colors.Transparent) };
-            kovetel_ComboBox = new ComboBox { IsEditable = true, Margin = new Thickness(2) };
+            kovetel_ComboBox = new ComboBox { Name = "kovetel_ComboBox", IsEditable = true, Margin = new Thickness(2), DisplayMemberPath = "Fokszam", SelectedValuePath = "FokonyviSzamlakId" };
             kovetel_ComboBox.PreviewTextInput += AfaBevSorComboBox_PreviewTextInput;
             kovetel_ComboBox.LostFocus += LostFocus_validating;
             kovetel_ComboBox.DropDownClosed += Kijeloles;
@@ -246,7 +327,7 @@ namespace Ixnenex
 
             gridPartnerValasztas = new Grid { Margin = new Thickness(4), Visibility = Visibility.Hidden, VerticalAlignment = VerticalAlignment.Bottom };
             partvalaszt_border = new System.Windows.Shapes.Rectangle { StrokeThickness = 2, Stroke = new SolidColorBrush(Colors.Transparent) };
-            partvalaszt_ComboBox = new ComboBox { IsEditable = true, Margin = new Thickness(2) };
+            partvalaszt_ComboBox = new ComboBox { Name = "partvalaszt_ComboBox", IsEditable = true, Margin = new Thickness(2) };
             partvalaszt_ComboBox.DropDownClosed += Kijeloles;
             partvalaszt_ComboBox.LostFocus += LostFocus_validating;
             gridPartnerValasztas.Children.Add(partvalaszt_border);
@@ -673,6 +754,16 @@ namespace Ixnenex
             }
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        public struct MINMAXINFO
+        {
+            public POINT ptReserved;
+            public POINT ptMaxSize;
+            public POINT ptMaxPosition;
+            public POINT ptMinTrackSize;
+            public POINT ptMaxTrackSize;
+        };
+
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
         public class MONITORINFO
         {
@@ -738,6 +829,16 @@ namespace Ixnenex
                     // 10.
                     return this.left >= this.right || this.top >= this.bottom;
                 }
+            }
+
+            public static bool operator ==(RECT rect1, RECT rect2)
+            {
+                return rect1.left == rect2.left && rect1.top == rect2.top && rect1.right == rect2.right && rect1.bottom == rect2.bottom;
+            }
+
+            public static bool operator !=(RECT rect1, RECT rect2)
+            {
+                return !(rect1 == rect2);
             }
 
             public override string ToString()

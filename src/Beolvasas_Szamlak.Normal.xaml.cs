@@ -370,7 +370,7 @@ namespace Ixnenex
             // Only entities already loaded into the context's Local collections are checked. An
             // invoice counts as already read only with AllapotSorszam 1; rows in any other state
             // are downloaded again.
-            List<string> BeolvSzlak = _context.BeolvSzamlak.Local.Where(ixc => ixc.AllapotSorszam == 1).Select(ix => ix.Szlaszam).ToList();
+            List<string> BeolvSzlak = _context.BeolvSzamlak.Local.Where(ixc => ixc.AllapotSorszam == 1).Select(ix => ix.Szlasorszam).ToList();
             List<string> KImaradtak = _context.BeolvSzamlakKimarad.Local.Select(ixz => ixz.KimSzlaSzama).ToList();
 
             // Except also removes duplicate numbers, so an invoice listed on several digest pages
@@ -400,7 +400,7 @@ namespace Ixnenex
                     //#################AFA IDAT LEKÉRDEZÉSE NAV-TÓL ##################
                     //*********************************************************************
                     Model.BeolvSzamlak _beolv = new Model.BeolvSzamlak();
-                    _beolv.Szlaszam = "";
+                    _beolv.Szlasorszam = item;
 
                     // The timestamp is built by splitting the local time's default string at a
                     // space. It depends on the current culture printing the date and the time
@@ -428,7 +428,7 @@ namespace Ixnenex
                                                                             new XElement(ns_az + "batchIndex", "1")));                                  //mindig 1-nek állítjuk
 
 
-                    XDocument xmldoc = XDocument.Parse(postXMLData(InvoiceDigest, AFAIDATquestion.ToString()));
+                    XDocument xmldoc = XDocument.Parse(postXMLData(InvoiceData, AFAIDATquestion.ToString()));
                     //*************************************
                     ///Segéd adatok a jelenlegi számla számhoz
                     {
@@ -547,7 +547,7 @@ namespace Ixnenex
                         // The supplier name is required; First() throws when it is missing.
                         var rovid_le_nev = nevv_vd.First().Value;
 
-                        _beolv.LeRovid = rovid_le_nev;
+                        _beolv.EladoNev = rovid_le_nev;
                     }
 
 
@@ -580,7 +580,7 @@ namespace Ixnenex
                     // window was open, or in the combo case above. Otherwise it follows the
                     // invoice appearance: missing or any unlisted value gives 5, PAPER 6,
                     // ELECTRONIC 3 and EDI 4.
-                    if (_context.Szla_tipus.Count() == 0)
+                    if (_context.BeolvSzamlak.Count(x => x.Szlatipus != null) == 0)
                     { _beolv.AlanyiMentesid = 1; }
                     else if ((bool)applicationsettings.Instance.AfaWindow_voltNyitva)
                     {
@@ -659,10 +659,10 @@ namespace Ixnenex
                     XNamespace ns_invoice = "http://schemas.nav.gov.hu/OSA/3.0/data";
                     // The issue date and the delivery date are required elements; First() throws
                     // when they are missing.
-                    _beolv.Szladatum = queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "invoiceIssueDate").First().Value;
-                    _beolv.IssueDat = queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "invoiceIssueDate").First().Value;
-                    _beolv.Szlaminta = 1;
-                    _beolv.BeolvTeljesites = xmldoc.Root.Descendants(ns_invoice + "invoiceDelivery").First().Value;
+                    _beolv.Szladatum = DateTime.Parse(queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "invoiceIssueDate").First().Value);
+                    _beolv.Szladatum = DateTime.Parse(queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "invoiceIssueDate").First().Value);
+                    _beolv.AllapotSorszam = 1;
+                    _beolv.Teljdatum = DateTime.Parse(xmldoc.Root.Descendants(ns_invoice + "invoiceDelivery").First().Value);
 
                     //Penznem ///CURRENTDOC && FOREIGNDOC XML  vizsgálat
                     var penznem = NavAdatlekeres.XMLVizsgalat(_context, item, irany);
@@ -691,7 +691,7 @@ namespace Ixnenex
 
                     // The currency from XMLVizsgalat wins. The invoice's currencyCode is used only
                     // when that returns an empty string.
-                    _beolv.CurrencyCode = penznem == "" ? (queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "currencyCode").First().Value) : penznem;
+                    _beolv.Penznem = penznem == "" ? (queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "currencyCode").First().Value) : penznem;
 
 
                     //Első körben levesszük a végösszeget NAV API-tól
@@ -889,11 +889,9 @@ namespace Ixnenex
                     devPrice.Text = arfolyam.ToString();
                     // Bruttoarhuf of the invoice is the sum of every invoiceNetAmountHUF in the
                     // response.
-                    _beolv.Bruttoarhuf = xmldoc.Root.Descendants(XName.Get("invoiceNetAmountHUF", ns_az.NamespaceName)).Sum(ay => decimal.Parse(CsakSzamokEsPont(ay.Value)));
+                    _beolv.Vegosszeghuf = xmldoc.Root.Descendants(XName.Get("invoiceNetAmountHUF", ns_az.NamespaceName)).Sum(ay => decimal.Parse(CsakSzamokEsPont(ay.Value)));
 
 
-                    //Szamlasorsazam alapból 1-re van állítva
-                    _beolv.Szlasorszam = "1";
 
 
                     //Ense Xml kezelés (AGRICULTURE esetén)
@@ -938,7 +936,7 @@ namespace Ixnenex
                             _context.BeolvSzamlakTetel.Add(item_OsaValue);
 
                             szlaszjogging = item_OsaValue.TetelSzama;
-                            szlaszjogging_zar = item_OsaValue.simpleValue;
+                            szlaszjogging_zar = item_OsaValue.TetelSzama;
                         }
                     }
 
@@ -949,10 +947,10 @@ namespace Ixnenex
                     {
                         BeolvSzamlakTetel _beolvTetel = new BeolvSzamlakTetel();
 
-                        _beolvTetel.BejovoSzamlak = _beolv;
+                        _beolvTetel.BeolvSzamlak = _beolv;
 
                         // The line description is optional and is stored as empty when missing.
-                        _beolvTetel.MegnevezesTetel = item_qL.Element(XName.Get("lineDescription", ns_az.NamespaceName)) == null ? "" : item_qL.Element(XName.Get("lineDescription", ns_az.NamespaceName)).Value;
+                        _beolvTetel.Termeknev = item_qL.Element(XName.Get("lineDescription", ns_az.NamespaceName)) == null ? "" : item_qL.Element(XName.Get("lineDescription", ns_az.NamespaceName)).Value;
 
                         if (item_qL.Element(XName.Get("lineVatRate", ns_az.NamespaceName)).HasElements)
                         {
@@ -966,21 +964,21 @@ namespace Ixnenex
                                     // children, the last one decides.
                                     if (vt.Value == "MAA" || vt.Value == "EU" || vt.Value == "EUFAD37" || vt.Value == "EUFADE" || vt.Value == "EAM" || double.Parse(vt.Value) < 0)
                                     {
-                                        _beolvTetel.VatRate = "";
+                                        _beolvTetel.Adokulcs = "";
                                     }
                                     else
                                     {
-                                        _beolvTetel.VatRate = vt.Value;
+                                        _beolvTetel.Adokulcs = vt.Value;
                                     }
                                 }
                                 catch
-                                { _beolvTetel.VatRate = ""; }
+                                { _beolvTetel.Adokulcs = ""; }
                             }
                         }
                         else
                         {
 
-                            _beolvTetel.VatRate = "";
+                            _beolvTetel.Adokulcs = "";
 
 
                         }
@@ -994,14 +992,14 @@ namespace Ixnenex
 
                         _beolvTetel.TetelSzama = item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)) == null ? "" : item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)).Value;
 
-                        _beolvTetel.simpleValue = item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)) == null ? "" : item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)).Value;
+                        _beolvTetel.TetelSzama = item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)) == null ? "" : item_qL.Element(XName.Get("lineNumber", ns_az.NamespaceName)).Value;
 
                         // 27% is used whenever the line rate is empty or cannot be parsed.
                         decimal vat_rate_for_calculations_x = 0.27M; // Default VAT rate for calculations
                         
-                        if (!string.IsNullOrEmpty(_beolvTetel.VatRate))
+                        if (!string.IsNullOrEmpty(_beolvTetel.Adokulcs))
                         {
-                            string clean_vat_rate_x = _beolvTetel.VatRate.Replace("%", "").Trim();
+                            string clean_vat_rate_x = _beolvTetel.Adokulcs.Replace("%", "").Trim();
                             // The percent sign is removed and a dot is turned into a comma before
                             // parsing, so a rate of "27" gives 0.27 and a multiplier of 1.27.
                             if (decimal.TryParse(clean_vat_rate_x.Replace(".", ","), out decimal parsed_vat_rate_x))
@@ -1028,7 +1026,7 @@ namespace Ixnenex
                         if (difference_is_minimal_x)
                         {
                             // Amounts already contain VAT, so use them directly
-                            _beolvTetel.Netto_ertek = nettoanalyzed;
+                            _beolvTetel.Nettoar = nettoanalyzed;
                             // Inclusive case: the line's gross is the invoice's original total,
                             // and the VAT is that total minus the line net.
                             _beolvTetel.Bruttoarhuf = vegosszegszamolt_eredeti;
@@ -1037,13 +1035,13 @@ namespace Ixnenex
                             decimal vat_differenceqc_x = Math.Abs(vegosszegszamolt_eredeti) - Math.Abs(nettoanalyzed);
                             
                             _beolvTetel.Vastag = vat_differenceqc_x.ToString();
-                            _beolvTetel.AfaKompenzacio = vat_differenceqc_x;
-                            _beolvTetel.Afakulcs = vat_rate_for_calculations_x.ToString("0.00");
+                            _beolvTetel.Adoertekhuf = vat_differenceqc_x;
+                            _beolvTetel.Adokulcs = vat_rate_for_calculations_x.ToString("0.00");
                         }
                         else
                         {
                             // Amounts are net values, multiply by VAT rate + 1 to get brutto
-                            _beolvTetel.Netto_ertek = nettoanalyzed;
+                            _beolvTetel.Nettoar = nettoanalyzed;
                             // Net case, example: a net of 1000 at 27% gives a gross of 1270 and
                             // VAT of 270.
                             _beolvTetel.Bruttoarhuf = nettoanalyzed * vat_multiplier_x;
@@ -1054,8 +1052,8 @@ namespace Ixnenex
                             decimal vat_differenceqc_x = Math.Abs(_beolvTetel.Bruttoarhuf ?? 0M) - Math.Abs(nettoanalyzed);
                             
                             _beolvTetel.Vastag = vat_differenceqc_x.ToString();
-                            _beolvTetel.AfaKompenzacio = vat_amountc_x;
-                            _beolvTetel.Afakulcs = vat_rate_for_calculations_x.ToString("0.00");
+                            _beolvTetel.Adoertekhuf = vat_amountc_x;
+                            _beolvTetel.Adokulcs = vat_rate_for_calculations_x.ToString("0.00");
                         }
                         _context.BeolvSzamlakTetel.Add(_beolvTetel);
 
@@ -1063,7 +1061,7 @@ namespace Ixnenex
                         // rate is what gets saved.
                         if (_beolv.NemAfas == 1)
                         {
-                            _beolvTetel.Afakulcs = "0";
+                            _beolvTetel.Adokulcs = "0";
                         }
 
                     }
@@ -1086,11 +1084,11 @@ namespace Ixnenex
                             { BrutAdoalapCherry.AfakulcsFrissit(_context, _beolv); }
                         // The row-splitting step runs after SaveChanges, because it works on the
                         // invoice already stored.
-                        BrutAdoalapCherry.vess_Szamlasor_haTobb(_context, _beolv.Szlaszam);
+                        BrutAdoalapCherry.vess_Szamlasor_haTobb(_context, _beolv.Szlasorszam);
 
                         // The newest invoice row with no group value gets the current group value
                         // and is saved straight away.
-                        var duse = _context.Database.SqlQuery<Ixnenex.Model.BeolvSzamlak>("select TOP 1 * from BeolvSzamlak where FKCsopbeiras is null or FKCsopbeiras = '' ORDER BY BeolvSzamID DESC").FirstOrDefault();
+                        var duse = _context.Database.SqlQuery<Ixnenex.Model.BeolvSzamlak>("select TOP 1 * from BeolvSzamlak where FKCsopbeiras is null or FKCsopbeiras = '' ORDER BY BeolvSzamlakId DESC").FirstOrDefault();
 
                         if (duse != null)
                         {

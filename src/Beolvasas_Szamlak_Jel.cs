@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using PdfiumViewer;
 using Ixnenex.Model;
 using System;
 using System.Collections.Generic;

@@ -98,6 +98,34 @@ namespace Ixnenex.Model
         private readonly ObservableListSource<BeolvSzamlakTetel> _beolvtetels = new ObservableListSource<BeolvSzamlakTetel>();
         public int? BizonylatId { get; set; }       
 
+        /// <summary>
+        /// Filled by the outbound download (Beolvasas_Szamlak_Jel.kimenoszamlakbeolvasasa_gomb_click).
+        /// </summary>
+        public int? AllapotSorszam { get; set; }
+        public int? NemAfas { get; set; }
+        public int? AlanyiMentesid { get; set; }
+        public int? Kuldes { get; set; }
+        public int? Elolegszamla { get; set; }
+        public int? HibasOsszeg { get; set; }
+        public string EnseErtek { get; set; }
+        public string OsaAfa { get; set; }
+        public string NemAfaIndoklas { get; set; }
+        public string Csoptag { get; set; }
+        public string CsopSajatNev { get; set; }
+        public string CsopSzlaNumer { get; set; }
+        public string CsopAdo { get; set; }
+        public string LeAdoZt { get; set; }
+        public string LeBtcsopadoazon { get; set; }
+        public string LeCim { get; set; }
+        public string LeCsopTko { get; set; }
+        public string KoadErtek { get; set; }
+        public string SzamlaXml { get; set; }
+        public string SzamlaFile { get; set; }
+        public string RovidLeirasTetelExtra { get; set; }
+        public string OSA_HuntaxExtra { get; set; }
+        public string Szlaosszeg { get; set; }
+        public string Afakulcs { get; set; }
+        public string FKCsopbeiras { get; set; }
     }
 
     [Table("BeolvSzamlakTetel")]
@@ -177,6 +205,16 @@ namespace Ixnenex.Model
         public Nullable<decimal> ErBruttoar { get; set; }
         [Column(TypeName = "numeric")]
         public Nullable<decimal> ErBruttoarhuf { get; set; }
+        /// <summary>
+        /// Filled by the outbound download: line number, the invoice's net total, and the VAT
+        /// difference as text.
+        /// </summary>
+        public string TetelSzama { get; set; }
+        [Column(TypeName = "numeric")]
+        public Nullable<decimal> UnitPrice { get; set; }
+        [Column(TypeName = "numeric")]
+        public Nullable<decimal> Homlvalue { get; set; }
+        public string Vastag { get; set; }
 
         /// <summary>
         /// Virtual so EF can lazily load the parent invoice.

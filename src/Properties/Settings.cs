@@ -26,6 +26,14 @@ namespace Ixnenex.Properties
         [UserScopedSetting, DefaultSettingValue("")]
         public string Hibasxml { get => (string)this[nameof(Hibasxml)]; set => this[nameof(Hibasxml)] = value; }
 
+        /// <summary>NAV Online Számla v3 queryInvoiceDigest address.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://api.onlineszamla.nav.gov.hu/invoiceService/v3/queryInvoiceDigest")]
+        public string InvoiceDigest { get => (string)this[nameof(InvoiceDigest)]; set => this[nameof(InvoiceDigest)] = value; }
+
+        /// <summary>NAV Online Számla v3 queryInvoiceData address.</summary>
+        [UserScopedSetting, DefaultSettingValue("https://api.onlineszamla.nav.gov.hu/invoiceService/v3/queryInvoiceData")]
+        public string InvoiceData { get => (string)this[nameof(InvoiceData)]; set => this[nameof(InvoiceData)] = value; }
+
         [UserScopedSetting, DefaultSettingValue("DarkStyle")]
         public string Style { get => (string)this[nameof(Style)]; set => this[nameof(Style)] = value; }
 

@@ -887,7 +887,7 @@ namespace Ixnenex
                     //Devizaszorzó kérdezése
                     decimal arfolyam = priceTXT.Text == "" ? 0M : decimal.Parse(priceTXT.Text);
                     devPrice.Text = arfolyam.ToString();
-                    // Bruttoarhuf of the invoice is the sum of every invoiceNetAmountHUF in the
+                    // Vegosszeghuf of the invoice is the sum of every invoiceNetAmountHUF in the
                     // response.
                     _beolv.Vegosszeghuf = xmldoc.Root.Descendants(XName.Get("invoiceNetAmountHUF", ns_az.NamespaceName)).Sum(ay => decimal.Parse(CsakSzamokEsPont(ay.Value)));
 

@@ -2,7 +2,6 @@ using HtmlAgilityPack;
 using Microsoft.Win32;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using PdfiumViewer;
 using Ixnenex.Model;
 using System;
 using System.Collections.Generic;

@@ -1237,6 +1237,8 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
 
             public void Reset() => throw new NotSupportedException();
             public string GetNumberFormatString(int i) => throw new NotSupportedException();
+            public string GetNumberFormatString(int i, IFormatProvider provider) => _innerReader.GetNumberFormatString(i, provider);
+            public CellRange Dimension => _innerReader.Dimension;
             public int GetNumberFormatIndex(int i) => throw new NotSupportedException();
             public double GetColumnWidth(int i) => throw new NotSupportedException();
             public CellStyle GetCellStyle(int i) => throw new NotSupportedException();

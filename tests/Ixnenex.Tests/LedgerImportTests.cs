@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Xml;
+using Ixnenex.Modszerek;
+using Xunit;
+
+namespace Ixnenex.Tests
+{
+    public class LedgerImportTests
+    {
+        [Fact]
+        public void NavisionCsv_JoinsSplitRecordAndDecodesCodePage852()
+        {
+            string fajl = Path.GetTempFileName();
+            File.WriteAllText(fajl,
+                "\"7\",\"24.01.31\",\"\",\"SZ01\",\"K-1\",\"B-1\",\"Árú\",\"311\",\"Vevők\",\"1000\",\"0\"\n" +
+                "\"8\",\"24.02.01\",\"24.02.01\",\"\",\"\",\"B-2\",\"több\n" +
+                "soros\",\"466\",\"ÁFA\",\"0\",\"1000\"\n", Encoding.GetEncoding(852));
+            // CsvImportService is internal; it is created as AdatokImportalasa creates it.
+            object service = Activator.CreateInstance(typeof(TetelekImport).Assembly.GetType("Ixnenex.Modszerek.CsvImportService"));
+            var sorok = (List<TetelekImport>)service.GetType().GetMethod("ImportCsvFile").Invoke(service, new object[] { fajl });
+            File.Delete(fajl);
+
+            Assert.Equal(2, sorok.Count);
+            Assert.Equal("2024.01.31", sorok[0].BizonylatDatum);
+            Assert.Equal("20", sorok[0].AfaTeljesitesDatum);
+            Assert.Equal("Árú", sorok[0].Megnevezes);
+            Assert.Equal("Vevők", sorok[0].FokonyviSzamlanev);
+            Assert.Equal("többsoros", sorok[1].Megnevezes);
+            Assert.Equal("466", sorok[1].FokonyviSzamlaszam);
+            Assert.Equal("1000", sorok[1].KovetelOsszeg);
+        }
+
+        [Fact]
+        public void AuditXml_ReadsDeclaredEncodingAndEntryLine()
+        {
+            string fajl = Path.GetTempFileName();
+            File.WriteAllText(fajl, "<?xml version=\"1.0\" encoding=\"ISO-8859-2\"?>\n<Fokonyv/>", Encoding.ASCII);
+            Assert.Equal("iso-8859-2", Importer.GetXmlEncoding(fajl).WebName);
+            File.Delete(fajl);
+
+            // Reading a Tet element is fused with the bulk save in FeldolgozXmlFajlBatch, so the
+            // element reader is called alone, on an Importer made without its connection-string
+            // field (Felvitel_Cegek is a Window, which can't load under Mono).
+            var reader = XmlReader.Create(new StringReader(
+                "<Tet><BizID>B1</BizID><Tartozik>161</Tartozik><Kovetel>454</Kovetel><Osszeg>2500</Osszeg><TeljDatum>2024-03-01</TeljDatum></Tet>"),
+                new XmlReaderSettings { IgnoreWhitespace = true });
+            reader.MoveToContent();
+            var tetel = (Importer.FkTetelObjektum)typeof(Importer).GetMethod("BeolvasFkTetelt", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(FormatterServices.GetUninitializedObject(typeof(Importer)), new object[] { reader });
+
+            Assert.Equal("B1", tetel.BizID);
+            Assert.Equal("161", tetel.Tartozik);
+            Assert.Equal("454", tetel.Kovetel);
+            Assert.Equal(2500m, tetel.Osszeg);
+            Assert.Equal(new DateTime(2024, 3, 1), tetel.TeljDatum);
+        }
+    }
+}

@@ -55,7 +55,7 @@ namespace Ixnenex.Modszerek
             }
 
             fajl = ((MainWindow)System.Windows.Application.Current.MainWindow).DataFileHelye.Text;
-            context.Database.ExecuteSqlCommand("if object_id(N'[dbo].[adat_h]') is not null drop table [dbo].[adat_h]; SELECT " + AdatOszlopok + " INTO [dbo].[adat_h] FROM [dbo].[adat]");
+            context.Database.ExecuteSqlCommand("if object_id(N'[dbo].[adat_h]') is not null drop table [dbo].[adat_h]; SELECT " + AdatOszlopok + " INTO [dbo].[adat_h] FROM [dbo].[adat]; truncate table [dbo].[adat]");
             try
             {
                 string hiba = AdatBetoltes(modszer, fajl, context);

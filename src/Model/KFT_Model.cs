@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
@@ -214,6 +215,17 @@ namespace Ixnenex.Model
         public byte Elhat_Lenyeg { get; set; } = 3;
 
         public byte Bes_Lenyeg { get; set; } = 3;
+
+        /// <summary>"true" or "false": above materiality, and an identified risk.</summary>
+        public string LenyegFeletti { get; set; }
+
+        public string AzonKockazat { get; set; }
+
+        public virtual ICollection<MentettMerleg> MentettMerleg { get; set; }
+
+        public virtual File_merleg File_merleg { get; set; }
+
+        public virtual Segedado Segedado { get; set; }
     }
 
     /// <summary>

@@ -255,11 +255,11 @@ namespace Ixnenex.ViewModel
             using (var context = new Model.Context(Felvitel_Cegek.Connstring))
             {
                
-                var aktualYear = Globals.ado_ev;
+                var aktualYear = MainWindow.aktualYear;
 
                 if(kapott_lenyeg_feletti == true)
                 {
-                    // Balance lines are the File_mentett_merleg rows whose MMhavleiras equals the
+                    // Balance lines are the File_kockmerleg rows whose MMhavleiras equals the
                     // risk's File_merleg.Merlegkod. A risk without matches gets an empty list, not
                     // null. The query fetches the raw stored levels; the mapping runs in memory on
                     // the loaded list.
@@ -299,7 +299,7 @@ namespace Ixnenex.ViewModel
                         Pont_Vizsg = r.Pont_Vizsg,
                         Elhat_Vizsg = r.Elhat_Vizsg,
                         Bes_Vizsg = r.Bes_Vizsg,
-                        MentettMerleg = context.File_mentett_merleg
+                        MentettMerleg = context.File_kockmerleg
                             .Where(mm => mm.MMhavleiras == r.File_merleg.Merlegkod)
                             .Select(mm => new
                             {
@@ -405,7 +405,7 @@ namespace Ixnenex.ViewModel
                         Pont_Vizsg = r.Pont_Vizsg,
                         Elhat_Vizsg = r.Elhat_Vizsg,
                         Bes_Vizsg = r.Bes_Vizsg,
-                        MentettMerleg = context.File_mentett_merleg
+                        MentettMerleg = context.File_kockmerleg
                             .Where(mm => mm.MMhavleiras == r.File_merleg.Merlegkod)
                             .Select(mm => new
                             {

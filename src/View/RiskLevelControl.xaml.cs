@@ -129,3 +129,6 @@ public partial class RiskLevelControl : UserControl
         }
     }
 }
+
+/// <summary>The two label sets of RiskLevelControl.</summary>
+public enum LabelType { Default, Alternate }

@@ -15,10 +15,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Ixnenex.Model;
 using Ixnenex.ViewModel;
-using static BegyVegekezes.BegyVegekezes;
-using static Ixnenex.EgyebObjektumProps;
-using static Ixnenex.KoltsegElemzes;
-using static Ixnenex.ViewModel.MerlegVM;
 using Binding = System.Windows.Data.Binding;
 using Label = System.Windows.Controls.Label;
 using System.Runtime.InteropServices;
@@ -58,7 +54,7 @@ namespace Ixnenex.View
         public MerlegElemzes()
         {
             InitializeComponent();
-            var context = new MerlegElemzesVM();
+            var context = new FinancialRatiosViewModel();
             DataContext = context;
             // This unsubscribes only after the first message, so the service keeps a reference to
             // this control until an error occurs.
@@ -86,9 +82,9 @@ namespace Ixnenex.View
         {
             var aktualis_dgridi_nev = "Mutatok_DataGrid";
             // Any other KivalasztottTabla value falls back to the indicators grid.
-            if (MerlegElemzesVM.KivalasztottTabla == "Mutatószámok") { aktualis_dgridi_nev = "Mutatok_DataGrid"; }
-            if (MerlegElemzesVM.KivalasztottTabla == "Mérleg elemzés") { aktualis_dgridi_nev = "NagyMerleg_DataGrid";}
-            if (MerlegElemzesVM.KivalasztottTabla == "(Egyszerűsített)Mérleg elemzés") { aktualis_dgridi_nev = "KisMerleg_DataGrid"; }
+            if (FinancialRatiosViewModel.KivalasztottTabla == "Mutatószámok") { aktualis_dgridi_nev = "Mutatok_DataGrid"; }
+            if (FinancialRatiosViewModel.KivalasztottTabla == "Mérleg elemzés") { aktualis_dgridi_nev = "NagyMerleg_DataGrid";}
+            if (FinancialRatiosViewModel.KivalasztottTabla == "(Egyszerűsített)Mérleg elemzés") { aktualis_dgridi_nev = "KisMerleg_DataGrid"; }
             // Returns null if the grid is not in the visual tree yet, for example on an unrendered
             // tab; then nothing is copied and nothing is reported.
             var dataGrid = FindVisualChild<DataGrid>(this, aktualis_dgridi_nev);
@@ -133,7 +129,7 @@ namespace Ixnenex.View
                             {
                                 Clipboard.SetText(clipboardContent.ToString());
                             });
-                            CustomMessageBox.ShowOK("A " + MerlegElemzesVM.KivalasztottTabla + " adatait a vágólapra másoltam.", "", "Rendben");
+                            CustomMessageBox.ShowOK("A " + FinancialRatiosViewModel.KivalasztottTabla + " adatait a vágólapra másoltam.", "", "Rendben");
                             break;
                         }
                         catch (COMException)

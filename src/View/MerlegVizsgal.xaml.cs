@@ -11,7 +11,6 @@ using System . Security . Cryptography;
 using System . Windows . Input;
 using System. Data.Entity;
 using Ixnenex.ViewModel;
-using static Ixnenex.ViewModel.Merleg_Tetel_Elteres;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Collections.ObjectModel;
@@ -727,7 +726,7 @@ namespace Ixnenex.View
                         _adatKapcsolat.File_mentes.AddRange(_itemstest);
                         _adatKapcsolat.SaveChanges();
 
-                    MerlegVizsgalVM();
+                    MerlegVizsgalBetolt();
 
 
                 }
@@ -744,7 +743,7 @@ namespace Ixnenex.View
             }
         }
 
-        private void MerlegVizsgalVM ( )
+        private void MerlegVizsgalBetolt ( )
         {
             DataContext = null;
             MerlegVizsgalVM _viewModeltest = new MerlegVizsgalVM();

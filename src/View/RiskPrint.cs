@@ -57,7 +57,7 @@ namespace Ixnenex.View
 
                 // Define the style for the document
                 StyleDefinitionsPart stylesPart = mainPart.AddNewPart<StyleDefinitionsPart>();
-                stylesPart.Styles = new Styles();
+                stylesPart.Styles = new DocumentFormat.OpenXml.Wordprocessing.Styles();
                 Style style = new Style()
                 {
                     Type = StyleValues.Paragraph,

@@ -15,7 +15,7 @@ namespace Ixnenex.ViewModel {
         /// </summary>
         private async Task<ObservableCollection<File_kockazat>> EgyedMentettTobbAdat(bool kapott_lenyeg_feletti) {
             // The year goes to the query as text, in the current culture's integer format.
-            string aktualYear = AktualzárónaplóVM.Aktualev.ToString();
+            string aktualYear = MainWindow.aktualYear;
 
             // Only rows under these codes are requested. Adding or removing a code changes which
             // entries the report lists.
@@ -24,9 +24,7 @@ namespace Ixnenex.ViewModel {
             "KOVELSZ", "TOBB", "KEZFOG", "EMBKP", "ALTXPOL"
         };
 
-            // The client is matched by Teljesnev, not by an id, so the fetch depends on that name
-            // staying the same as when the data was saved.
-            var result = await App.Functions.GengedMentettTobbAdatok(AktualzárónaplóVM.Teljesnev, aktualYear, kodok);
+            var result = await App.Functions.GengedMentettTobbAdatok(Felvitel_Cegek.SelectedUgyfel, aktualYear, kodok);
 
             // Every row is mapped on the same rule per assertion (Elof, Telj, Pont, Elhat, Bes),
             // and an empty or null description drives the defaults. The *_rel flag is null when

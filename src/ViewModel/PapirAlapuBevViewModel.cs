@@ -17,6 +17,9 @@ namespace Ixnenex.ViewModel
         /// </summary>
         public ObservableCollection<FinancialRatio> Ratios { get; } = new ObservableCollection<FinancialRatio>();
 
+        /// <summary>The table MerlegElemzes copies to the clipboard.</summary>
+        public static string KivalasztottTabla { get; set; } = "Mutatószámok";
+
         public FinancialRatiosViewModel()
         {
             LoadData();

@@ -245,10 +245,6 @@ namespace Ixnenex
             source.AddHook(WindowProc);
         }
 
-        [DllImport("User32.dll")]
-        private static extern IntPtr MonitorFromWindow(IntPtr handle, Int32 flags);
-        [DllImport("user32")]
-        private static extern bool GetMonitorInfo(IntPtr hMonitor, MONITORINFO lpmi);
         private IntPtr WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             switch (msg)

@@ -244,26 +244,4 @@ namespace Ixnenex
 
     }
 
-    public class MerlegSorok
-    {
-        public string MerlegKod { get; set; }
-        public string MerlegNev { get; set; }
-        public string MerlegSorNev { get; set; }
-        public decimal Tartozik { get; set; }
-        public decimal Kovetel { get; set; }
-        public decimal EgyenlegE { get; set; }
-        public decimal EgyenlegHUF { get; set; }
-        public decimal ForgalmiEgyenleg { get; set; }
-        public decimal Lenyegesseg { get; set; }
-        public decimal valDeviza { get; set; }
-        public string Fokszam { get; set; }
-        public string Foknev { get; set; }
-        public decimal Kozvetett_Match_Osszeg { get; set; }
-        public decimal Devizanem_Kurzus { get; set; }
-
-
-
-    }
-
-
 }

@@ -12,7 +12,6 @@ namespace Ixnenex
     /// </summary>
     public class MerlegSorok
     {
-        public DateTime? DatumSzures { get; set; }
         public string Fokszam { get; set; }
         public string Foknev { get; set; }
         public int? Merlegsor { get; set; }
@@ -40,5 +39,17 @@ namespace Ixnenex
                     return Visibility.Collapsed;
             }
         }
+    }
+
+    /// <summary>
+    /// One row of a ledger extract pasted from Excel (Lekerdezes_Merleg.GetExcelClipboardData).
+    /// </summary>
+    public class MerlegSorokExcel
+    {
+        public string Fokszam { get; set; }
+        public string Foknev { get; set; }
+        public decimal? Tartozik { get; set; }
+        public decimal? Kovetel { get; set; }
+        public decimal? EgyenlegHUF { get; set; }
     }
 }

@@ -1298,7 +1298,7 @@ namespace Ixnenex
 
         private void Keszlet_Minta_click(object sender, RoutedEventArgs e)
         {
-            if (!LekerdezesEgyebOpen)
+            if (!KeszletMintaOpen)
             {
                 Lekerdezes_Keszlet_Minta lekerdezes_Egyeb = new Lekerdezes_Keszlet_Minta
                 {

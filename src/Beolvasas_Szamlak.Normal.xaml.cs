@@ -406,22 +406,23 @@ namespace Ixnenex
                     // space. It depends on the current culture printing the date and the time
                     // separated by a single space, and it is sent with a Z suffix.
                     string[] sSetDate = lekerdezes_idopont.ToString().Split(' ');
+                    string requestId = Guid.NewGuid().ToString("N").Substring(0, 30);
 
                     //Számla xml file lekérdezése NAV-tól
                     XElement AFAIDATquestion =
                         new XElement(ns_az + "QueryInvoiceDataRequest", new XAttribute(XNamespace.Xmlns + "xsi", ns_xsi),
                                                                         new XAttribute(XNamespace.Xmlns + "xsd", ns_xsd),
                                                                         new XElement(ns_az + "header",
-                                                                            new XElement(ns_az + "requestId", Guid.NewGuid().ToString("N").Substring(0, 30)),
+                                                                            new XElement(ns_az + "requestId", requestId),
                                                                             new XElement(ns_az + "timestamp", sSetDate[0] + "T" + sSetDate[1] + "Z"),
                                                                             new XElement(ns_az + "requestVersion", "3.0"),
                                                                             new XElement(ns_az + "headerVersion", "1.0")),
                                                                             new XElement(ns_az + "user",
 
                                                                                 new XElement(ns_az + "login", felhaszn.Text),
-                                                                                new XElement(ns_az + "passwordHash", new XAttribute("cryptoType", "SHA-512"), jelszotxt.Text),
+                                                                                new XElement(ns_az + "passwordHash", new XAttribute("cryptoType", "SHA-512"), OsaApiHelper.GetPasswordHash(jelszotxt.Text)),
                                                                                 new XElement(ns_az + "taxNumber", adoszamtxt.Text.Substring(0, 8)),
-                                                                                new XElement(ns_az + "requestSignature", OsaApiHelper.GetRequestSignatureForQueryInvoiceData(alairokulcs.Text, Guid.NewGuid().ToString("N").Substring(0, 30), sSetDate[0].Replace("-", "") + sSetDate[1].Replace(":", "")))),
+                                                                                new XElement(ns_az + "requestSignature", OsaApiHelper.GetRequestSignatureForQueryInvoiceData(alairokulcs.Text, requestId, sSetDate[0].Replace("-", "") + sSetDate[1].Replace(":", "")))),
                                                                     new XElement(ns_az + "invoiceNumberQuery",
                                                                             new XElement(ns_az + "invoiceNumber", item),                                               //szamlaszam
                                                                             new XElement(ns_az + "invoiceDirection", irany),                    //OUTBOUND   vagy   INBOUND

@@ -5,7 +5,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Imaging;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -17,7 +16,6 @@ namespace Ixnenex
     public partial class Beolvasas_Szamlak_Jel : Window
     {
         public Model.ViewModel viewModel { get; set; }
-        UserPreferences userPrefs = new UserPreferences();
         private Context _context = new Context(Felvitel_Cegek.Connstring);
 
         XNamespace ns_az = OsaApiHelper.NsApi;
@@ -33,31 +31,7 @@ namespace Ixnenex
         public Beolvasas_Szamlak_Jel()
         {
             InitializeComponent();
-
-            MaximizeButton.Click += (s, e) =>
-            {
-                if (WindowState == WindowState.Normal)
-                {
-                    WindowState = WindowState.Maximized;
-                }
-                else
-                {
-                    WindowState = WindowState.Normal;
-                }
-                MaxImage.Source = WindowState == WindowState.Maximized ? new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
-            };
-            MinimizeButton.Click += (s, e) => WindowState = WindowState.Minimized;
-            CloseButton.Click += (s, e) => Close();
-
-            Resources.MergedDictionaries.Clear();
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri($"/Ixnenex;component/Styles/{userPrefs.WindowStilus}.xaml", UriKind.RelativeOrAbsolute) });
-            windowsborder.SetResourceReference(BorderBrushProperty, userPrefs.Alapszin);
-            windowtitle.SetResourceReference(BackgroundProperty, userPrefs.Alapszin);
-
-            var closeButtonStyle = new Style(typeof(Button), CloseButton.Style);
-            closeButtonStyle.Triggers.Add(new Trigger { Property = IsMouseOverProperty, Value = true, Setters = { new Setter(BackgroundProperty, FindResource(userPrefs.VilagosAlaszin)) } });
-            CloseButton.Style = closeButtonStyle;
-
+            AblakSeged.Cimsor(this, windowsborder, windowtitle, MinimizeButton, MaximizeButton, MaxImage, CloseButton);
             viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
         }
 

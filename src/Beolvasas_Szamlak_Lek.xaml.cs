@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Imaging;
 
 namespace Ixnenex
 {
@@ -13,31 +12,13 @@ namespace Ixnenex
     public partial class Beolvasas_Szamlak_Lek : Window
     {
         public Model.ViewModel viewModel { get; set; }
-        UserPreferences userPrefs = new UserPreferences();
         private Context _context = new Context(Felvitel_Cegek.Connstring);
 
         public Beolvasas_Szamlak_Lek(string szuro)
         {
             InitializeComponent();
             szuroTxt.Text = szuro;
-
-            MaximizeButton.Click += (s, e) =>
-            {
-                WindowState = WindowState == WindowState.Normal ? WindowState.Maximized : WindowState.Normal;
-                MaxImage.Source = WindowState == WindowState.Maximized ? new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute));
-            };
-            MinimizeButton.Click += (s, e) => WindowState = WindowState.Minimized;
-            CloseButton.Click += (s, e) => Close();
-
-            Resources.MergedDictionaries.Clear();
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri($"/Ixnenex;component/Styles/{userPrefs.WindowStilus}.xaml", UriKind.RelativeOrAbsolute) });
-            windowsborder.SetResourceReference(BorderBrushProperty, userPrefs.Alapszin);
-            windowtitle.SetResourceReference(BackgroundProperty, userPrefs.Alapszin);
-
-            var closeButtonStyle = new Style(typeof(Button), CloseButton.Style);
-            closeButtonStyle.Triggers.Add(new Trigger { Property = IsMouseOverProperty, Value = true, Setters = { new Setter(BackgroundProperty, FindResource(userPrefs.VilagosAlaszin)) } });
-            CloseButton.Style = closeButtonStyle;
-
+            AblakSeged.Cimsor(this, windowsborder, windowtitle, MinimizeButton, MaximizeButton, MaxImage, CloseButton);
             viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
         }
 

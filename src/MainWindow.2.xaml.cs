@@ -804,12 +804,20 @@ namespace Ixnenex
         {
             tetelekDataGrid.AutoGeneratingColumn += tetelekDataGrid_AutoGeneratingColumn;
 
+            bool cegekAdatbazisNelkul;
+            using (ContextCegek cegek = new ContextCegek(Felvitel_Cegek.ConnstringCegek))
+                cegekAdatbazisNelkul = !cegek.Database.Exists();
+
             Felvitel_Cegek felvitel_Cegek = new Felvitel_Cegek
             {
                 Owner = this,
                 ShowInTaskbar = false,
             };
             felvitel_Cegek.ShowDialog();
+
+            // Az indításkori licencellenőrzés a törzsadatbázis nélkül futott: most, hogy a cégválasztó létrehozta, újra lefut.
+            if (cegekAdatbazisNelkul)
+                LiszenszEllenorzes();
 
             if (!teljes_kilepes)
             {
@@ -2738,7 +2746,9 @@ namespace Ixnenex
                     CustomMessageBox.ShowOK("Már igényelt licencet.", "", "Rendben");
                     return;
                 }
-                csv_ceg.Ertek = csv_ceg.Ertek.Substring(0, csv_ceg.Ertek.Length - 1) + "V";
+                csv_ceg.Ertek = string.IsNullOrEmpty(csv_ceg.Ertek)
+                    ? Ceg_Neve.Text + "]" + Ceg_Cim.Text + "]" + Adoszam.Text + "]" + Telefonszam.Text + "]" + Email_cim.Text + "]" + KivalasztottTipus + "]" + ProbaJelzo
+                    : csv_ceg.Ertek.Substring(0, csv_ceg.Ertek.Length - 1) + "V";
                 _context.SaveChanges();
 
                 LicenseRequestManager manager = new LicenseRequestManager();

@@ -1079,6 +1079,16 @@ namespace Ixnenex
 
         private void RitkaTermekek_Click(object sender, RoutedEventArgs e)
         {
+            if (!RitkaTermOpen)
+            {
+                Elemzes_RitkaSzoveg elemzes_RitkaSzoveg = new Elemzes_RitkaSzoveg(_context)
+                {
+                    ShowInTaskbar = true,
+                    WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
+                };
+                RitkaTermOpen = true;
+                elemzes_RitkaSzoveg.Show();
+            }
         }
 
         private void Lekerdezes_FolyamatosSzolg_click(object sender, RoutedEventArgs e)

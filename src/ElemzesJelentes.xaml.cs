@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -413,6 +414,11 @@ namespace Ixnenex
                 (@"select MerlegO,MerlegKod,Csoport,Athelyezes,Count(fk) tsz,fk,tk,Sum(CONVERT(DECIMAL(15,2), eer)) Eer,chk
                             FROM [dbo].[Adatx]a join Fokonyv b on a.fk = b.Fokszam where MerlegO is not null
                             group by MerlegO,MerlegKod,Csoport,Athelyezes,fk,tk,chk").ToList();
+            // An un-ticked item carries chk "0" (SzlavazTetel, EgyebTetelek_kivalasztasa): it joins
+            // the not-selected (null) row of its line, so every section counts it as not selected.
+            tetel_l = tetel_l.GroupBy(x => new { x.MerlegO, x.MerlegKod, x.Csoport, x.Athelyezes, x.fk, x.tk, Chk = x.Chk == "0" ? null : x.Chk })
+                .Select(g => new JelentesAlap { MerlegO = g.Key.MerlegO, MerlegKod = g.Key.MerlegKod, Csoport = g.Key.Csoport, Athelyezes = g.Key.Athelyezes,
+                    fk = g.Key.fk, tk = g.Key.tk, Chk = g.Key.Chk, tsz = g.Sum(x => x.tsz), Eer = g.Sum(x => x.Eer) }).ToList();
 
             // Rows whose Csoport group has a positive total balance are moved to their Athelyezes
             // line. They take that line's MerlegKod, so they are counted under the new section.
@@ -1899,8 +1905,8 @@ namespace Ixnenex
             // by code in the sampling window.
             if (MainWindow.ElemzesMintavetel == false)
             {
-               // The sample size must have been computed first, because it is parsed as an int. A
-               // formatted value with group separators, such as "1,234", fails that parse.
+               // The sample size must have been computed first; it is written with the "#,0" format,
+               // so it is parsed back with the group separator of the same (current) culture.
                if(string.IsNullOrEmpty(Elemszam_txt.Text)) { CustomMessageBox.ShowOK("Kérem, hogy állítsa be a feltételeket.", "", "Rendben"); return; }
 
                 
@@ -1908,7 +1914,7 @@ namespace Ixnenex
                      _context,
                      fk_cmb.SelectedValue.ToString(),
                      tk_jel,
-                     Int32.Parse(Elemszam_txt.Text),
+                     Int32.Parse(Elemszam_txt.Text, NumberStyles.AllowThousands),
                      lenyeg) { ShowInTaskbar = true,
                     WindowStartupLocation = WindowStartupLocation.CenterScreen };
 

@@ -1263,7 +1263,7 @@ namespace Ixnenex
 
         private void Excel_export(object sender, RoutedEventArgs e)
         {
-
+            AblakSeged.ExcelMentes("Adófolyószámla", FolyoszlaDataGrid.ItemsSource as List<AdoTetel>);
         }
 
         /// <summary>

@@ -1120,7 +1120,7 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
                 _result = result;
             }
 
-            // Constansok az oszlopszámhoz
+            // Üres sor felismeréséhez ennyi oszlopot nézünk; az adatból minden oszlop továbbmegy
             private const int MaxColumns = 5;
 
             public bool Read()
@@ -1156,10 +1156,6 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
 
             public object GetValue(int i)
             {
-                // Ha nem létező oszlop (6., 7.) → null vagy DBNull, hogy SqlBulkCopy ne adjon hibát
-                if (i >= MaxColumns)
-                    return null;
-
                 try
                 {
                     var val = _innerReader.GetValue(i);
@@ -1187,8 +1183,7 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
                 return input.Normalize(System.Text.NormalizationForm.FormC).Trim();
             }
 
-            // Az oszlopszám csak max 5 (az első 5 oszlop)
-            public int FieldCount => Math.Min(_innerReader.FieldCount, MaxColumns);
+            public int FieldCount => _innerReader.FieldCount;
 
             public int Depth => _innerReader.Depth;
             public bool IsClosed => _innerReader.IsClosed;
@@ -1202,38 +1197,30 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
 
             // Az ExcelDataReader esetében a metódusok oszlopnév / típus lekérdezésére
             // ugyanúgy kell kezelni az oszlop indexeket
-            public string GetName(int i) => i < MaxColumns ? _innerReader.GetName(i) : string.Empty;
-            public string GetDataTypeName(int i) => i < MaxColumns ? _innerReader.GetDataTypeName(i) : string.Empty;
-            public Type GetFieldType(int i) => i < MaxColumns ? _innerReader.GetFieldType(i) : typeof(object);
-            public int GetValues(object[] values)
-            {
-                // csak az első 5 oszlopot töltjük ki
-                int toCopy = Math.Min(values.Length, MaxColumns);
-                var buffer = values.Take(toCopy).ToArray();
-                int copied = _innerReader.GetValues(buffer);
-                Array.Copy(buffer, values, toCopy);
-                return copied;
-            }
+            public string GetName(int i) => _innerReader.GetName(i);
+            public string GetDataTypeName(int i) => _innerReader.GetDataTypeName(i);
+            public Type GetFieldType(int i) => _innerReader.GetFieldType(i);
+            public int GetValues(object[] values) => _innerReader.GetValues(values);
             public int GetOrdinal(string name) => _innerReader.GetOrdinal(name);
 
-            public bool GetBoolean(int i) => i < MaxColumns ? _innerReader.GetBoolean(i) : false;
-            public byte GetByte(int i) => i < MaxColumns ? _innerReader.GetByte(i) : (byte)0;
+            public bool GetBoolean(int i) => _innerReader.GetBoolean(i);
+            public byte GetByte(int i) => _innerReader.GetByte(i);
             public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length) =>
-                i < MaxColumns ? _innerReader.GetBytes(i, fieldOffset, buffer, bufferoffset, length) : 0;
-            public char GetChar(int i) => i < MaxColumns ? _innerReader.GetChar(i) : '\0';
+                _innerReader.GetBytes(i, fieldOffset, buffer, bufferoffset, length);
+            public char GetChar(int i) => _innerReader.GetChar(i);
             public long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length) =>
-                i < MaxColumns ? _innerReader.GetChars(i, fieldoffset, buffer, bufferoffset, length) : 0;
-            public Guid GetGuid(int i) => i < MaxColumns ? _innerReader.GetGuid(i) : Guid.Empty;
-            public short GetInt16(int i) => i < MaxColumns ? _innerReader.GetInt16(i) : (short)0;
-            public int GetInt32(int i) => i < MaxColumns ? _innerReader.GetInt32(i) : 0;
-            public long GetInt64(int i) => i < MaxColumns ? _innerReader.GetInt64(i) : 0;
-            public float GetFloat(int i) => i < MaxColumns ? _innerReader.GetFloat(i) : 0f;
-            public double GetDouble(int i) => i < MaxColumns ? _innerReader.GetDouble(i) : 0d;
-            public string GetString(int i) => i < MaxColumns ? NormalizeText(_innerReader.GetString(i)) : string.Empty;
-            public decimal GetDecimal(int i) => i < MaxColumns ? _innerReader.GetDecimal(i) : 0m;
-            public DateTime GetDateTime(int i) => i < MaxColumns ? _innerReader.GetDateTime(i) : DateTime.MinValue;
-            public IDataReader GetData(int i) => i < MaxColumns ? _innerReader.GetData(i) : null;
-            public bool IsDBNull(int i) => i < MaxColumns ? _innerReader.IsDBNull(i) : true;
+                _innerReader.GetChars(i, fieldoffset, buffer, bufferoffset, length);
+            public Guid GetGuid(int i) => _innerReader.GetGuid(i);
+            public short GetInt16(int i) => _innerReader.GetInt16(i);
+            public int GetInt32(int i) => _innerReader.GetInt32(i);
+            public long GetInt64(int i) => _innerReader.GetInt64(i);
+            public float GetFloat(int i) => _innerReader.GetFloat(i);
+            public double GetDouble(int i) => _innerReader.GetDouble(i);
+            public string GetString(int i) => NormalizeText(_innerReader.GetString(i));
+            public decimal GetDecimal(int i) => _innerReader.GetDecimal(i);
+            public DateTime GetDateTime(int i) => _innerReader.GetDateTime(i);
+            public IDataReader GetData(int i) => _innerReader.GetData(i);
+            public bool IsDBNull(int i) => _innerReader.IsDBNull(i);
 
             public void Reset() => throw new NotSupportedException();
             public string GetNumberFormatString(int i) => throw new NotSupportedException();
@@ -1245,7 +1232,7 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
             public CellError? GetCellError(int i) => throw new NotSupportedException();
 
             // DataRecord indexer-ek is egységesítve
-            object System.Data.IDataRecord.this[int i] => i < MaxColumns ? this.GetValue(i) : null;
+            object System.Data.IDataRecord.this[int i] => this.GetValue(i);
             object System.Data.IDataRecord.this[string name] => this.GetValue(this.GetOrdinal(name));
             public int ResultsCount => _innerReader.ResultsCount;
             public int RowCount => _innerReader.RowCount;

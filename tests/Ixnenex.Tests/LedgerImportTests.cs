@@ -5,7 +5,9 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Xml;
+using ExcelDataReader;
 using Ixnenex.Modszerek;
+using OfficeOpenXml;
 using Xunit;
 
 namespace Ixnenex.Tests
@@ -33,6 +35,30 @@ namespace Ixnenex.Tests
             Assert.Equal("többsoros", sorok[1].Megnevezes);
             Assert.Equal("466", sorok[1].FokonyviSzamlaszam);
             Assert.Equal("1000", sorok[1].KovetelOsszeg);
+        }
+
+        [Fact]
+        public void SapExcel_HandsOnColumnsPastTheFifth()
+        {
+            byte[] xlsx;
+            using (var package = new ExcelPackage())
+            {
+                package.Workbook.Worksheets.Add("BSEG").Cells["A1"].LoadFromArrays(new[] {
+                    new object[] { "MANDT", "BUKRS", "BELNR", "GJAHR", "BUZEI", "SHKZG", "HKONT" },
+                    new object[] { "", "", "", "", "", "S", "161" },
+                    new object[] { "100", "1000", "B1", "2024", "1", "S", "161" } });
+                xlsx = package.GetAsByteArray();
+            }
+            // ImportExcelToSql reads the header row itself and hands the rest on through ParsingDataReader.
+            var reader = ExcelReaderFactory.CreateReader(new MemoryStream(xlsx));
+            reader.Read();
+            var lap = new ExcelImport.ParsingDataReader(reader, "BSEG", new ExcelImport.ImportResult());
+
+            Assert.Equal(7, lap.FieldCount);
+            Assert.True(lap.Read());
+            Assert.Equal("B1", lap.GetValue(2));
+            Assert.Equal("S", lap.GetValue(5));
+            Assert.Equal("161", lap.GetValue(6));
         }
 
         [Fact]

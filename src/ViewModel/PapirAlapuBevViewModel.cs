@@ -425,10 +425,10 @@ SELECT Name = 'Eszközforgási sebesség (Értékesítés nettó árbevétele / 
     {
         public String Name { get; set; }
         /// <summary>
-        /// Non-nullable double, while the queries can return NULL for a zero or missing divisor;
-        /// changing the SQL or this type must keep the two compatible.
+        /// Empty where the query answers NULL (a zero or missing divisor, or a year with no saved
+        /// balance sheet).
         /// </summary>
-        public double CurrentValue { get; set; }
-        public double PreviousValue { get; set; }
+        public double? CurrentValue { get; set; }
+        public double? PreviousValue { get; set; }
     }
 }

@@ -55,7 +55,7 @@ namespace Ixnenex.ViewModel
             IsLoading = true;
             try
             {
-                MainItems = await LoadDataAsync(lenyeg_feletti);
+                MainItems = await EgyedMentettTobbAdat(lenyeg_feletti);
                 EventAggregator.Instance.RiskLevelChanged += OnRiskLevelChanged;
             }
             finally
@@ -430,8 +430,8 @@ namespace Ixnenex.ViewModel
             });
         }
         /// <summary>
-        /// Display copy of a risk row, filled by LoadDataAsync. Its properties raise no change
-        /// events, which is why OnRiskLevelChanged replaces list slots to refresh the view.
+        /// Display copy of a risk row, filled by EgyedMentettTobbAdat. Its properties raise no
+        /// change events, which is why OnRiskLevelChanged replaces list slots to refresh the view.
         /// </summary>
         public class File_kockazat
         {

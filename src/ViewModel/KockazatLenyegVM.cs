@@ -63,9 +63,9 @@ namespace Ixnenex.ViewModel
         }
         /// <summary>
         /// Inside this class the name File_kockazat means this nested type, which hides the entity
-        /// of the same name. context.File_kockazat still returns entities, and LoadDataAsync copies
-        /// their values into this type. Its properties raise no change notification, so the view
-        /// only shows new values when the row is replaced in MainItems.
+        /// of the same name. context.File_kockazat still returns entities, and File_kockazatok
+        /// copies their values into this type. Its properties raise no change notification, so the
+        /// view only shows new values when the row is replaced in MainItems.
         /// </summary>
         public class File_kockazat
         {
@@ -142,7 +142,7 @@ namespace Ixnenex.ViewModel
             try
             {
                 // Betöltjük az adatokat
-                MainItems = await LoadDataAsync(lenyeg_feletti);
+                MainItems = await File_kockazatok(lenyeg_feletti);
                 EventAggregator.Instance.RiskLevelChanged += OnRiskLevelChanged;
                 
             }
@@ -363,8 +363,7 @@ namespace Ixnenex.ViewModel
                         })
                         .ToList();
                     
-                    // A fresh collection is built on each load. InitializeAsync assigns it to
-                    // MainItems, replacing the previous rows.
+                    // A fresh collection is built on each load.
                     return new ObservableCollection<File_kockazat>(mergedResult);
                 }
                 else

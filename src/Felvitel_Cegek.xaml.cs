@@ -22,12 +22,22 @@ namespace Ixnenex
         private static readonly Dictionary<string, string> AlapBeallitasok = new Dictionary<string, string>
         {
             { "Cegneve", "" }, { "Prop1", "" }, { "Prop2", "" }, { "Prop3", "" }, { "Prop5", "" },
-            { "Prop6", ";;;;;;" }, { "Prop7", "0" }, { "Prop10", "" }, { "Prop12", "" }, { "Prop13", "" },
+            { "Prop6", "" }, { "Prop7", "0" }, { "Prop10", "" }, { "Prop12", "" }, { "Prop13", "" },
             { "Prop14", "" }, { "Prop15", "" }, { "FizMod", "" }, { "MerlegSema", "false" },
             { "Penzegyseg", "" }, { "Konyvelo", "" }, { "EgyszKonyv", "" }, { "aAfaBevGyak", "" },
             { "NavFelhaszn", "" }, { "NavPassword", "" }, { "NavSignKey", "" }, { "NavAdoszam", "" },
             { "VevokalApertelmezett", "" }, { "SzallitokAlapertelmezett", "" }, { "BeruhazasSzamlaszama", "" },
             { "EgyosszegEretkcsokkenes", "" }, { "Ertékcsokkenes", "" }, { "puafa_chk", "0" }
+        };
+
+        /// <summary>
+        /// The fixed-asset settings hold FokonyviSzamlakIds (TargyiEszkoz.4/.6, TargyiEszk): the
+        /// ids of these accounts of the default chart, the investment account and the accounts of
+        /// planned and of one-sum depreciation.
+        /// </summary>
+        private static readonly Dictionary<string, string> AlapSzamlak = new Dictionary<string, string>
+        {
+            { "BeruhazasSzamlaszama", "161" }, { "Ertékcsokkenes", "571" }, { "EgyosszegEretkcsokkenes", "572" }
         };
 
         public Felvitel_Cegek()
@@ -100,13 +110,20 @@ namespace Ixnenex
             Connstring = Kapcsolat("30" + ugyfel.id.PadLeft(3, '0'));
             using (Context _context = new Context(Connstring))
             {
-                // A new company's database is made with the settings the windows read from it.
+                // A new company's database is made with the default chart of accounts and the
+                // settings the windows read from it.
                 if (!_context.Database.Exists())
                 {
                     _context.Database.Create();
+                    // D_0010 and D_0035 insert into adat without KapcsLezar.
+                    _context.Database.ExecuteSqlCommand("ALTER TABLE adat ADD CONSTRAINT DF_adat_KapcsLezar DEFAULT 0 FOR KapcsLezar");
+                    List<FokonyviSzamlak> szamlak = FokonyviSzamlak.Alapszamlakeret();
+                    _context.FokonyviSzamlak.AddRange(szamlak);
+                    _context.SaveChanges();
                     foreach (KeyValuePair<string, string> beallitas in AlapBeallitasok)
                     {
-                        _context.AlapBeallitas.Add(new AlapBeallitas { Megnevezes = beallitas.Key, Ertek = beallitas.Key == "Cegneve" ? ugyfel.ugyfel : beallitas.Value });
+                        _context.AlapBeallitas.Add(new AlapBeallitas { Megnevezes = beallitas.Key, Ertek = beallitas.Key == "Cegneve" ? ugyfel.ugyfel
+                            : AlapSzamlak.ContainsKey(beallitas.Key) ? szamlak.First(x => x.Fokszam == AlapSzamlak[beallitas.Key]).FokonyviSzamlakId.ToString() : beallitas.Value });
                     }
                     _context.SaveChanges();
                     MainWindow.elso_belepes = true;

@@ -397,6 +397,8 @@ namespace Ixnenex
 
         private void Nyomtat_Click(object sender, RoutedEventArgs e)
         {
+            // The print reads the invoice header from the context's Local, so the invoice is loaded into it.
+            _context.BeolvSzamlak.Find(beolv_szlak_id);
             try
             {
                 Beolvasas_Szamlakep bizonylat = new Beolvasas_Szamlakep(_context, beolv_szlak_id, "")

@@ -23,8 +23,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Xps;
-using System.Xml;
-using System.Xml.Linq;
 
 namespace Ixnenex
 {
@@ -34,7 +32,18 @@ namespace Ixnenex
     public partial class Beolvasas_Szamlak_Jel : Window
     {
 
-        private async void bejovoszamlakbeolvasasa_gomb_click(object sender, RoutedEventArgs e)
+        private void bejovoszamlakbeolvasasa_gomb_click(object sender, RoutedEventArgs e)
+        {
+            SzamlakLetoltese("INBOUND");
+        }
+
+        private void kimenoszamlakletoltese_gomb_click(object sender, RoutedEventArgs e)
+        {
+            SzamlakLetoltese("OUTBOUND");
+        }
+
+        /// <summary>Downloads and stores the new invoices of a direction (INBOUND or OUTBOUND) for the chosen period.</summary>
+        private async void SzamlakLetoltese(string irany)
         {
             // The main window stays locked for the whole run. Every return path below must enable
             // these three controls again.
@@ -42,7 +51,8 @@ namespace Ixnenex
 
             if (chkMent.IsChecked == true && Szlaszam_bekeres.Text != "") { szamla_xml_kiiras = true; }
 
-            SzamlaTipusComboBox.SelectedIndex = 1; //Bejövő számla
+            SzamlaTipusComboBox.SelectedIndex = irany == "INBOUND" ? 1 : 0; //Bejövő vagy kimenő számla
+            string naplo = irany == "INBOUND" ? "S" : "V";
 
 
             string lekertNev = (from m in _context.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes  where DataQuestion ='CsoportosÁfaSajátNév'") select m).FirstOrDefault();
@@ -65,8 +75,6 @@ namespace Ixnenex
             windowcontent.IsEnabled = false;
             CloseButton.IsEnabled = false;
 
-
-            string irany = "INBOUND";
 
             List<string> SzamlaszamokList = new List<string>();
 
@@ -92,8 +100,6 @@ namespace Ixnenex
                 CustomMessageBox.ShowOK("Csak 35 napos intervallumokat kérhet le egyszerre, ezért a záródátum módosításra került." + Environment.NewLine + "Az új záró dátum:" + LastMonthLastDate.ToShortDateString(),"", "Rendben");
             }
             
-            int abc = 0;
-            int newaviable = 1;
 
             string return_code="";
 
@@ -106,7 +112,7 @@ namespace Ixnenex
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // This first request only checks whether the service answers. Its result is
-                    // compared with "Hiba", and page 1 is requested again inside the loop.
+                    // compared with "Hiba", and page 1 is requested again by the paging below.
                     return_code = postXMLData(InvoiceDigest, DigestRequest("1", irany, LastMonthFirstDate.ToString("yyyy-MM-dd"), LastMonthLastDate.ToString("yyyy-MM-dd")).InnerXml);
                 }), DispatcherPriority.Background);
 
@@ -124,55 +130,8 @@ namespace Ixnenex
             if (return_code != "Hiba")
             {
 
-                // Paging loop. Page numbers start at 1, so each request asks for page abc + 1.
-                // After each page, newaviable is set from availablePage in the response, and the
-                // loop stops once abc reaches it. Example: availablePage 3 fetches pages 1, 2 and
-                // 3.
-                while (newaviable > abc)
-                {
-                    string responsefix = postXMLData(InvoiceDigest, DigestRequest((abc + 1).ToString(), irany, LastMonthFirstDate.ToString("yyyy-MM-dd"), LastMonthLastDate.ToString("yyyy-MM-dd")).InnerXml);
-
-                    XDocument doc = XDocument.Parse(responsefix);
-            
-                    XmlDocument xdocweb = new XmlDocument();
-                    xdocweb.LoadXml(doc.ToString());
-                    XmlNamespaceManager namespaceManger = new XmlNamespaceManager(xdocweb.NameTable);
-                    namespaceManger.AddNamespace("ns3", "http://schemas.nav.gov.hu/OSA/3.0/base");
-                    namespaceManger.AddNamespace("ns2", "http://schemas.nav.gov.hu/OSA/3.0/api");
-                    namespaceManger.AddNamespace("bk", "http://schemas.nav.gov.hu/NTCA/1.0/common");
-                    XmlNodeList digestresult5 = xdocweb.SelectNodes("//ns2:invoiceDigest", namespaceManger);
-
-                    if (lekertNev != null)
-                    {
-                        foreach (XmlNode row2 in digestresult5)
-                        {
-                            // This keeps only the digest rows whose customer name contains the
-                            // stored group-member name. A row with no customerName element throws
-                            // here.
-                            if (row2.SelectSingleNode("ns2:customerName", namespaceManger).InnerText.Contains(lekertNev))
-                            {
-                                // The "]" separator is later split apart to recover the invoice
-                                // number and the supplier tax number, so neither part may contain
-                                // "]".
-                                SzamlaszamokList.Add(row2.SelectSingleNode("ns2:invoiceNumber", namespaceManger).InnerText + "]" + row2.SelectSingleNode("ns2:supplierTaxNumber", namespaceManger).InnerText);
-                            }
-                        }
-                    }
-                    else
-                    {
-                        foreach (XmlNode row2 in digestresult5)
-                        {
-                            SzamlaszamokList.Add(row2.SelectSingleNode("ns2:invoiceNumber", namespaceManger).InnerText + "]" + row2.SelectSingleNode("ns2:supplierTaxNumber", namespaceManger).InnerText);
-                        }
-                    }
-            
-                    IEnumerable<XElement> availablePageElements = from x in doc.Root.Elements() where x.Name.LocalName == "invoiceDigestResult" select x;
-                    var availablePageValue = (from x in availablePageElements.Elements().Where(e => e.Name.LocalName == "availablePage") select x).FirstOrDefault();
-                    // This throws if the response has no availablePage element under
-                    // invoiceDigestResult.
-                    newaviable = (int.Parse(availablePageValue.Value));
-                    abc++;
-                }
+                SzamlaszamokList = OsaApiHelper.DigestSzamlak(xml => postXMLData(InvoiceDigest, xml), felhaszn.Text.Trim(), jelszotxt.Text.Trim(), adoszamtxt.Text.Trim(), alairokulcs.Text.Trim(),
+                    irany, LastMonthFirstDate.ToString("yyyy-MM-dd"), LastMonthLastDate.ToString("yyyy-MM-dd"), lekertNev);
             }
             else
             {
@@ -318,7 +277,7 @@ namespace Ixnenex
 
             // VAT codes are filled in only for invoices stored in this run. They are identified by
             // the shared query timestamp.
-            await Task.Factory.StartNew(() => { AdokodokAutomatikusKitoltese(lekerdezes_idopont, "S"); });
+            await Task.Factory.StartNew(() => { AdokodokAutomatikusKitoltese(lekerdezes_idopont, naplo); });
 
             if (Info_1.Text == "Még egy kis türelmet az áfa összeállításához ...") { Info_1.Text = ""; }
 

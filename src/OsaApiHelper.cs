@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -91,6 +92,30 @@ namespace Ixnenex
                         new XElement(api + "invoiceIssueDate",
                             new XElement(api + "dateFrom", tol),
                             new XElement(api + "dateTo", ig)))));
+        }
+
+        /// <summary>
+        /// Every digest page of a direction and period, posted through kuld. Page numbers start at
+        /// 1 and each answer's availablePage tells how many there are: availablePage 3 fetches
+        /// pages 1, 2 and 3. Gives "invoice number]partner tax number" (the supplier's inbound, the
+        /// customer's outbound), the shape stored invoices are compared in; with a name given, only
+        /// the rows whose own side (the customer inbound, the supplier outbound) names it.
+        /// </summary>
+        public static List<string> DigestSzamlak(Func<string, string> kuld, string login, string jelszo, string adoszam, string alairoKulcs, string irany, string tol, string ig, string nev)
+        {
+            XNamespace api = NsApi;
+            string partner = irany == "INBOUND" ? "supplier" : "customer", sajat = irany == "INBOUND" ? "customer" : "supplier";
+            List<string> szamlak = new List<string>();
+            for (int oldal = 1, oldalak = 1; oldal <= oldalak; oldal++)
+            {
+                XDocument valasz = XDocument.Parse(kuld(DigestRequest(login, jelszo, adoszam, alairoKulcs, oldal.ToString(), irany, tol, ig).InnerXml));
+                // A row with no own-side name element throws here when a name is given.
+                szamlak.AddRange(valasz.Descendants(api + "invoiceDigest").Where(x => nev == null || x.Element(api + sajat + "Name").Value.Contains(nev))
+                    .Select(x => x.Element(api + "invoiceNumber").Value + "]" + (string)x.Element(api + partner + "TaxNumber")));
+                // This throws if the answer has no availablePage under invoiceDigestResult.
+                oldalak = int.Parse(valasz.Root.Elements().First(x => x.Name.LocalName == "invoiceDigestResult").Elements().First(x => x.Name.LocalName == "availablePage").Value);
+            }
+            return szamlak;
         }
 
         /// <summary>queryInvoiceData: one invoice by number; an inbound one also by its supplier's tax number.</summary>

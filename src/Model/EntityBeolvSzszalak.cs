@@ -99,7 +99,7 @@ namespace Ixnenex.Model
         public int? BizonylatId { get; set; }       
 
         /// <summary>
-        /// Filled by the outbound download (Beolvasas_Szamlak_Jel.kimenoszamlakbeolvasasa_gomb_click).
+        /// Filled only by the older outbound download copy (Beolvasas_Szamlak_Jel.kimenoszamlakbeolvasasa_gomb_click), which no button starts.
         /// </summary>
         public int? AllapotSorszam { get; set; }
         public int? NemAfas { get; set; }

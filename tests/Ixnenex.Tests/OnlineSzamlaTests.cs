@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -35,6 +36,28 @@ namespace Ixnenex.Tests
             Assert.Equal(OsaApiHelper.GetRequestSignatureForQueryInvoiceData("kulcs", id, ido.ToString("yyyyMMddHHmmss")),
                 doc.Descendants(common + "requestSignature").Single().Value);
             Assert.Equal("2024-01-31", doc.Descendants(api + "dateTo").Single().Value);
+        }
+
+        [Fact]
+        public void DigestSzamlak_Outbound_AsksEveryPageAndKeysByTheCustomer()
+        {
+            XNamespace api = OsaApiHelper.NsApi;
+            List<XDocument> keresek = new List<XDocument>();
+            Func<string, string> kuld = xml =>
+            {
+                keresek.Add(XDocument.Parse(xml));
+                string n = keresek.Count.ToString();
+                return "<QueryInvoiceDigestResponse xmlns=\"" + api + "\"><invoiceDigestResult><currentPage>" + n + "</currentPage><availablePage>2</availablePage>"
+                    + "<invoiceDigest><invoiceNumber>SZ-" + n + "</invoiceNumber><supplierTaxNumber>12345678</supplierTaxNumber><supplierName>Tag Kft</supplierName><customerTaxNumber>8765432" + n + "</customerTaxNumber></invoiceDigest>"
+                    + "<invoiceDigest><invoiceNumber>MAS-" + n + "</invoiceNumber><supplierTaxNumber>12345678</supplierTaxNumber><supplierName>Masik Kft</supplierName></invoiceDigest>"
+                    + "</invoiceDigestResult></QueryInvoiceDigestResponse>";
+            };
+
+            List<string> szamlak = OsaApiHelper.DigestSzamlak(kuld, "user", "abc", "12345678-2-41", "kulcs", "OUTBOUND", "2024-01-01", "2024-01-31", "Tag");
+
+            Assert.Equal(new[] { "1", "2" }, keresek.Select(k => k.Descendants(api + "page").Single().Value));
+            Assert.All(keresek, k => Assert.Equal("OUTBOUND", k.Descendants(api + "invoiceDirection").Single().Value));
+            Assert.Equal(new[] { "SZ-1]87654321", "SZ-2]87654322" }, szamlak);
         }
 
         [Fact]

@@ -53,6 +53,17 @@ namespace Ixnenex
             return _context.AlapBeallitas.Where(x => x.Megnevezes == nev).Select(x => x.Ertek).FirstOrDefault() ?? "";
         }
 
+        /// <summary>Saves the NAV login typed on the "NAV Kapcs." tab into the settings the windows read it from.</summary>
+        private void NavKapcsMentes_Click(object sender, RoutedEventArgs e)
+        {
+            _context.AlapBeallitas.Where(x => x.Megnevezes == "NavFelhaszn").FirstOrDefault().Ertek = felhaszn.Text.Trim();
+            _context.AlapBeallitas.Where(x => x.Megnevezes == "NavPassword").FirstOrDefault().Ertek = jelszotxt.Text.Trim();
+            _context.AlapBeallitas.Where(x => x.Megnevezes == "NavSignKey").FirstOrDefault().Ertek = alairokulcs.Text.Trim();
+            _context.AlapBeallitas.Where(x => x.Megnevezes == "NavAdoszam").FirstOrDefault().Ertek = adoszamtxt.Text.Trim();
+            _context.SaveChanges();
+            CustomMessageBox.ShowOK("A NAV kapcsolati adatokat elmentettem.", "", "Rendben");
+        }
+
         private void Window_Closed(object sender, EventArgs e)
         {
             MainWindow.BeolvSzamlakJelOpen = false;

@@ -253,6 +253,13 @@ namespace Ixnenex
                 sorok.Add(sor);
             }
             Ujraszamitas(sorok, 0);
+            // Before the year-end closing the year's result is still in the P&L accounts (after it
+            // they net to zero): line VII takes the P&L's D. ADÓZOTT EREDMÉNY on top of its accounts.
+            var eredmeny = sorok.First(x => x.Merlegkod == "Eksor_a012");
+            var vii = sorok.First(x => x.Merlegkod == "Msor_a025");
+            vii.EgyenlegHUF = (vii.EgyenlegHUF ?? 0) + eredmeny.EgyenlegHUF;
+            vii.EgyenlegE = (vii.EgyenlegE ?? 0) + eredmeny.EgyenlegE;
+            Ujraszamitas(sorok, 0);
             return sorok;
         }
 

@@ -34,7 +34,31 @@ namespace Ixnenex.Tests
 
             var egyszerusitett = MerlegSema.Egyszerusitett(eves);
             Assert.Equal(3, Sor(egyszerusitett, "Msor_e112").EgyenlegE);
-            Assert.Equal(3, Sor(egyszerusitett, "Msor_e133").EgyenlegE);
+            Assert.Equal(8, Sor(egyszerusitett, "Msor_e133").EgyenlegE);
+        }
+
+        [Fact]
+        public void Osszeallitas_BalancesBeforeClosingWithTheYearsResultInLineVII()
+        {
+            var szamlak = new List<MerlegSorok>
+            {
+                new MerlegSorok { Fokszam = "384", Tartozik = 10000, Kovetel = 0, Merlegkod = "Msor_b002" },
+                new MerlegSorok { Fokszam = "311", Tartozik = 3000, Kovetel = 0, Merlegkod = "Msor_k080" },
+                new MerlegSorok { Fokszam = "454", Tartozik = 0, Kovetel = 2000, Merlegkod = "Msor_k068" },
+                new MerlegSorok { Fokszam = "411", Tartozik = 0, Kovetel = 3000, Merlegkod = "Msor_j001" },
+                new MerlegSorok { Fokszam = "911", Tartozik = 0, Kovetel = 12000, Merlegkod = "Eksor_b061" },
+                new MerlegSorok { Fokszam = "511", Tartozik = 4000, Kovetel = 0, Merlegkod = "Eksor_a023" },
+            };
+
+            var eves = MerlegSema.Osszeallitas(szamlak, nev => null, out _);
+            var egyszerusitett = MerlegSema.Egyszerusitett(eves);
+
+            foreach (var l in new[] { eves, egyszerusitett })
+            {
+                Assert.Equal(13000, l.Single(x => x.Merlegkod == "Msor_e112").EgyenlegHUF);
+                Assert.Equal(13000, l.Single(x => x.Merlegkod == "Msor_e133").EgyenlegHUF);
+                Assert.Equal(13, l.Single(x => x.Merlegkod == "Msor_e133").EgyenlegE);
+            }
         }
     }
 }

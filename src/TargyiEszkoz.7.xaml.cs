@@ -2,6 +2,7 @@ using System;
 using System.Data.Entity;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -142,37 +143,66 @@ namespace Ixnenex
         {
             Loaded += Window_Loaded;
             Closed += Window_Closed;
+            Title = "Tárgyi eszközök";
+            WindowStyle = WindowStyle.None;
 
-            windowsborder = new Border();
+            windowsborder = new Border { BorderThickness = new Thickness(1) };
             windowcontent = new Grid();
+            windowcontent.RowDefinitions.Add(new RowDefinition { Height = new GridLength(30) });
+            windowcontent.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            // 0: a felvitel gombja, 2-3: a felviteli rács, 4-9 (vagy 2-9, ha a rács rejtett): a táblák
+            for (int i = 0; i < 10; i++)
+            {
+                windowcontent.ColumnDefinitions.Add(new ColumnDefinition { Width = i == 0 ? GridLength.Auto : i == 1 ? new GridLength(4) : i < 4 ? new GridLength(270) : new GridLength(1, GridUnitType.Star) });
+            }
             windowsborder.Child = windowcontent;
             Content = windowsborder;
 
+            // Egy felirat a rács adott sorában.
+            Label Felirat(string szoveg, int sor)
+            {
+                var cimke = new Label { Content = szoveg, VerticalAlignment = VerticalAlignment.Center };
+                Grid.SetRow(cimke, sor);
+                return cimke;
+            }
+
             // címsor és ablakgombok
             windowtitle = new Grid();
+            Grid.SetColumnSpan(windowtitle, 10);
             windowcontent.Children.Add(windowtitle);
-            windowtitle.Children.Add(cimsor = new TextBlock());
-            wingombok = new StackPanel { Orientation = Orientation.Horizontal };
+            windowtitle.Children.Add(cimsor = new TextBlock { Text = "Tárgyi eszközök", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
+            wingombok = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             windowtitle.Children.Add(wingombok);
-            wingombok.Children.Add(MinimizeButton = new Button());
+            wingombok.Children.Add(MinimizeButton = new Button { Content = "_", Width = 30 });
             MaxImage = new Image();
-            wingombok.Children.Add(MaximizeButton = new Button { Content = MaxImage });
-            wingombok.Children.Add(CloseButton = new Button());
+            wingombok.Children.Add(MaximizeButton = new Button { Content = MaxImage, Width = 30 });
+            wingombok.Children.Add(CloseButton = new Button { Content = "X", Width = 30 });
 
-            eszkfelvite_btn = new Button();
+            eszkfelvite_btn = new Button { Content = "Eszköz felvitele", LayoutTransform = new RotateTransform(270), VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(4) };
             eszkfelvite_btn.Click += btn_eszkozfelvitel_Click;
+            Grid.SetRow(eszkfelvite_btn, 1);
             windowcontent.Children.Add(eszkfelvite_btn);
 
             // eszköz felvitele
             Eszkozok_felvitel_Grid = new Grid();
-            Eszkozok_felvitelScv = new ScrollViewer { Content = Eszkozok_felvitel_Grid };
+            Eszkozok_felvitelScv = new ScrollViewer { Content = Eszkozok_felvitel_Grid, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Visibility = Visibility.Hidden };
+            Grid.SetRow(Eszkozok_felvitelScv, 1);
+            Grid.SetColumn(Eszkozok_felvitelScv, 2);
+            Grid.SetColumnSpan(Eszkozok_felvitelScv, 2);
             windowcontent.Children.Add(Eszkozok_felvitelScv);
+            Eszkozok_felvitel_Grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Eszkozok_felvitel_Grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            Eszkozok_felvitel_Grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            for (int i = 0; i < 29; i++)
+            {
+                Eszkozok_felvitel_Grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            }
 
             Eszkozok_felvitel_Grid.Children.Add(tipus_cmb = new ComboBox());
-            eszkoz_lekerd_btn = new Button { Name = "eszkoz_lekerd_btn" };
+            eszkoz_lekerd_btn = new Button { Name = "eszkoz_lekerd_btn", Content = "Eszközök" };
             eszkoz_lekerd_btn.Click += Eszk_lekerdezese_Click;
             Eszkozok_felvitel_Grid.Children.Add(eszkoz_lekerd_btn);
-            ert_eszkoz_lekerd_btn = new Button { Name = "ert_eszkoz_lekerd_btn" };
+            ert_eszkoz_lekerd_btn = new Button { Name = "ert_eszkoz_lekerd_btn", Content = "Ért.Eszközök", HorizontalAlignment = HorizontalAlignment.Left };
             ert_eszkoz_lekerd_btn.Click += Eszk_lekerdezese_Click;
             Eszkozok_felvitel_Grid.Children.Add(ert_eszkoz_lekerd_btn);
             Eszkozok_felvitel_Grid.Children.Add(border_megnevezes = new Rectangle());
@@ -181,19 +211,19 @@ namespace Ixnenex
             Eszkozok_felvitel_Grid.Children.Add(helyiseg = new TextBox());
             Eszkozok_felvitel_Grid.Children.Add(hely = new TextBox());
             Eszkozok_felvitel_Grid.Children.Add(leltariszam = new TextBox());
-            Eszkozok_felvitel_Grid.Children.Add(munkasz_cmb = new ComboBox());
+            Eszkozok_felvitel_Grid.Children.Add(munkasz_cmb = new ComboBox { IsEditable = true });
             Eszkozok_felvitel_Grid.Children.Add(border_mennyiseg = new Rectangle());
-            Eszkozok_felvitel_Grid.Children.Add(mennyiseg = new TextBox());
+            Eszkozok_felvitel_Grid.Children.Add(mennyiseg = new TextBox { Text = "1" });
             Eszkozok_felvitel_Grid.Children.Add(megyseg = new TextBox());
             Eszkozok_felvitel_Grid.Children.Add(bizszam = new TextBox());
             Eszkozok_felvitel_Grid.Children.Add(border_bekertek = new Rectangle());
-            bekertek = new TextBox();
+            bekertek = new TextBox { Text = "0" };
             bekertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             Eszkozok_felvitel_Grid.Children.Add(bekertek);
-            Eszkozok_felvitel_Grid.Children.Add(bekdt = new DatePicker());
-            Eszkozok_felvitel_Grid.Children.Add(aktivalasdt = new DatePicker());
+            Eszkozok_felvitel_Grid.Children.Add(bekdt = new DatePicker { SelectedDate = DateTime.Today });
+            Eszkozok_felvitel_Grid.Children.Add(aktivalasdt = new DatePicker { SelectedDate = DateTime.Today });
             Eszkozok_felvitel_Grid.Children.Add(ecs_nyito_dt = new DatePicker());
-            nyitoecs = new TextBox();
+            nyitoecs = new TextBox { Text = "0" };
             nyitoecs.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             Eszkozok_felvitel_Grid.Children.Add(nyitoecs);
             Eszkozok_felvitel_Grid.Children.Add(border_sztvecsszazalek = new Rectangle());
@@ -204,10 +234,10 @@ namespace Ixnenex
             sztv_evekszama = new TextBox();
             sztv_evekszama.LostKeyboardFocus += evekbol_szazalek_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(sztv_evekszama);
-            Ecskulcsvaltas_btn = new Button();
+            Ecskulcsvaltas_btn = new Button { Content = "Kulcsváltás" };
             Ecskulcsvaltas_btn.Click += Raaktivalas_Click;
             Eszkozok_felvitel_Grid.Children.Add(Ecskulcsvaltas_btn);
-            maradvanyertek = new TextBox();
+            maradvanyertek = new TextBox { Text = "0" };
             maradvanyertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             Eszkozok_felvitel_Grid.Children.Add(maradvanyertek);
             Eszkozok_felvitel_Grid.Children.Add(border_adoecsszazalek = new Rectangle());
@@ -218,7 +248,7 @@ namespace Ixnenex
             ado_evekszama = new TextBox();
             ado_evekszama.LostKeyboardFocus += evekbol_szazalek_adoszerint_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(ado_evekszama);
-            fejltartalek = new TextBox();
+            fejltartalek = new TextBox { Text = "0" };
             fejltartalek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             Eszkozok_felvitel_Grid.Children.Add(fejltartalek);
             Eszkozok_felvitel_Grid.Children.Add(border_eszkszla = new Rectangle());
@@ -229,83 +259,153 @@ namespace Ixnenex
             Eszkozok_felvitel_Grid.Children.Add(tfeluli_cmb = new ComboBox());
             Eszkozok_felvitel_Grid.Children.Add(border_ecsktgszla = new Rectangle());
             Eszkozok_felvitel_Grid.Children.Add(ecsktgszla_cmb = new ComboBox());
-            Eszkozok_felvitel_Grid.Children.Add(eves_chk = new RadioButton());
-            Eszkozok_felvitel_Grid.Children.Add(havi_chk = new RadioButton());
-            kalkulal_btn = new Button();
+            Eszkozok_felvitel_Grid.Children.Add(eves_chk = new RadioButton { Content = "Éves", IsChecked = true, VerticalAlignment = VerticalAlignment.Center });
+            Eszkozok_felvitel_Grid.Children.Add(havi_chk = new RadioButton { Content = "Havi", VerticalAlignment = VerticalAlignment.Center });
+            kalkulal_btn = new Button { Content = "Terv készítése" };
             kalkulal_btn.Click += TervKeszites_Click;
             Eszkozok_felvitel_Grid.Children.Add(kalkulal_btn);
-            Raaktivalas_btn = new Button();
+            Raaktivalas_btn = new Button { Content = "Ráaktiválás" };
             Raaktivalas_btn.Click += Raaktivalas_Click;
             Eszkozok_felvitel_Grid.Children.Add(Raaktivalas_btn);
-            Eszkozok_felvitel_Grid.Children.Add(chckrogzit1 = new CheckBox());
+            Eszkozok_felvitel_Grid.Children.Add(chckrogzit1 = new CheckBox { Content = "Rögzítés", VerticalAlignment = VerticalAlignment.Center });
             raaktertek = new TextBox();
             raaktertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             Eszkozok_felvitel_Grid.Children.Add(raaktertek);
 
-            // eszközök, beruházások és ütemezések
+            // Egy sor a felviteli rácson: a felirat a 0. oszlopban, a mezők utána; felirat nélkül
+            // a mezők a 0. oszloptól.
+            void Sor(int sor, string felirat, params FrameworkElement[] mezok)
+            {
+                if (felirat != null)
+                {
+                    Eszkozok_felvitel_Grid.Children.Add(Felirat(felirat, sor));
+                }
+                for (int i = 0; i < mezok.Length; i++)
+                {
+                    mezok[i].Margin = new Thickness(2);
+                    Grid.SetRow(mezok[i], sor);
+                    Grid.SetColumn(mezok[i], (felirat == null ? 0 : 1) + i);
+                }
+            }
+            Sor(0, "Típus", tipus_cmb);
+            Sor(1, null, eszkoz_lekerd_btn, ert_eszkoz_lekerd_btn);
+            Sor(2, "Megnevezés", eszkneve);
+            Sor(3, "Szállító", szallito);
+            Sor(4, "Helyiség", helyiseg);
+            Sor(5, "Hely", hely);
+            Sor(6, "Leltári szám", leltariszam);
+            Sor(7, "Munkaszám", munkasz_cmb);
+            Sor(8, "Mennyiség", mennyiseg);
+            Sor(9, "Mennyiségi egység", megyseg);
+            Sor(10, "Bizonylatszám", bizszam);
+            Sor(11, "Bekerülési érték", bekertek);
+            Sor(12, "Bekerülés dátuma", bekdt);
+            Sor(13, "Aktiválás dátuma", aktivalasdt);
+            Sor(14, "Nyitó écs dátuma", ecs_nyito_dt);
+            Sor(15, "Nyitó écs", nyitoecs);
+            Sor(16, "Sztv. szerinti écs %", sztv_ecsszazalek, Ecskulcsvaltas_btn);
+            Sor(17, "Sztv. szerinti évek száma", sztv_evekszama);
+            Sor(18, "Maradványérték", maradvanyertek);
+            Sor(19, "Adótv. szerinti écs %", ado_ecsszazalek);
+            Sor(20, "Adótv. szerinti évek száma", ado_evekszama);
+            Sor(21, "Fejlesztési tartalék", fejltartalek);
+            Sor(22, "Eszközszámla", eszkszla_cmb);
+            Sor(23, "Écs számla", ecsszla_cmb);
+            Sor(24, "Terven felüli écs számla", tfeluli_cmb);
+            Sor(25, "Écs költségszámla", ecsktgszla_cmb);
+            Sor(26, "Écs elszámolás", eves_chk, havi_chk);
+            Sor(27, null, kalkulal_btn, chckrogzit1, Raaktivalas_btn);
+            Sor(28, "Ráaktivált érték", raaktertek);
+            // A kötelező mezők kerete a mező cellájában, körülötte (a mező 2 pontos margóján).
+            foreach (var (keret, mezo) in new (Rectangle, FrameworkElement)[] { (border_megnevezes, eszkneve), (border_mennyiseg, mennyiseg), (border_bekertek, bekertek), (border_sztvecsszazalek, sztv_ecsszazalek), (border_sztv_evek, sztv_evekszama), (border_adoecsszazalek, ado_ecsszazalek), (border_adotv_evek, ado_evekszama), (border_eszkszla, eszkszla_cmb), (border_ecsszla, ecsszla_cmb), (border_tfecsszla, tfeluli_cmb), (border_ecsktgszla, ecsktgszla_cmb) })
+            {
+                keret.StrokeThickness = 2;
+                keret.Stroke = new SolidColorBrush(Colors.Transparent);
+                Grid.SetRow(keret, Grid.GetRow(mezo));
+                Grid.SetColumn(keret, Grid.GetColumn(mezo));
+            }
+
+            // eszközök, beruházások és ütemezések: felirat és tábla soronként, a gombsor a
+            // számlák és a tervek között
             EszkozokGrid = new Grid();
+            for (int i = 0; i < 9; i++)
+            {
+                EszkozokGrid.RowDefinitions.Add(new RowDefinition { Height = i == 1 || i == 3 || i == 6 || i == 8 ? new GridLength(1, GridUnitType.Star) : GridLength.Auto });
+            }
+            Grid.SetRow(EszkozokGrid, 1);
+            Grid.SetColumn(EszkozokGrid, 2);
+            Grid.SetColumnSpan(EszkozokGrid, 8);
             windowcontent.Children.Add(EszkozokGrid);
 
-            eszkozokDataGrid = new DataGrid();
+            EszkozokGrid.Children.Add(Felirat("Eszközök", 0));
+            eszkozokDataGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, Margin = new Thickness(4, 0, 4, 4) };
             eszkozokDataGrid.MouseLeftButtonUp += EszkKivalasztottsora_MouseLeftButtonUp;
-            eszkozokDataGrid.Columns.Add(teTipus = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teMegnev = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teLeltSz = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teMenny = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teMennyegys = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teBizsz = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teBekert = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(bekerdt = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(aktivdt = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(ecs_elsz_dt = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teNyitÉcs = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teSztvEcs = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teSztvEveksz = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teMaradv = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teAdoEcs = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teAdoEveksz = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teFejlTart = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teEszkSzla = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teEcsSzla = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teEcsktg = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(terendkiv = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teGyak = new DataGridTextColumn());
-            eszkozokDataGrid.Columns.Add(teMusz = new DataGridTextColumn());
+            eszkozokDataGrid.Columns.Add(teTipus = new DataGridTextColumn { Header = "Típus", Binding = new Binding("TeTipus") });
+            eszkozokDataGrid.Columns.Add(teMegnev = new DataGridTextColumn { Header = "Megnevezés", Binding = new Binding("TeNeve") });
+            eszkozokDataGrid.Columns.Add(teLeltSz = new DataGridTextColumn { Header = "Leltári szám", Binding = new Binding("TeLeltszam") });
+            eszkozokDataGrid.Columns.Add(teMenny = new DataGridTextColumn { Header = "Mennyiség", Binding = new Binding("TeMennyiseg") });
+            eszkozokDataGrid.Columns.Add(teMennyegys = new DataGridTextColumn { Header = "Mennyiségi egység", Binding = new Binding("TeMegyseg") });
+            eszkozokDataGrid.Columns.Add(teBizsz = new DataGridTextColumn { Header = "Bizonylatszám", Binding = new Binding("TeBizszam") });
+            eszkozokDataGrid.Columns.Add(teBekert = new DataGridTextColumn { Header = "Bekerülési érték", Binding = new Binding("Bekertek") { StringFormat = "N0" } });
+            eszkozokDataGrid.Columns.Add(bekerdt = new DataGridTextColumn { Header = "Bekerülés dátuma", Binding = new Binding("Bekdt") { StringFormat = "yyyy.MM.dd" } });
+            eszkozokDataGrid.Columns.Add(aktivdt = new DataGridTextColumn { Header = "Aktiválás dátuma", Binding = new Binding("Aktivalasdt") { StringFormat = "yyyy.MM.dd" } });
+            eszkozokDataGrid.Columns.Add(ecs_elsz_dt = new DataGridTextColumn { Header = "Nyitó écs dátuma", Binding = new Binding("Nyitodt") { StringFormat = "yyyy.MM.dd" } });
+            eszkozokDataGrid.Columns.Add(teNyitÉcs = new DataGridTextColumn { Header = "Nyitó écs", Binding = new Binding("Nyitoecs") { StringFormat = "N0" } });
+            eszkozokDataGrid.Columns.Add(teSztvEcs = new DataGridTextColumn { Header = "Sztv. écs %", Binding = new Binding("Sztv_ecsszazalek") { StringFormat = "N2" } });
+            eszkozokDataGrid.Columns.Add(teSztvEveksz = new DataGridTextColumn { Header = "Sztv. évek", Binding = new Binding("Sztv_evekszama") });
+            eszkozokDataGrid.Columns.Add(teMaradv = new DataGridTextColumn { Header = "Maradványérték", Binding = new Binding("Maradvanyertek") { StringFormat = "N0" } });
+            eszkozokDataGrid.Columns.Add(teAdoEcs = new DataGridTextColumn { Header = "Adótv. écs %", Binding = new Binding("Ado_ecsszazalek") { StringFormat = "N2" } });
+            eszkozokDataGrid.Columns.Add(teAdoEveksz = new DataGridTextColumn { Header = "Adótv. évek", Binding = new Binding("Ado_evekszama") });
+            eszkozokDataGrid.Columns.Add(teFejlTart = new DataGridTextColumn { Header = "Fejlesztési tartalék", Binding = new Binding("Fejltartalek") { StringFormat = "N0" } });
+            eszkozokDataGrid.Columns.Add(teEszkSzla = new DataGridTextColumn { Header = "Eszközszámla", Binding = new Binding("Eszkszla") });
+            eszkozokDataGrid.Columns.Add(teEcsSzla = new DataGridTextColumn { Header = "Écs számla", Binding = new Binding("Ecsszla") });
+            eszkozokDataGrid.Columns.Add(teEcsktg = new DataGridTextColumn { Header = "Écs költségszámla", Binding = new Binding("Ecsktgszla") });
+            eszkozokDataGrid.Columns.Add(terendkiv = new DataGridTextColumn { Header = "Terven felüli écs számla", Binding = new Binding("Tfecsszla") });
+            eszkozokDataGrid.Columns.Add(teGyak = new DataGridTextColumn { Header = "Gyakoriság", Binding = new Binding("Gyakorisag") });
+            eszkozokDataGrid.Columns.Add(teMusz = new DataGridTextColumn { Header = "Munkaszám", Binding = new Binding("TeMuSzam") });
+            Grid.SetRow(eszkozokDataGrid, 1);
             EszkozokGrid.Children.Add(eszkozokDataGrid);
 
-            beruhDataGrid = new DataGrid();
+            // A sorok névtelen típusúak (Eszk_lekerdezese_Click), csak olvasható tagokkal: a jelölőnégyzet
+            // (alapból kétirányú) kötése egyirányú.
+            EszkozokGrid.Children.Add(Felirat("Számlatételek (Eszközök: beszerzés, Ért.Eszközök: értékesítés)", 2));
+            beruhDataGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, Margin = new Thickness(4, 0, 4, 4) };
             beruhDataGrid.MouseLeftButtonUp += ElokeszitesRogziteshez_MouseLeftButtonUp;
-            beruhDataGrid.Columns.Add(akt = new DataGridCheckBoxColumn());
-            beruhDataGrid.Columns.Add(ber_sorszam = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_datum = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_telj = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_part = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_termnev = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_osszeg = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_vegosszeg = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_menny = new DataGridTextColumn());
-            beruhDataGrid.Columns.Add(ber_mertegys = new DataGridTextColumn());
+            beruhDataGrid.Columns.Add(akt = new DataGridCheckBoxColumn { Header = "Rögzítve", Binding = new Binding("Rogzitve") { Mode = BindingMode.OneWay } });
+            beruhDataGrid.Columns.Add(ber_sorszam = new DataGridTextColumn { Header = "Számla sorszáma", Binding = new Binding("Szlasorszam") });
+            beruhDataGrid.Columns.Add(ber_datum = new DataGridTextColumn { Header = "Számla kelte", Binding = new Binding("Szladatum") { StringFormat = "yyyy.MM.dd" } });
+            beruhDataGrid.Columns.Add(ber_telj = new DataGridTextColumn { Header = "Teljesítés", Binding = new Binding("Teljdatum") { StringFormat = "yyyy.MM.dd" } });
+            beruhDataGrid.Columns.Add(ber_part = new DataGridTextColumn { Header = "Eladó", Binding = new Binding("EladoNev") });
+            beruhDataGrid.Columns.Add(ber_termnev = new DataGridTextColumn { Header = "Termék", Binding = new Binding("Termeknev") });
+            beruhDataGrid.Columns.Add(ber_osszeg = new DataGridTextColumn { Header = "Bruttó ár (HUF)", Binding = new Binding("Bruttoarhuf") { StringFormat = "N0" } });
+            beruhDataGrid.Columns.Add(ber_vegosszeg = new DataGridTextColumn { Header = "Végösszeg (HUF)", Binding = new Binding("Vegosszeghuf") { StringFormat = "N0" } });
+            beruhDataGrid.Columns.Add(ber_menny = new DataGridTextColumn { Header = "Mennyiség", Binding = new Binding("Menny") });
+            beruhDataGrid.Columns.Add(ber_mertegys = new DataGridTextColumn { Header = "Mennyiségi egység", Binding = new Binding("Mertekegys") });
+            Grid.SetRow(beruhDataGrid, 3);
             EszkozokGrid.Children.Add(beruhDataGrid);
 
-            tervDataGrid = new DataGrid();
-            tervDataGrid.Columns.Add(datum = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(megnev = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(idoszak = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(ecs_szazalek = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(brertek_nov = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(brertek_csok = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(napok = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(ecs = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(halmecs = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(netto_ert = new DataGridTextColumn());
-            tervDataGrid.Columns.Add(konyv_azon = new DataGridTextColumn());
-            MenuItem idoszakiEcsMenuItem = new MenuItem();
+            EszkozokGrid.Children.Add(Felirat("Értékcsökkenési terv a számviteli törvény szerint", 5));
+            tervDataGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, Margin = new Thickness(4, 0, 4, 4) };
+            tervDataGrid.Columns.Add(datum = new DataGridTextColumn { Header = "Dátum", Binding = new Binding("Datum") { StringFormat = "yyyy.MM.dd" } });
+            tervDataGrid.Columns.Add(megnev = new DataGridTextColumn { Header = "Tétel", Binding = new Binding("TetelNev") });
+            tervDataGrid.Columns.Add(idoszak = new DataGridTextColumn { Header = "Időszak", Binding = new Binding("Idoszak") });
+            tervDataGrid.Columns.Add(ecs_szazalek = new DataGridTextColumn { Header = "Écs %", Binding = new Binding("Ecs_kulcs") { StringFormat = "N2" } });
+            tervDataGrid.Columns.Add(brertek_nov = new DataGridTextColumn { Header = "Bruttó érték növekedés", Binding = new Binding("Brutto_ertek_nov") { StringFormat = "N0" } });
+            tervDataGrid.Columns.Add(brertek_csok = new DataGridTextColumn { Header = "Bruttó érték csökkenés", Binding = new Binding("Brutto_ertek_csok") { StringFormat = "N0" } });
+            tervDataGrid.Columns.Add(napok = new DataGridTextColumn { Header = "Napok", Binding = new Binding("Napok_szama") });
+            tervDataGrid.Columns.Add(ecs = new DataGridTextColumn { Header = "Écs", Binding = new Binding("Ecs_nov") { StringFormat = "N0" } });
+            tervDataGrid.Columns.Add(halmecs = new DataGridTextColumn { Header = "Halmozott écs", Binding = new Binding("Halm_Ecs") { StringFormat = "N0" } });
+            tervDataGrid.Columns.Add(netto_ert = new DataGridTextColumn { Header = "Nettó érték", Binding = new Binding("Netto_ertek") { StringFormat = "N0" } });
+            tervDataGrid.Columns.Add(konyv_azon = new DataGridTextColumn { Header = "Bizonylat", Binding = new Binding("Bizonylat_Id") });
+            MenuItem idoszakiEcsMenuItem = new MenuItem { Header = "Écs elszámolása erre az időszakra" };
             idoszakiEcsMenuItem.Click += Idoszaki_ecs_contextmenu_Click;
             tervDataGrid.ContextMenu = new ContextMenu();
             tervDataGrid.ContextMenu.Items.Add(idoszakiEcsMenuItem);
+            Grid.SetRow(tervDataGrid, 6);
             EszkozokGrid.Children.Add(tervDataGrid);
 
-            tervDataGrid1 = new DataGrid();
+            EszkozokGrid.Children.Add(Felirat("Értékcsökkenési terv az adótörvény szerint", 7));
+            tervDataGrid1 = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, SelectionMode = DataGridSelectionMode.Single, Margin = new Thickness(4, 0, 4, 4) };
             tervDataGrid1.Columns.Add(datum1 = new DataGridTextColumn());
             tervDataGrid1.Columns.Add(megnev1 = new DataGridTextColumn());
             tervDataGrid1.Columns.Add(idoszak1 = new DataGridTextColumn());
@@ -317,26 +417,36 @@ namespace Ixnenex
             tervDataGrid1.Columns.Add(halmecs1 = new DataGridTextColumn());
             tervDataGrid1.Columns.Add(netto_ert1 = new DataGridTextColumn());
             tervDataGrid1.Columns.Add(konyv_azon1 = new DataGridTextColumn());
+            // Ugyanazok a TargyiEszkEcsadatok sorok (Ecs_Tipus 2): a fejléc és a kötés a fenti tábláé.
+            for (int i = 0; i < tervDataGrid.Columns.Count; i++)
+            {
+                tervDataGrid1.Columns[i].Header = tervDataGrid.Columns[i].Header;
+                ((DataGridTextColumn)tervDataGrid1.Columns[i]).Binding = ((DataGridTextColumn)tervDataGrid.Columns[i]).Binding;
+            }
+            Grid.SetRow(tervDataGrid1, 8);
             EszkozokGrid.Children.Add(tervDataGrid1);
 
             // gombsor
-            GombSor = new StackPanel { Orientation = Orientation.Horizontal };
+            GombSor = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };
+            Grid.SetRow(GombSor, 4);
             EszkozokGrid.Children.Add(GombSor);
-            GombSor.Children.Add(EcsElszdt = new DatePicker());
-            buttonEcsCsoportos = new Button();
+            GombSor.Children.Add(new Label { Content = "Elszámolás dátuma", VerticalAlignment = VerticalAlignment.Center });
+            GombSor.Children.Add(EcsElszdt = new DatePicker { Margin = new Thickness(4) });
+            buttonEcsCsoportos = new Button { Content = "Écs elszámolás", Margin = new Thickness(4) };
             buttonEcsCsoportos.Click += Idoszaki_ecs_elszamolas;
             GombSor.Children.Add(buttonEcsCsoportos);
-            osszeg = new TextBox();
+            GombSor.Children.Add(new Label { Content = "Terven felüli écs összege", VerticalAlignment = VerticalAlignment.Center });
+            osszeg = new TextBox { Width = 120, Margin = new Thickness(4), TextAlignment = TextAlignment.Right };
             osszeg.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
             GombSor.Children.Add(osszeg);
-            btn_Tervenfeluli_ecs = new Button();
+            btn_Tervenfeluli_ecs = new Button { Content = "Terven felüli écs", Margin = new Thickness(4) };
             btn_Tervenfeluli_ecs.Click += Tervenfeluli_ecs_elszamolas;
             GombSor.Children.Add(btn_Tervenfeluli_ecs);
-            btn_Kivezetes = new Button();
+            btn_Kivezetes = new Button { Content = "Kivezetés", Margin = new Thickness(4) };
             btn_Kivezetes.Click += Eszkoz_kivezetes;
             GombSor.Children.Add(btn_Kivezetes);
-            GombSor.Children.Add(chckrogzit = new CheckBox());
-            Button excelExportButton = new Button();
+            GombSor.Children.Add(chckrogzit = new CheckBox { Content = "Rögzítés", Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center });
+            Button excelExportButton = new Button { Content = "Excel export", Margin = new Thickness(4) };
             excelExportButton.Click += ExcelExport_click;
             GombSor.Children.Add(excelExportButton);
         }

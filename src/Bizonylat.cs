@@ -8,7 +8,7 @@ namespace Ixnenex
     [Table("Bizonylat")]
     public class Bizonylat
     {
-        private readonly ObservableListSource<Tetel> _tetels;
+        private readonly ObservableListSource<Tetel> _tetels = new ObservableListSource<Tetel>();
 
         public int? BizonylatId { get; set; }
 

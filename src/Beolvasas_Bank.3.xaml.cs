@@ -7,7 +7,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 
@@ -186,7 +185,8 @@ namespace Ixnenex
 
         private void Bankszlasz_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            kivalasztott_sor = 0;
+            BeolvasottBankBetoltese();
         }
 
 
@@ -198,7 +198,7 @@ namespace Ixnenex
         /// Local set, ordered by date. The detail fields are then cleared because the previous
         /// selection no longer applies.
         /// </summary>
-        private void ToggleButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void ToggleButton_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
             if (osszestetel_kapcsolo == false)
             {

@@ -168,7 +168,8 @@ namespace Ixnenex
             BankszlaszamComboBox.SelectionChanged += Bankszlasz_SelectionChanged;
             txt_devnem = new TextBox { Width = 50, Margin = new Thickness(4) };
             egyenleg = new TextBox { Width = 120, Margin = new Thickness(4) };
-            Tortenet = new XControls.ToggleButton { Margin = new Thickness(4) };
+            Tortenet = new XControls.ToggleButton { Content = "Történet", Margin = new Thickness(4) };
+            Tortenet.Click += ToggleButton_MouseLeftButtonDown;
             segitoPanel.Children.Add(BankBeolvasasa);
             segitoPanel.Children.Add(chk_napikivonat);
             segitoPanel.Children.Add(chk_datumfigyeles);
@@ -196,11 +197,11 @@ namespace Ixnenex
             tipus = new DataGridTextColumn { Header = "Típus", Binding = new Binding("Tipus") };
             pszla = new DataGridTextColumn { Header = "Partner számlaszáma", Binding = new Binding("PSzamla") };
             pnev = new DataGridTextColumn { Header = "Partner neve", Binding = new Binding("PNeve") };
-            kpnev = new DataGridTextColumn { Header = "Könyvelt partner" };
+            kpnev = new DataGridTextColumn { Header = "Könyvelt partner", Binding = new Binding("KapcsPartner") };
             kozl = new DataGridTextColumn { Header = "Közlemény", Binding = new Binding("Kozlemeny") };
-            tart = new DataGridTextColumn { Header = "Tartozik" };
-            kov = new DataGridTextColumn { Header = "Követel" };
-            bizid = new DataGridCheckBoxColumn { Header = "Könyvelve" };
+            tart = new DataGridTextColumn { Header = "Tartozik", Binding = new Binding("Tartozik") { StringFormat = "#,0.##" } };
+            kov = new DataGridTextColumn { Header = "Követel", Binding = new Binding("Kovetel") { StringFormat = "#,0.##" } };
+            bizid = new DataGridCheckBoxColumn { Header = "Könyvelve", Binding = new Binding("BizonylatId") { Converter = new CheckBoxConverter() } };
             tudfokszam = new DataGridTextColumn { Header = "Előírás", Binding = new Binding("BTudFokszam") };
             banktetelekDataGrid.Columns.Add(id);
             banktetelekDataGrid.Columns.Add(Bizid);

@@ -407,11 +407,13 @@ namespace Ixnenex
         }
     
         /// <summary>
-        /// Books the selected row on the chosen debit and credit accounts: the pair becomes a rule
-        /// of the bank knowledge base, and BankAuto posts every unbooked row that a rule covers,
-        /// this one included. With "Nem lesz szabály" checked the rule is removed again after
-        /// the posting. A partner chosen in the partner box gets the row's account and name, so
-        /// the posting finds it.
+        /// Books the selected row on the chosen debit and credit accounts: the pair becomes the rule
+        /// of the bank knowledge base for the row's own account, direction, partner account, partner
+        /// name and type (an existing rule with that key takes the pair instead of a second rule), and
+        /// BankAuto posts every unbooked row that a rule covers, this one included. With "Nem lesz
+        /// szabály" checked a rule this click added is removed again after the posting, and an
+        /// existing one gets its earlier pair back. A partner chosen in the partner box gets the
+        /// row's account and name, so the posting finds it.
         /// </summary>
         private void Konyveles_click(object sender, RoutedEventArgs e)
         {
@@ -430,24 +432,34 @@ namespace Ixnenex
                     partner.Bank1 = sorAdat.PNeve;
                 }
             }
-            TudasBankkonyveles szabaly = new TudasBankkonyveles
+            TudasBankkonyveles szabaly = _context.TudasBankkonyveles.Where(t => t.TBankSzla == sorAdat.BankszlaSzam && t.TIrany == sorAdat.Irany &&
+                t.partnerszlaszam == sorAdat.PSzamla && t.partnerneve == sorAdat.PNeve && t.tranzakciotipus == sorAdat.Tipus).FirstOrDefault();
+            bool ujSzabaly = szabaly == null;
+            if (ujSzabaly)
             {
-                TBankSzla = sorAdat.BankszlaSzam,
-                tranzakciotipus = sorAdat.Tipus,
-                partnerszlaszam = sorAdat.PSzamla,
-                partnerneve = sorAdat.PNeve,
-                tranzakciojeloles = string.IsNullOrEmpty(sorAdat.PSzamla) && string.IsNullOrEmpty(sorAdat.PNeve) ? "1" : "0",
-                kontir = "T " + FokonyviSzamKikereses((int)tartozik_ComboBox.SelectedValue) + " K " + FokonyviSzamKikereses((int)kovetel_ComboBox.SelectedValue),
-                TIrany = sorAdat.Irany
-            };
-            _context.TudasBankkonyveles.Add(szabaly);
+                szabaly = new TudasBankkonyveles
+                {
+                    TBankSzla = sorAdat.BankszlaSzam,
+                    tranzakciotipus = sorAdat.Tipus,
+                    partnerszlaszam = sorAdat.PSzamla,
+                    partnerneve = sorAdat.PNeve,
+                    tranzakciojeloles = string.IsNullOrEmpty(sorAdat.PSzamla) && string.IsNullOrEmpty(sorAdat.PNeve) ? "1" : "0",
+                    TIrany = sorAdat.Irany
+                };
+                _context.TudasBankkonyveles.Add(szabaly);
+            }
+            string regiKontir = szabaly.kontir;
+            szabaly.kontir = "T " + FokonyviSzamKikereses((int)tartozik_ComboBox.SelectedValue) + " K " + FokonyviSzamKikereses((int)kovetel_ComboBox.SelectedValue);
             _context.SaveChanges();
 
             MainWindow.valasz_a_programozotttol = "";
             new BankAuto().AutomatikusKonyveles(_context);
             if (checkBoxNemLeszSzabaly.IsChecked == true)
             {
-                _context.TudasBankkonyveles.Remove(szabaly);
+                if (ujSzabaly)
+                    _context.TudasBankkonyveles.Remove(szabaly);
+                else
+                    szabaly.kontir = regiKontir;
                 _context.SaveChanges();
             }
             if (MainWindow.valasz_a_programozotttol != "")

@@ -69,7 +69,7 @@ namespace Ixnenex
                     Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()),
                     TetelNev = "Aktiválás",
                     Datum = aktivalasdt.SelectedDate.Value,
-                    Ecs_kulcs = double.Parse(sztv_ecsszazalek.Text),
+                    Ecs_kulcs = double.Parse(ado_ecsszazalek.Text),
                     Brutto_ertek_nov = bekertErtek,
                     Netto_ertek = bekertErtek,
                     Elszamolva = 1
@@ -116,7 +116,7 @@ namespace Ixnenex
                             TetelNev = "Értékcsökkenés",
                             Datum = veg != dmax ? Convert.ToDateTime(day) : dmax,
                             Idoszak = dmin.ToString().Replace(" ", "").Substring(0, 10) + " - " + dmax.ToString().Replace(" ", "").Substring(0, 10),
-                            Ecs_kulcs = double.Parse(sztv_ecsszazalek.Text),
+                            Ecs_kulcs = double.Parse(ado_ecsszazalek.Text),
                             Napok_szama = dmax != veg ? Convert.ToInt32(eltrozottnapok) : Convert.ToInt32(eltrozottnapok) - 1,
                             Ecs_nov = Convert.ToInt32(idoszakiEcs),
                             Halm_Ecs = Convert.ToInt32(halmozott),

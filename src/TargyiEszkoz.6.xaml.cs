@@ -132,10 +132,11 @@ namespace Ixnenex
                         lista_sor.Netto_ertek = mentett_sztvtv.Netto_ertek;
 
                     // Only when the box is checked are later rows of every type deleted from the
-                    // database; otherwise they stay stored and are only hidden from the grid.
+                    // database; otherwise they stay stored and are only hidden from the grid. The
+                    // prorated row still has its later date in the database, so it is kept out.
                     if (chckrogzit.IsChecked == true)
                     {
-                        var torol = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Datum > mentett_sztvtv.Datum).ToList();
+                        var torol = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Datum > mentett_sztvtv.Datum && x.TargyiEszkEcsadatokId != mentett_sztvtv.TargyiEszkEcsadatokId).ToList();
                         _context.TargyiEszkEcsadatok.RemoveRange(torol);
                         _context.SaveChanges();
                     }
@@ -199,6 +200,8 @@ namespace Ixnenex
 
                 Application.Current.Dispatcher.Invoke(() => Mouse.OverrideCursor = Cursors.Wait);
 
+                // An unrecorded preview (Terven felüli écs, Kivezetés) is discarded, not booked.
+                RollBack();
                 using (var dbContextTransaction = _context.Database.BeginTransaction())
                 {
                     try
@@ -289,12 +292,14 @@ namespace Ixnenex
                                 _context.Tetel.Add(Tetel2);
                                 _context.Tetel.Add(Tetel3);
 
-                                // Every open row of the asset on the same date is marked booked
-                                // with this voucher. Later rows from the same list that were
-                                // marked this way are then skipped by the Elszamolva check above.
+                                // Every open row of the asset of the same kind on the same date is
+                                // marked booked with this voucher. Later rows from the same list
+                                // that were marked this way are then skipped by the Elszamolva
+                                // check above.
                                 var frissitendok = _context.TargyiEszkEcsadatok
                                     .Where(x => x.TargyiEszkId == item.TargyiEszkId
                                                 && x.Datum == item.Datum
+                                                && x.TetelNev == item.TetelNev
                                                 && x.Elszamolva == 1)
                                     .ToList();
 

@@ -23,6 +23,8 @@ namespace Ixnenex
             int arfolyam = 1;
             if (CustomMessageBox.ShowYesNo("Indíthatom az Écs elszámolást?", "", "Igen", "Nem") == MessageBoxResult.Yes)
             {
+                // An unrecorded preview (Terven felüli écs, Kivezetés) is discarded, not booked.
+                RollBack();
                 // The voucher, its two lines and the posted flag commit together, so a failure in
                 // any step rolls back the voucher inserted by the earlier SaveChanges.
                 using (var ecselszamolas = _context.Database.BeginTransaction())

@@ -188,7 +188,7 @@ namespace Ixnenex
                         haladekTervenFeluli.Datum = EcsElszdt.SelectedDate.Value.Date;
                         haladekTervenFeluli.Idoszak = "";
                         haladekTervenFeluli.TetelNev = "Terven felüli écs.";
-                        haladekTervenFeluli.Ecs_kulcs = targyIEszkS.Sztv_ecsszazalek;
+                        haladekTervenFeluli.Ecs_kulcs = targyIEszkS.Ado_ecsszazalek;
                         haladekTervenFeluli.Napok_szama = 0;
                         haladekTervenFeluli.Ecs_nov = ujHalmEcs < ecsHatar ? osszegErtek : ecsHatar - haladekEcsadatoks.Sum((TargyiEszkEcsadatok x) => x.Ecs_nov);
                         // Tax cumulative depreciation includes Fejltartalek. For example, gross

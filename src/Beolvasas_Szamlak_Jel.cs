@@ -164,10 +164,11 @@ namespace Ixnenex
                 
             }
 
-            // Keys are built as "invoice number]first 8 characters of the seller tax number", the
-            // same shape as the digest entries, so Except below can match them. Only invoices
-            // dated inside the chosen period are compared.
-            List<string> szamlaszamollaplekerdezetutan = _context.BeolvSzamlak.Where(y => y.Szladatum >= LastMonthFirstDate && y.Szladatum <= LastMonthLastDate).Select(x => x.Szlasorszam + "]" + x.EladoAdoszama.ToString().Substring(0, 8)).ToList();
+            // Keys are built as "invoice number]first 8 characters of the partner's tax number"
+            // (OsaApiHelper.TaroltSzamlaKulcs), the same shape as the digest entries, so Except below
+            // can match them. Only invoices dated inside the chosen period are compared.
+            List<string> szamlaszamollaplekerdezetutan = _context.BeolvSzamlak.Where(y => y.Szladatum >= LastMonthFirstDate && y.Szladatum <= LastMonthLastDate).Select(x => new { x.Szlasorszam, x.EladoAdoszama }).ToList()
+                .Select(x => OsaApiHelper.TaroltSzamlaKulcs(x.Szlasorszam, x.EladoAdoszama)).ToList();
             // Local holds only the exception rows this context has already loaded or added, not
             // every row in the table.
             List<string> szamlaszamollaplekerdezetelott = _context.BeolvSzamlakKimarad.Local.Select(x => x.KimSzlaSzama).ToList();
@@ -253,9 +254,10 @@ namespace Ixnenex
                 var biz_fej_lekerdezes = _context.BeolvSzamlak.Where(x => x.BeolvSzamlakId == item.BeolvSzamlakId).FirstOrDefault();
                         // This throws if the header row no longer exists, for example when an
                         // earlier line of the same invoice already removed it.
-                        if(_context.BeolvSzamlakKimarad.Where(x => x.KimSzlaSzama == biz_fej_lekerdezes.Szlasorszam + "]" + biz_fej_lekerdezes.EladoAdoszama.Substring(0, 8)).FirstOrDefault()==null)
+                        string kimaradKulcs = OsaApiHelper.TaroltSzamlaKulcs(biz_fej_lekerdezes.Szlasorszam, biz_fej_lekerdezes.EladoAdoszama);
+                        if(_context.BeolvSzamlakKimarad.Where(x => x.KimSzlaSzama == kimaradKulcs).FirstOrDefault()==null)
                         {
-                            var sz = new BeolvSzamlakKimarad { KimSzlaSzama = biz_fej_lekerdezes.Szlasorszam + "]" + biz_fej_lekerdezes.EladoAdoszama.Substring(0, 8), Evszam = LastMonthFirstDate.Year.ToString() };
+                            var sz = new BeolvSzamlakKimarad { KimSzlaSzama = kimaradKulcs, Evszam = LastMonthFirstDate.Year.ToString() };
                             _context.BeolvSzamlakKimarad.Add(sz);
                         }
                         

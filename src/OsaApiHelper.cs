@@ -118,6 +118,19 @@ namespace Ixnenex
             return szamlak;
         }
 
+        /// <summary>
+        /// A stored invoice's key in DigestSzamlak's form: its number, "]" and the part of
+        /// EladoAdoszama ("tax number]community VAT number]group number") before the first "]", at
+        /// most 8 characters. "SZ-1" with "12345678-2-41]]" gives "SZ-1]12345678"; a private person
+        /// ("]]") or a foreign customer ("]DE123456789]"), who have no tax number in the digest
+        /// either, give "SZ-1]".
+        /// </summary>
+        public static string TaroltSzamlaKulcs(string szlasorszam, string eladoAdoszama)
+        {
+            string adoszam = eladoAdoszama.Split(']')[0];
+            return szlasorszam + "]" + (adoszam.Length > 8 ? adoszam.Substring(0, 8) : adoszam);
+        }
+
         /// <summary>queryInvoiceData: one invoice by number; an inbound one also by its supplier's tax number.</summary>
         public static XmlDocument DataRequest(string login, string jelszo, string adoszam, string alairoKulcs, string szamlaszam, string irany, string szallitoAdoszam)
         {

@@ -61,6 +61,25 @@ namespace Ixnenex.Tests
         }
 
         [Fact]
+        public void DigestSzamlak_Outbound_StoredPrivateAndForeignCustomersAreNotAskedAgain()
+        {
+            XNamespace api = OsaApiHelper.NsApi;
+            Func<string, string> kuld = xml => "<QueryInvoiceDigestResponse xmlns=\"" + api + "\"><invoiceDigestResult><availablePage>1</availablePage>"
+                + "<invoiceDigest><invoiceNumber>MAGAN-1</invoiceNumber></invoiceDigest>"
+                + "<invoiceDigest><invoiceNumber>KULF-1</invoiceNumber></invoiceDigest>"
+                + "<invoiceDigest><invoiceNumber>HAZAI-1</invoiceNumber><customerTaxNumber>87654321</customerTaxNumber></invoiceDigest>"
+                + "<invoiceDigest><invoiceNumber>UJ-1</invoiceNumber></invoiceDigest>"
+                + "</invoiceDigestResult></QueryInvoiceDigestResponse>";
+            List<string> digest = OsaApiHelper.DigestSzamlak(kuld, "user", "abc", "12345678-2-41", "kulcs", "OUTBOUND", "2024-01-01", "2024-01-31", null);
+
+            // As Beolvasas_Szamlak_Jel stores EladoAdoszama: tax number]community VAT number]group number.
+            List<string> taroltak = new[] { new[] { "MAGAN-1", "]]" }, new[] { "KULF-1", "]DE123456789]" }, new[] { "HAZAI-1", "87654321-2-41]]" } }
+                .Select(t => OsaApiHelper.TaroltSzamlaKulcs(t[0], t[1])).ToList();
+
+            Assert.Equal(new[] { "UJ-1]" }, digest.Except(taroltak));
+        }
+
+        [Fact]
         public void PostXml_ReturnsTheAnswer_OrHibaOnAnErrorStatus()
         {
             TcpListener szabad = new TcpListener(IPAddress.Loopback, 0);

@@ -75,7 +75,8 @@ namespace Ixnenex
                 "AND ([t0].[BankCimke] IS NULL OR  [t0].[BankCimke] <> 'NEMT')").ToList();
 
             // The three sets are posted in this order. A row is marked with its voucher id once
-            // posted; a row already posted by an earlier set is not removed from the later lists.
+            // posted; a row already posted by an earlier set is not removed from the later lists,
+            // but Konyveles skips it.
             Konyveles(bank_szerint.ToList());
             Konyveles(bank.ToList());
             Konyveles(bank_ben_utalas_tipus.ToList());
@@ -96,6 +97,10 @@ namespace Ixnenex
 
             foreach (SegedBank item in Tetelek)
             {
+                if (_context.Bank.Local.Any(b => b.BankId == item.BankId && b.BizonylatId != 0))
+                {
+                    continue;
+                }
                 using (var transaction = _context.Database.BeginTransaction())
                 {
                     try
@@ -238,6 +243,17 @@ namespace Ixnenex
                     {
                         MainWindow.valasz_a_programozotttol = ex.Message;
                         transaction.Rollback();
+                        foreach (var entry in _context.ChangeTracker.Entries().ToList())
+                        {
+                            if (entry.State == EntityState.Added)
+                            {
+                                entry.State = EntityState.Detached;
+                            }
+                            else if (entry.State != EntityState.Unchanged)
+                            {
+                                entry.Reload();
+                            }
+                        }
                     }
                     // Cleared here as well, so a failed row cannot leave lines behind for the next
                     // row.

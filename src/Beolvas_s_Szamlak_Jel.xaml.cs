@@ -98,11 +98,11 @@ namespace Ixnenex {
         private void Adokodok_Osszeallitasa_Click(object sender, RoutedEventArgs e) {
             // The earliest LekDatum over all imported invoices bounds which invoices get
             // reverse-charge lines below.
-            DateTime dateTime = (from g in _context.Database.SqlQuery<DateTime>("SELECT Min(LekDatum) FROM [BeolvSzamlak]", Array.Empty<object>())
-                                 select g).FirstOrDefault<DateTime>();
+            DateTime? dateTime = (from g in _context.Database.SqlQuery<DateTime?>("SELECT Min(LekDatum) FROM [BeolvSzamlak]", Array.Empty<object>())
+                                 select g).FirstOrDefault<DateTime?>();
             // Combo index 0 means "V". Every other index means "S". Reverse-charge lines are only
             // built for "S".
-            AdokodokAutomatikusKitoltese(new DateTime?(dateTime), SzamlaTipusComboBox.SelectedIndex == 0 ? "V" : "S");
+            AdokodokAutomatikusKitoltese(dateTime, SzamlaTipusComboBox.SelectedIndex == 0 ? "V" : "S");
         }
 
         private void AdokodokAutomatikusKitoltese(DateTime? lekerd_datum, string naplo_tipus) {
@@ -263,7 +263,7 @@ namespace Ixnenex {
             DateTime valueOrDefault = lekerd_datum.GetValueOrDefault();
             // The cutoff is moved one second earlier so that the strict > comparison still
             // includes invoices read exactly at the earliest LekDatum.
-            DateTime lekerd_datum1 = valueOrDefault.AddSeconds(-1.0);
+            DateTime lekerd_datum1 = lekerd_datum.HasValue ? valueOrDefault.AddSeconds(-1.0) : valueOrDefault;
             if (naplo_tipus == "S") {
                 using (DbContextTransaction dbContextTransaction = _context.Database.BeginTransaction()) {
                     try {
@@ -341,18 +341,19 @@ namespace Ixnenex {
                         }
 
                         // Add only stages the rows in the context. They are written by the
-                        // SaveChanges at line 306, and the transaction is committed before that.
+                        // SaveChanges below, and the transaction is committed after that.
+                        _context.SaveChanges();
                         dbContextTransaction.Commit();
                     } catch (Exception ex) {
+                        // The staged rows are dropped, so no later SaveChanges writes them outside
+                        // the transaction.
+                        foreach (var entry in _context.ChangeTracker.Entries<Ixnenex.Model.BeolvSzlaTetelKieg>().Where(x => x.State == EntityState.Added).ToList())
+                            entry.State = EntityState.Detached;
                         // The message tells the user (in Hungarian) that the reverse-charge
                         // invoice data could not be assembled, and shows the exception text.
                         CustomMessageBox.ShowOK("A fordított adózású számlák adatait nem tudtam összeállítani a következő miatt: " + ex.Message, "", "Rendben");
                         dbContextTransaction.Rollback();
                     }
-
-                    // This runs whether the commit succeeded or the rollback ran, and it writes
-                    // any rows staged in the context.
-                    _context.SaveChanges();
                 }
             }
         }

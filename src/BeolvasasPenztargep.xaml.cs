@@ -151,7 +151,8 @@ namespace Ixnenex
             // SqlParameter value would not bind.
             adoszam = _context.AlapBeallitas
                 .Where(x => x.Megnevezes == "NavAdoszam")
-                .FirstOrDefault().Ertek;
+                .Select(x => x.Ertek)
+                .FirstOrDefault();
             // NapiForgalom is recomputed in SQL as the sum of the five tax totals rather than read
             // from its column. For example, 1000 + 2000 + 0 + 0 + 500 gives 3500. Rows are ordered
             // by register and then by closing number.
@@ -205,6 +206,16 @@ namespace Ixnenex
                     new SqlParameter("@apNumber", item.APNumber ?? ""),
                     new SqlParameter("@zarasSorszam", (object)item.ZarasSorszam ?? ""));
                 }
+
+                // Registers with no local rows yet take every staged closing.
+                _context.Database.ExecuteSqlCommand(@"
+                    INSERT INTO dbo.Penztargep (Kimarad,Adoszam,APNumber,TelephelyNev,ZarasSorszam,Kelt,A_ado_ossz,B_ado_ossz,C_ado_ossz,D_ado_ossz,E_ado_ossz,
+                    Keszpenz, Bankkartya, Utalvany, NapiForgalom, GongyForgalom)
+                    SELECT s.Kimarad,s.Adoszam,s.APNumber,s.TelephelyNev,s.ZarasSorszam,s.Kelt,s.A_ado_ossz,s.B_ado_ossz,s.C_ado_ossz,s.D_ado_ossz,s.E_ado_ossz,s.Keszpenz,
+                    s.Bankkartya,s.Utalvany,s.NapiForgalom,s.GongyForgalom FROM[Penztar].[dbo].[Penztargep] s
+                    where s.Adoszam = @adoszam AND NOT EXISTS (SELECT 1 FROM dbo.Penztargep p WHERE p.Adoszam = s.Adoszam AND p.APNumber = s.APNumber)
+                    order by s.Adoszam,s.APNumber,s.ZarasSorszam",
+                    new SqlParameter("@adoszam", adoszam ?? ""));
             }
 
             // The maxima are queried again after the insert, so the cleanup cutoff reflects the

@@ -140,14 +140,14 @@ namespace Ixnenex
                         if (split_fokszam[1] == BankszlaszamComboBox.Text)
                         {
                             var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == masodik_szla).FirstOrDefault();
-                            // FirstOrDefault gives null when no ledger account has that number, so
-                            // the account must exist.
-                            otherSzlaId = szla.FokonyviSzamlakId;
+                            // FirstOrDefault gives null when no ledger account has that number, and
+                            // then no counter account is proposed.
+                            otherSzlaId = szla?.FokonyviSzamlakId;
                         }
                         else
                         {
                             var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == elso_szla).FirstOrDefault();
-                            otherSzlaId = szla.FokonyviSzamlakId;
+                            otherSzlaId = szla?.FokonyviSzamlakId;
                         }
 
                     }
@@ -237,12 +237,12 @@ namespace Ixnenex
                     if (split_fokszam[1] == BankszlaszamComboBox.Text)
                     {
                         var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == masodik_szla).FirstOrDefault();
-                        otherSzlaId = szla.FokonyviSzamlakId;
+                        otherSzlaId = szla?.FokonyviSzamlakId;
                     }
                     else
                     {
                         var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == elso_szla).FirstOrDefault();
-                        otherSzlaId = szla.FokonyviSzamlakId;
+                        otherSzlaId = szla?.FokonyviSzamlakId;
                     }
 
                 }

@@ -213,7 +213,7 @@ namespace Ixnenex
             if (osszestetel_kapcsolo == false)
             {
                 banktetelekDataGrid.ItemsSource = null;
-                banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(x => x.BizonylatId == 0 && x.BankszlaSzam == BankszlaszamComboBox.SelectedValue.ToString()).OrderBy(y => y.Datum).ToList();
+                banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(x => x.BizonylatId == 0 && x.BankszlaSzam == (String)BankszlaszamComboBox.SelectedValue).OrderBy(y => y.Datum).ToList();
                 BeolvasottBankBetoltese();
                 banktetelekDataGrid.Items.Refresh();
 
@@ -231,7 +231,7 @@ namespace Ixnenex
             else
             {
                 banktetelekDataGrid.ItemsSource = null;
-                banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(x => x.BankszlaSzam == BankszlaszamComboBox.SelectedValue.ToString()).OrderBy(y => y.Datum).ToList();
+                banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(x => x.BankszlaSzam == (String)BankszlaszamComboBox.SelectedValue).OrderBy(y => y.Datum).ToList();
                 BeolvasottBankBetoltese();
                 banktetelekDataGrid.Items.Refresh();
             }
@@ -327,7 +327,19 @@ namespace Ixnenex
                                 catch (Exception ex)
                                 {
                                     tranx.Rollback();
-                                    _context.SaveChanges();
+                                    foreach (var entry in _context.ChangeTracker.Entries().Where(x => x.State != EntityState.Unchanged && x.State != EntityState.Detached).ToList())
+                                    {
+                                        if (entry.State == EntityState.Added)
+                                        {
+                                            entry.State = EntityState.Detached;
+                                        }
+                                        else
+                                        {
+                                            if (entry.State == EntityState.Modified)
+                                                entry.CurrentValues.SetValues(entry.OriginalValues);
+                                            entry.State = EntityState.Unchanged;
+                                        }
+                                    }
                                     CustomMessageBox.ShowOK(ex.Message + " Nem tudtam visszaállítani ezt a tételt", "", "Rendben");
                                 }
                             }
@@ -349,7 +361,7 @@ namespace Ixnenex
         /// </summary>
         private void Eloiras_torlese_Click(object sender, RoutedEventArgs e)
         {
-            if (banktetelekDataGrid.Items.Count > 0)
+            if (banktetelekDataGrid.Items.Count > 0 && banktetelekDataGrid.SelectedIndex >= 0)
             {
                 if (CustomMessageBox.ShowYesNo("Biztosan törölni akarja az összes ilyen előjegyzést (a tudástár azonos bejegyzésével együtt)?", "", "Igen", "Nem") == MessageBoxResult.Yes)
                 {

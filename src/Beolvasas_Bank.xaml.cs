@@ -250,7 +250,8 @@ namespace Ixnenex
         }
         Model.Bank AktualisBankNeve()
         {
-            // SelectedValue is null when the combo box has no item, and ToString then throws.
+            // SelectedValue is null when the combo box has no item, and then no bank is returned.
+            if (BankszlaszamComboBox.SelectedValue == null) return null;
             var bankfokszam = _context.Bank.Where(x => x.BankszlaSzam == BankszlaszamComboBox.SelectedValue.ToString()).FirstOrDefault();
             if (bankfokszam == null) return null;
             return bankfokszam;
@@ -315,14 +316,14 @@ namespace Ixnenex
                         if (tudszamok[1] == BankszlaszamComboBox.Text)
                         {
                             // FirstOrDefault gives null when the learned account no longer exists,
-                            // and reading FokonyviSzamlakId then throws.
+                            // and then no counter account is proposed.
                             var sorted = _context.FokonyviSzamlak.Where(x => x.Fokszam == masodik_szla).FirstOrDefault();
-                            TudFokszamAzonosito = sorted.FokonyviSzamlakId;
+                            TudFokszamAzonosito = sorted != null ? (int?)sorted.FokonyviSzamlakId : null;
                         }
                         else
                         {
                             var sorted = _context.FokonyviSzamlak.Where(x => x.Fokszam == elso_szla).FirstOrDefault();
-                            TudFokszamAzonosito = sorted.FokonyviSzamlakId;
+                            TudFokszamAzonosito = sorted != null ? (int?)sorted.FokonyviSzamlakId : null;
                         }
                     }
                     // Removing all spaces and taking 10 characters assumes a culture date format
@@ -389,8 +390,8 @@ namespace Ixnenex
         public static void SortDataGrid(DataGrid dataGrid, int columnIndex = 0, ListSortDirection sortDirection = ListSortDirection.Ascending)
         {
             var column = dataGrid.Columns[columnIndex];
-            // Sort descriptions are added without clearing earlier ones, so repeated calls stack
-            // secondary sort keys.
+            // Earlier sort descriptions are cleared, so only the chosen column sets the order.
+            dataGrid.Items.SortDescriptions.Clear();
             dataGrid.Items.SortDescriptions.Add(new SortDescription(column.SortMemberPath, sortDirection));
             // Ez csak a saját header megjenenítésére való
             foreach (DataGridColumn col in dataGrid.Columns)

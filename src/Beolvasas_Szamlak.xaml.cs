@@ -52,10 +52,9 @@ namespace Ixnenex
                 else
                 {
                     WindowState = WindowState.Normal;
-                    Application.Current.MainWindow = this;
 
-                    Application.Current.MainWindow.Height = 675;
-                    Application.Current.MainWindow.Top = 0;
+                    this.Height = 675;
+                    this.Top = 0;
                 }
             };
 
@@ -265,6 +264,13 @@ namespace Ixnenex
 
                     // vevő blokk adatok
                     AlapBeallitas AH_Beallitas = _context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault();
+
+                    if (string.IsNullOrEmpty(AH_Beallitas?.Ertek))
+                    {
+                        CustomMessageBox.ShowOK("Töltsön le egy számlát a folytatáshoz.", String.Empty, "Rendben");
+                        return;
+                    }
+
                     string[] megjelenites = AH_Beallitas.Ertek.Split(';');
 
                     szla_nev1.Text = "Vevő: " + megjelenites[0];

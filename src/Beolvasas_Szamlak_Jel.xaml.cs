@@ -108,12 +108,12 @@ namespace Ixnenex
                         }
                     }
                     // Optional debug dump of the unpacked invoice XML. The file name is built from
-                    // the current-culture DateTime text with spaces and colons removed, so two
-                    // dumps within the same second overwrite each other.
+                    // the current-culture DateTime text with spaces, colons and slashes removed, so
+                    // two dumps within the same second overwrite each other.
                     if (szamla_xml_kiiras)
                     {
                         string filename =
-                            DateTime.Now.ToString().Replace(" ", "").Replace(":", "")
+                            DateTime.Now.ToString().Replace(" ", "").Replace(":", "").Replace("/", "").Replace("\\", "")
                             + "_XML.xml";
                         string folderPath = Environment.GetFolderPath(
                             Environment.SpecialFolder.ApplicationData
@@ -1178,7 +1178,7 @@ namespace Ixnenex
                                                     )
                                                 )
                                                 : Decimal.Parse(bruttoHufSzoveg, CultureInfo.InvariantCulture)
-                                            : Decimal.Parse(bruttoSzoveg, CultureInfo.InvariantCulture)
+                                            : Decimal.Parse(bruttoHufSzoveg, CultureInfo.InvariantCulture)
                                               - Decimal.Round(
                                                   Decimal.Parse(sorAfaTartalom, CultureInfo.InvariantCulture)
                                                   * Decimal.Parse(bruttoHufSzoveg, CultureInfo.InvariantCulture)
@@ -1803,7 +1803,7 @@ namespace Ixnenex
                     // the XML, and return the exception message.
                     String filenev = "";
                     String filename =
-                        DateTime.Now.ToString().Replace(" ", "").Replace(":", "")
+                        DateTime.Now.ToString().Replace(" ", "").Replace(":", "").Replace("/", "").Replace("\\", "")
                         + "_HibasSzla.xml";
                     String folderPath = Environment.GetFolderPath(
                         Environment.SpecialFolder.ApplicationData
@@ -1850,8 +1850,9 @@ namespace Ixnenex
                     }
                     System.IO.File.WriteAllText(filenev, sb.ToString());
                     transaction.Rollback();
-                    // Runs after Rollback. Entities added to the context stay tracked, so this can
-                    // attempt the failing insert again outside the transaction.
+                    // Runs after Rollback. Pending changes are detached first, so nothing is
+                    // saved again outside the transaction.
+                    ValtozasokElvetese();
                     _context.SaveChanges();
                     return e.Message;
                 }
@@ -1859,7 +1860,7 @@ namespace Ixnenex
                 {
                     String filename = "";
                     String filename2 =
-                        DateTime.Now.ToString().Replace(" ", "").Replace(":", "")
+                        DateTime.Now.ToString().Replace(" ", "").Replace(":", "").Replace("/", "").Replace("\\", "")
                         + "_HibasSzla.xml";
                     // The configured error folder is used when it exists. Otherwise the
                     // application data folder is used, and it is created if missing.
@@ -1907,9 +1908,25 @@ namespace Ixnenex
                         System.IO.File.WriteAllText(filename, xmldata);
                     }
                     transaction.Rollback();
+                    ValtozasokElvetese();
                     _context.SaveChanges();
                     return ex.Message;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Detaches every tracked entity that still has pending changes.
+        /// </summary>
+        private void ValtozasokElvetese()
+        {
+            foreach (
+                System.Data.Entity.Infrastructure.DbEntityEntry entry in _context.ChangeTracker.Entries()
+                    .Where(x => x.State != System.Data.Entity.EntityState.Unchanged)
+                    .ToList()
+            )
+            {
+                entry.State = System.Data.Entity.EntityState.Detached;
             }
         }
     }

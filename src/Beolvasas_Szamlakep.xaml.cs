@@ -198,9 +198,9 @@ namespace Ixnenex
                 if (TetelTorzs.VevoSzallJelzes == "V")
                 {
                     // Prop6 is a ';'-separated company record with at least six fields: [0] name,
-                    // [1] tax number, [3] [4] [5] address parts. A missing Prop6 row throws
-                    // NullReferenceException through FirstOrDefault().Ertek.
-                    split = _context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault().Ertek.Split(';');
+                    // [1] tax number, [3] [4] [5] address parts. A missing or empty Prop6 is padded
+                    // with empty fields, so the company block stays empty.
+                    split = ((_context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault()?.Ertek ?? "") + ";;;;;").Split(';');
                     elado_mezo = "Eladó: " + split[0];
                     elado_cim_mezo = split[3] + " " + split[4] + "," + split[5];
                     string navado = _context.AlapBeallitas.Where(x => x.Megnevezes == "NavAdoszam").FirstOrDefault().Ertek;
@@ -217,10 +217,8 @@ namespace Ixnenex
                     // throws.
                     if (asz_valt != "" && string.IsNullOrEmpty(female))
                     {
-                        // This branch queries Partner.Local, so it only sees partners already
-                        // loaded into the context. The incoming branch below queries the database
-                        // instead.
-                        var lista = _context.Partner.Local.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
+                        // This branch queries the database, as the incoming branch below does.
+                        var lista = _context.Partner.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
                         if (lista != null) vevo_cim_mezo = lista.Iranyitoszam + " " + lista.Helyiseg + ", " + lista.Cim;
                     }
                     else
@@ -257,8 +255,9 @@ namespace Ixnenex
                     kozosasz_mezo = split_bch[1] + " " + split_bch[2];
 
                     // For incoming invoices our company fills the buyer block, and the buyer tax
-                    // number comes straight from Prop6[1] without reformatting.
-                    split = _context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault().Ertek.Split(';');
+                    // number comes straight from Prop6[1] without reformatting. A missing or empty
+                    // Prop6 is padded with empty fields, as above.
+                    split = ((_context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault()?.Ertek ?? "") + ";;;;;").Split(';');
                     vevo_mezo = "Vevő: " + split[0];
                     vevo_cim_mezo = split[3] + " " + split[4] + "," + split[5];
                     vevo_asz_mezo = split[1];

@@ -22,6 +22,7 @@ namespace Ixnenex
             TextRange source = new TextRange(document.ContentStart, document.ContentEnd);
 
             source.Save(stream, DataFormats.Xaml);
+            stream.Seek(0, SeekOrigin.Begin);
 
             FlowDocument clonedDoc = new FlowDocument();
             TextRange dest = new TextRange(clonedDoc.ContentStart, clonedDoc.ContentEnd);
@@ -41,8 +42,8 @@ namespace Ixnenex
                     ((IDocumentPaginatorSource)clonedDoc).DocumentPaginator;
 
                 paginator.PageSize = new Size(
-                    printDocImgArea.MediaSizeHeight,
-                    printDocImgArea.MediaSizeWidth);
+                    printDocImgArea.MediaSizeWidth,
+                    printDocImgArea.MediaSizeHeight);
 
                 // 72 DIPs is 0.75 inch at 96 per inch. Each margin is the larger of this and the
                 // printer's unprintable edge, so an 18-unit left origin still gives 72.

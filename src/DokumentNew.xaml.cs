@@ -508,14 +508,12 @@ VALUES
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".doc" ||
                     System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".docx")
                 {
-                    _Convert = true;
-                    WordToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
+                    _Convert = WordToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
                 }
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".xls" ||
                    System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".xlsx")
                 {
-                    _Convert = true;
-                    ExcelToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
+                    _Convert = ExcelToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
                 }
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".pdf")
                 {
@@ -576,12 +574,11 @@ VALUES
                     // The whole file is read into memory and stored in Data_m.
                     byte[] ba = new byte[input.Length];
                     input.Read(ba, 0, ba.Length);
-                    // This checks for duplicates by name within the current node. The pattern is
-                    // wrapped in % and ő/ű become '_' (LIKE's single-character wildcard), so those
-                    // letters match however they were stored. It also means any existing name
-                    // containing this one counts as a duplicate.
+                    // This checks for duplicates by name within the current node. In the pattern
+                    // ő/ű become '_' (LIKE's single-character wildcard), so those letters match
+                    // however they were stored.
                     if (_context.Database.SqlQuery<int>("SELECT Count(*) FROM File_mell_mentes where Path_m = @p0 and OriginalName_m like @p1",
-                                                        Munkpid.ToString(), "%" + System.IO.Path.GetFileName(dlg.FileName).Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault() == 0)
+                                                        Munkpid.ToString(), System.IO.Path.GetFileName(dlg.FileName).Replace("ő", "_").Replace("ű", "_")).FirstOrDefault() == 0)
                     {
                         File_mell_mentes file_mell_mentes = new File_mell_mentes
                         {
@@ -653,7 +650,12 @@ VALUES
             string modifiedText = item1.Megnevezes;
             File_mell_mentes queryResult02 = _context.Database.SqlQuery<File_mell_mentes>
                                                 ("SELECT * FROM File_mell_mentes where Path_m = @p0 and OriginalName_m like @p1",
-                                                    Munkpid.ToString(), "%" + modifiedText.Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault();
+                                                    Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
+            if (queryResult02 == null)
+            {
+                CustomMessageBox.ShowOK("A melléklet nem található.", "", "Rendben");
+                return;
+            }
            // Viewed copies go under a "Ixnenex\temp" folder, not the "ZalsaRia\temp" folder used
            // when adding.
            string _tempLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Ixnenex", "temp");
@@ -685,11 +687,19 @@ VALUES
             string modifiedText = item1.Megnevezes;
 
             var file_path = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
-                            Munkpid.ToString(), "%" + modifiedText.Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault();
+                            Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
 
-            using (FileStream stream = new FileStream(target_path, FileMode.Create, FileAccess.Write))
+            try
             {
-                stream.Write(file_path, 0, file_path.Length);
+                using (FileStream stream = new FileStream(target_path, FileMode.Create, FileAccess.Write))
+                {
+                    stream.Write(file_path, 0, file_path.Length);
+                }
+            }
+            catch (IOException ex)
+            {
+                CustomMessageBox.ShowOK(ex.Message, "", "Rendben");
+                return;
             }
 
             // The file is opened with the program Windows associates with its extension.
@@ -715,7 +725,12 @@ VALUES
             string modifiedText = item1.Megnevezes;
             File_mell_mentes queryResult02 = _context.Database.SqlQuery<File_mell_mentes>
                                                 ("SELECT * FROM File_mell_mentes where Path_m = @p0 and OriginalName_m like @p1",
-                                                    Munkpid.ToString(), "%" + modifiedText.Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault();
+                                                    Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
+            if (queryResult02 == null)
+            {
+                CustomMessageBox.ShowOK("A melléklet nem található.", "", "Rendben");
+                return;
+            }
 
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog
             {
@@ -742,7 +757,7 @@ VALUES
 
 
                 var file_path = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
-                                Munkpid.ToString(), "%" + modifiedText.Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault();
+                                Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
 
                 using (FileStream stream = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write))
                 {
@@ -779,7 +794,7 @@ VALUES
             string modifiedText = item1.Megnevezes;
             File_mell_mentes queryResult02 = _context.Database.SqlQuery<File_mell_mentes>
                                                 ("SELECT * FROM File_mell_mentes where Path_m = @p0 and OriginalName_m like @p1",
-                                                    Munkpid.ToString(), "%" + modifiedText.Replace("ő", "_").Replace("ű", "_") + "%").FirstOrDefault();
+                                                    Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
             if (queryResult02 != null)
             {
                 // The row is deleted by Id, so only the first row matched by name is removed.
@@ -1870,6 +1885,8 @@ VALUES
 
                 }).ToList();
 
+                List<string> ujKodok = ujkateg.Select(x => x.Mkod).ToList();
+                _context.File_kockazat.RemoveRange(_context.File_kockazat.Where(x => ujKodok.Contains(x.Mkod)).ToList());
                 _context.File_kockazat.AddRange(ujkateg);
                 _context.SaveChanges();
 

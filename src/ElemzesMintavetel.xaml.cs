@@ -383,15 +383,24 @@ namespace Ixnenex
         }
         private void DoWork(object sender, DoWorkEventArgs e)
         {
+            // The worker thread uses its own context, because _context is shared with the calling
+            // window, which stays usable while the sampling runs.
+            using (Context workerContext = new Context(Felvitel_Cegek.Connstring))
+            {
+                MintaElemszam(workerContext);
+            }
             
         }
         /// <summary>
-        /// The sampling runs here on the UI thread after the empty DoWork completes, because it
-        /// sets the grid's ItemsSource. The grid is then faded in over two seconds.
+        /// The sampling runs in DoWork off the UI thread; once it completes, the grid is faded in
+        /// over two seconds.
         /// </summary>
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            MintaElemszam();
+            if (e.Error != null)
+            {
+                CustomMessageBox.ShowOK(e.Error.Message, "", "Rendben");
+            }
             DoubleAnimation animation = new DoubleAnimation();
             animation.From = 0;
             animation.To = 1;
@@ -419,7 +428,7 @@ namespace Ixnenex
             lordebexTetel.Show();
         }
 
-        private void MintaElemszam()
+        private void MintaElemszam(Context _context)
         {
 
             // The database name is taken as the five characters that start one past the first "=3"
@@ -475,7 +484,7 @@ namespace Ixnenex
             // size from the counted minta.
             kivalasztott_allomany = _context.Database.SqlQuery<Adatx>("SELECT * FROM [Adatx] where az in( select t1.az from Adat_minta t1 left join Adat_minta t2 on t1.id = t2.id+1\r\n                where (case when (t2.id is null and t1.aer > '" + kulonbseg.ToString().Replace(",",".")+"') or CAST((t1.aer / '"+ kulonbseg.ToString().Replace(",", ".") + "')AS INT) > CAST((t2.aer / '"+ kulonbseg.ToString().Replace(",", ".") + "')AS INT) then 1 else 0 end = 1) and a = 0)").ToList();
 
-            tetelekDataGrid.ItemsSource = kivalasztott_allomany;
+            Dispatcher.Invoke(new Action(() => { tetelekDataGrid.ItemsSource = kivalasztott_allomany; }));
         }
         private static string OszlopNev(string nev)
         {

@@ -66,9 +66,8 @@ namespace Ixnenex
                 else
                 {
                     this.WindowState = WindowState.Normal;
-                    // Restoring makes this window the application's MainWindow and sets it to 675
-                    // high at the top of the screen.
-                    Application.Current.MainWindow = this; Application.Current.MainWindow.Height = 675; Application.Current.MainWindow.Top = 0;
+                    // Restoring sets this window to 675 high at the top of the screen.
+                    this.Height = 675; this.Top = 0;
                 }
             };
 
@@ -391,6 +390,10 @@ namespace Ixnenex
         }
         private void BackgroundWorker_RunWorkerCompleted(object s, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                CustomMessageBox.ShowOK(e.Error.Message, "", "Rendben"); return;
+            }
             KurzorWait();
             // Adatok runs on the UI thread after DoWork has filled the Local collections. It needs
             // BeolvSzamlak and Adatx loaded first, because the joins read only what is in memory.

@@ -89,7 +89,10 @@ namespace Ixnenex
                 // The prior-year database name is "30" plus the company id padded to three digits,
                 // e.g. id 7 gives "30007" and id 125 gives "30125". An id of 1000 or more is not
                 // padded and gives a longer name such as "301000".
-                elozo_ev_database = "30" + (Ceg_valaszto.SelectedItem as Model.Ugyfelek).id.ToString().PadLeft(3, '0');
+                if (Ceg_valaszto.SelectedItem is Model.Ugyfelek mentettCeg)
+                {
+                    elozo_ev_database = "30" + mentettCeg.id.ToString().PadLeft(3, '0');
+                }
             }
             MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
             // A rollback is called on the main window's work before this window starts using its
@@ -119,6 +122,14 @@ namespace Ixnenex
         private void Kilepes_click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        private void ValtozasokElvetese()
+        {
+            foreach (var entry in _context.ChangeTracker.Entries().Where(x => x.State != EntityState.Unchanged).ToList())
+            {
+                entry.State = EntityState.Detached;
+            }
         }
 
         private void Help_Click(object sender, RoutedEventArgs e)
@@ -209,6 +220,7 @@ namespace Ixnenex
             }
             catch (Exception ex)
             {
+                ValtozasokElvetese();
                 mainWindow.KurzorNull();
                 valasz = true;
                 CustomMessageBox.ShowOK(ex.Message, "", "Értem");
@@ -304,6 +316,7 @@ namespace Ixnenex
             }
             catch (Exception ex)
             {
+                ValtozasokElvetese();
                 mainWindow.KurzorNull();
                 valasz = true;
                 CustomMessageBox.ShowOK("Az ügyletcsoportok átvételénél a következő probléma lépett fel: " + ex.Message, "", "Értem");

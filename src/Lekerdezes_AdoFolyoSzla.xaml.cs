@@ -42,7 +42,7 @@ namespace Ixnenex
             this.Width = SystemParameters.PrimaryScreenWidth * 0.95;
             this.Height = SystemParameters.PrimaryScreenHeight * 0.95;
 
-            MaximizeButton.Click += (s, e) => { if (this.WindowState == WindowState.Normal) this.WindowState = WindowState.Maximized; else { this.WindowState = WindowState.Normal; Application.Current.MainWindow = this; Application.Current.MainWindow.Height = 675; Application.Current.MainWindow.Top = 0; } };
+            MaximizeButton.Click += (s, e) => { if (this.WindowState == WindowState.Normal) this.WindowState = WindowState.Maximized; else { this.WindowState = WindowState.Normal; this.Height = 675; this.Top = 0; } };
             MinimizeButton.Click += (s, e) => this.WindowState = WindowState.Minimized;
             MaximizeButton.Click += (a, b) => { MaxImage.Source = this.WindowState == WindowState.Maximized ? new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new System.Windows.Media.Imaging.BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute)); };
             CloseButton.Click += (s, e) => this.Close();
@@ -222,9 +222,9 @@ namespace Ixnenex
 
             foreach (var item in AdoszlaDataGrid.SelectedItems)
             {
-                // The as-cast gives null for the grid's blank new-item row, and reading from it
-                // would then throw.
+                // The as-cast gives null for the grid's blank new-item row, which is skipped.
                 AdoTetel adoitem = item as AdoTetel;
+                if (adoitem == null) continue;
 
                 totalEloiras += adoitem.KotelezettsegEloiras;
                 totalFizetes += adoitem.PenzforgalomBefizetes;
@@ -846,7 +846,7 @@ namespace Ixnenex
                             }).ToList();
 
                         var ResultItems1 = konyvLista
-                            .Where(konyv => !matchedOsszEzer.Any(m => m.Konyvdt == konyv.konyvdt && (m.K ?? 0) == konyv.k))
+                            .Where(konyv => !matchedOsszEzer.Any(m => m.Konyvdt == konyv.konyvdt && m.Dt == konyv.dt && m.Fk == konyv.fk && m.Fkn == konyv.fkn))
                             .Select(konyv => new ResultItem
                             {
                                 Megnevezes = item.Megnevezes,

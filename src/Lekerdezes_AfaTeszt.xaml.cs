@@ -338,18 +338,19 @@ namespace Ixnenex
                     }
                 }
                 // Rows are rebuilt from a flat cell list: every 8 cells make one row, and the
-                // row's ordinal k is appended as a ninth "]"-separated part so that Split yields
+                // row's ordinal k is appended as a ninth value in vals so that each row has
                 // exactly nine values for the nine columns (bs..tech). Example: cells
-                // "A1","P","27","100","27","127","V","x" give "A1]P]27]100]27]127]V]x]0".
+                // "A1","P","27","100","27","127","V","x" give "A1]P]27]100]27]127]V]x]0" in rowss.
                 int i = 1; int k = 0; string rowss = "";
+                List<string> vals = new List<string>();
                 // Skip(8) drops the first 8 collected cells, which is the header row of the first
                 // sheet only; the header rows of any later sheets are read as data.
                 foreach (var cell in Cellaki.Skip(8))
                 {
-                    // "]" is the field separator, so a cell whose text itself contains "]" splits
-                    // into an extra value and tbl.Rows.Add gets more items than columns.
-                    if (cell != null) { rowss += cell.Text + "]"; }
-                    else { rowss += "]"; }
+                    // Each cell text is kept whole in vals, so a "]" inside a cell does not add
+                    // an extra value.
+                    if (cell != null) { rowss += cell.Text + "]"; vals.Add(cell.Text ?? ""); }
+                    else { rowss += "]"; vals.Add(""); }
                     // i starts at 1 and is incremented after this check, so the check is true on
                     // every 8th cell; resetting i to 0 then incrementing makes the next row count
                     // from 1 again.
@@ -357,7 +358,9 @@ namespace Ixnenex
                     {
                         i = 0;
                         rowss += k;
-                        string[] str = rowss.Split(']');
+                        vals.Add(k.ToString());
+                        string[] str = vals.ToArray();
+                        vals.Clear();
                         tbl.Rows.Add(str);
                         i = 0;
                         rowss = "";
@@ -369,7 +372,7 @@ namespace Ixnenex
                 Console.WriteLine();
                 Exceltbl.Clear();
                 // Every field goes through Field<string>().ToString(), so each column of tbl must
-                // hold non-null strings; all values come from Split, which never yields null.
+                // hold non-null strings; all values come from vals, which never holds null.
                 Exceltbl = (from atbl in tbl.AsEnumerable()
                             select new SegedAfaSablon
                             {

@@ -542,7 +542,7 @@ namespace Ixnenex
 
             if (MainWindow.adat_kapcsolo == "MI")
             {
-                return _context.Database.SqlQuery<SegedBizEll>(@"SELECT a.BeolvSzamlakId,a.VevoSzallJelzes,a.Szlasorszam,a.Szladatum,a.Szladatum,a.EladoNev,a.Vegosszeghuf, a.Penznem,
+                return _context.Database.SqlQuery<SegedBizEll>(@"SELECT a.BeolvSzamlakId,a.VevoSzallJelzes,a.Szlasorszam,a.EredetiSzlaszam,a.Szladatum,a.EladoNev,a.Vegosszeghuf, a.Penznem,
                 bs = az, b.a, b.pk, b.sz 
                 FROM BeolvSzamlak a left join KapcsTablaMi b on a.BeolvSzamlakId = b.BeolvSzamlakId where sz is null order by VevoSzallJelzes,EladoNev, Vegosszeghuf").ToList();
             }
@@ -681,12 +681,12 @@ namespace Ixnenex
 
 
         /// <summary>
-        /// Selecting nothing gives SelectedIndex -1, and indexing Items with it throws before the
-        /// null check can run.
+        /// Selecting nothing gives a null SelectedItem, which the null check below reports to the
+        /// user.
         /// </summary>
         private void PartnerTetelei_Click(object sender, RoutedEventArgs e)
         {
-            SegedBizEll get = tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as SegedBizEll;
+            SegedBizEll get = tetelekDataGrid.SelectedItem as SegedBizEll;
 
 
             if (get == null)
@@ -757,7 +757,7 @@ namespace Ixnenex
 
         private void Szamlakep_Click(object sender, RoutedEventArgs e)
         {
-            SegedBizEll get = tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as SegedBizEll;
+            SegedBizEll get = tetelekDataGrid.SelectedItem as SegedBizEll;
 
             if (get == null)
             {

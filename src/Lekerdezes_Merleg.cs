@@ -164,6 +164,7 @@ namespace Ixnenex
                     break;
                 } // end if
             } // end for
+            if (String.IsNullOrEmpty(merlegkod_kijelolt)) return;
 
             if (MainWindow.MerlegTipus == 0)
             {
@@ -209,6 +210,7 @@ namespace Ixnenex
                     break;
                 } // end if
             } // end for
+            if (String.IsNullOrEmpty(merlegkod_kijelolt)) return;
 
             if (MainWindow.MerlegTipus == 0)
             {

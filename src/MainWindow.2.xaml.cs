@@ -880,6 +880,7 @@ namespace Ixnenex
                 szallito_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop14'").FirstOrDefault();
                 penztar_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop15'").FirstOrDefault();
 
+                feltetel = "";
                 foreach (String a in bankszla_feltetel.Split(new char[] { ',' }))
                 {
                     if (a != "")
@@ -1378,6 +1379,8 @@ namespace Ixnenex
             catch
             {
                 CustomMessageBox.ShowOK("Nem találom a frissítőt!", "", "Rendben");
+                KurzorNull();
+                return;
             }
 
             var assembly = Assembly.GetEntryAssembly();
@@ -2499,9 +2502,13 @@ namespace Ixnenex
                 bank += "'%" + fok.fk + "%',";
             }
 
+            if (bank == "")
+                return;
+
             string sql = "UPDATE AlapBeallitas SET Ertek = {0} WHERE Megnevezes = 'Prop5'";
             _context.Database.ExecuteSqlCommand(sql, bank.Substring(0, bank.Length - 1));
 
+            feltetel = "";
             foreach (String a in bank.Substring(0, bank.Length - 1).Split(new char[] { ',' }))
             {
                 feltetel += " and sz not like " + a;

@@ -33,8 +33,11 @@ namespace Ixnenex.Modszerek
                         // The buffered record counts as complete only when the joined text has
                         // exactly 10 quote-comma-quote separators, which is 11 fields. Lines are
                         // joined without a newline between them.
-                        if (System.Text.RegularExpressions.Regex.Matches(sb.ToString(), "\",\"").Count != 10) continue;
-                        line = sb.ToString();
+                        int separators = System.Text.RegularExpressions.Regex.Matches(sb.ToString(), "\",\"").Count;
+                        if (separators < 10) continue;
+                        // Past 10 separators the buffer cannot become a record, so it is dropped and
+                        // the current line is examined on its own.
+                        if (separators == 10) line = sb.ToString();
                         openQuote = false;
                         sb.Clear();
                     }

@@ -145,20 +145,13 @@ Name = 'Likviditási ráta (Forgóeszközök / Rövid lejáratú kötelezettség
     END AS PreviousValue
 ").FirstOrDefault());
 
-                        // The zero test here is on the numerator (f010 minus k046), not on the
-                        // r015 divisor used in the ELSE branch, so a zero r015 with nonzero f010 -
-                        // k046 still reaches the division.
+                        // The zero test here is on the r015 divisor used in the ELSE branch.
                         Ratios.Add(context.Database.SqlQuery<FinancialRatio>($@"
 SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kötelezettségek)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = {aktualEv}) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = {aktualEv}) = 0 THEN NULL
         ELSE
@@ -182,12 +175,7 @@ SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kö
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = {elozoEv.ToString()}) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = {elozoEv.ToString()}) = 0 THEN NULL
         ELSE
@@ -505,12 +493,7 @@ SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kö
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = {aktualEv}) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = {aktualEv}) = 0 THEN NULL
         ELSE
@@ -842,7 +825,7 @@ GROUP BY Termeknev, Mertekegys ORDER BY ÖsszesÁrbevétel DESC
                         fokod = result != null ? result[2] : "(A fő tevékenység kitöltendő)";
                         // This total ignores the @datum cut-off, so it can include invoices after
                         // the date used for the top-10 list.
-                        fbevetel = context.Database.SqlQuery<decimal>($"SELECT Sum(Vegosszeghuf)  FROM BeolvSzamlak where VevoSzallJelzes = 'V'").FirstOrDefault();
+                        fbevetel = context.Database.SqlQuery<decimal?>($"SELECT Sum(Vegosszeghuf)  FROM BeolvSzamlak where VevoSzallJelzes = 'V'").FirstOrDefault() ?? 0;
                     }
                     string introText = GetIntroText("A(z) {0} fő tevékenységi köre a " + fokod + ". (Itt tömören írja le, hogy mivel foglalkozik a társaság, miben erős és mi biztosítja a piaci pozícióját.) A vállalkozásnak ezek a legjobban jövedelmező termékei illetve szolgáltatásai. A lista rangsorban az első 10 darabot tartalmazza. Az árbevétel teljes összege:" + fbevetel.ToString("N") + " forint. Kérlek határozd meg, hogy a tevékenységi kör és termékek/szolgáltatások jellemzői milyen inherens kockázatokat hordoznak. A következtetéseket szeretném egy könyvvizsgálói dokumentációhoz felhasználni.");
                     CopyToClipboardAndSaveToDatabase(results, introText, row => $"{row["Terméknév"]}:\t  {row["ÖsszesMennyiség"]} \t {row["Mértékegység"]} \t {row["ÖsszesÁrbevétel"]} Ft", true);

@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 
 
 namespace Ixnenex.Modszerek
@@ -241,25 +242,25 @@ namespace Ixnenex.Modszerek
                         switch (subReader.Name)
                         {
                             case "Kod":
-                                // Moves onto the text node; for an empty element this lands on the
-                                // next node instead and takes its value.
-                                subReader.Read();
+                                // Moves onto the text node; a self-closing element stays in place
+                                // and gives its own empty value.
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 szamlaszamObj.Kod = subReader.Value;
                                 break;
                             case "TKod":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 szamlaszamObj.TKod = subReader.Value;
                                 break;
                             case "Nev":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 szamlaszamObj.Nev = subReader.Value;
                                 break;
                             case "ITKod":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 szamlaszamObj.ITKod = subReader.Value;
                                 break;
                             case "INev":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 szamlaszamObj.INev = subReader.Value;
                                 break;
                         }
@@ -334,15 +335,15 @@ namespace Ixnenex.Modszerek
                         switch (subReader.Name)
                         {
                             case "Kod":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 partnerObj.Kod = subReader.Value;
                                 break;
                             case "TKod":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 partnerObj.TKod = subReader.Value;
                                 break;
                             case "Nev":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 partnerObj.Nev = subReader.Value;
                                 break;
                         }
@@ -403,87 +404,87 @@ namespace Ixnenex.Modszerek
                         switch (subReader.Name)
                         {
                             case "BizID":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.BizID = subReader.Value;
                                 break;
                             case "TetID":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.TetID = subReader.Value;
                                 break;
                             case "Szoveg":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Szoveg = subReader.Value;
                                 break;
                             case "Tartozik":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Tartozik = subReader.Value;
                                 break;
                             case "Kovetel":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Kovetel = subReader.Value;
                                 break;
                             case "Osszeg":
-                                subReader.Read();
-                                // The parse uses the current culture; text that fails leaves 0, so
+                                if (!subReader.IsEmptyElement) subReader.Read();
+                                // The parse uses the invariant culture; text that fails leaves 0, so
                                 // a bad amount is stored as zero rather than rejected.
-                                decimal.TryParse(subReader.Value, out decimal osszeg);
+                                decimal.TryParse(subReader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal osszeg);
                                 tetelObj.Osszeg = osszeg;
                                 break;
                             case "DevOsszeg":
-                                subReader.Read();
-                                decimal.TryParse(subReader.Value, out decimal devOsszeg);
+                                if (!subReader.IsEmptyElement) subReader.Read();
+                                decimal.TryParse(subReader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal devOsszeg);
                                 tetelObj.DevOsszeg = devOsszeg;
                                 break;
                             case "DevNem":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.DevNem = subReader.Value;
                                 break;
                             case "AfaAlap":
-                                subReader.Read();
-                                decimal.TryParse(subReader.Value, out decimal afaAlap);
+                                if (!subReader.IsEmptyElement) subReader.Read();
+                                decimal.TryParse(subReader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal afaAlap);
                                 tetelObj.AfaAlap = afaAlap;
                                 break;
                             case "AfaKulcs":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.AfaKulcs = subReader.Value;
                                 break;
                             case "Partner":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Partner = subReader.Value;
                                 break;
                             case "PuAzo":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.PuAzo = subReader.Value;
                                 break;
                             // A date that fails to parse leaves the field null, so it is stored as
                             // NULL instead of a default date.
                             case "TeljDatum":
-                                subReader.Read();
-                                // DateTime.TryParse also follows the current culture, so the same
+                                if (!subReader.IsEmptyElement) subReader.Read();
+                                // DateTime.TryParse follows the current culture, so the same
                                 // file may parse differently on machines with other regional
                                 // settings.
                                 if (DateTime.TryParse(subReader.Value, out DateTime teljDatum))
                                     tetelObj.TeljDatum = teljDatum;
                                 break;
                             case "FizHatarido":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 if (DateTime.TryParse(subReader.Value, out DateTime fizHatarido))
                                     tetelObj.FizHatarido = fizHatarido;
                                 break;
                             case "Szt":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Szt = subReader.Value;
                                 break;
                             case "SztTetID":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.SztTetID = subReader.Value;
                                 break;
                             case "Rogzito":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 tetelObj.Rogzito = subReader.Value;
                                 break;
                             case "Rogzitve":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 if (DateTime.TryParse(subReader.Value, out DateTime rogzitve))
                                     tetelObj.Rogzitve = rogzitve;
                                 break;
@@ -595,24 +596,24 @@ namespace Ixnenex.Modszerek
                         switch (subReader.Name)
                         {
                             case "BizID":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 bizonylatObj.BizID = subReader.Value;
                                 break;
                             case "Naplo":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 bizonylatObj.Naplo = subReader.Value;
                                 break;
                             case "BizSzam":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 bizonylatObj.BizSzam = subReader.Value;
                                 break;
                             case "Datum":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 if (DateTime.TryParse(subReader.Value, out DateTime datum))
                                     bizonylatObj.Datum = datum;
                                 break;
                             case "Idoszak":
-                                subReader.Read();
+                                if (!subReader.IsEmptyElement) subReader.Read();
                                 bizonylatObj.Idoszak = subReader.Value;
                                 break;
                         }

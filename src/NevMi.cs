@@ -112,7 +112,7 @@ namespace Ixnenex
 
             foreach (Ixnenex.Partnevek item in chk)
             {
-                Ixnenex.Partnevek part_remove = nevek_szamla.Where(x => x.nev1 == item.nev1).FirstOrDefault();
+                Ixnenex.Partnevek part_remove = nevek_szamla.Where(x => x.nev2 == item.nev1).FirstOrDefault();
                 if (part_remove != null)
                 {
                     nevek_szamla.Remove(part_remove);
@@ -283,7 +283,7 @@ namespace Ixnenex
                         // The seller list is still in the order the query sorted it. Once the
                         // seller's first two letters sort after the ledger name's, the scan stops
                         // and no later seller is tried.
-                        if (item.nev1 != "-" && item_konyv.nev1 != "-")
+                        if (item.nev1 != "-" && item_konyv.nev1 != "-" && item.nev1.Replace("-", "").Length > 1)
                         {
                             var a = System.Text.Encoding.GetEncoding("ISO-8859-8").GetBytes(item.nev1.Replace("-", "").ToLower().Substring(0, 2));
 
@@ -302,7 +302,7 @@ namespace Ixnenex
                             {
                                 if (tagok_konyv[0].Length == 1)
                                 {
-                                    if (tagok_konyv[1].Length > 1)
+                                    if (tagok_konyv.Length > 1 && tagok_konyv[1].Length > 1)
                                     {
                                         if (item.nev1.ToLower().IndexOf(tagok_konyv[0].ToLower(), StringComparison.CurrentCultureIgnoreCase) > -1 && item.nev1.ToLower().IndexOf(tagok_konyv[1].ToLower(), StringComparison.CurrentCultureIgnoreCase) > -1)
                                         {
@@ -327,7 +327,7 @@ namespace Ixnenex
                                 {
                                     if (tagok_konyv[0].Length == 1)
                                     {
-                                        if (tagok_konyv[1].Length > 1)
+                                        if (tagok_konyv.Length > 1 && tagok_konyv[1].Length > 1)
                                         {
                                             if (item.nev1.ToLower().IndexOf(tagok_konyv[0].ToLower(), StringComparison.CurrentCultureIgnoreCase) > -1 && item.nev1.ToLower().IndexOf(tagok_konyv[1].ToLower(), StringComparison.CurrentCultureIgnoreCase) > -1)
                                             {

@@ -308,12 +308,10 @@ namespace Ixnenex
                 }
                 else
                 {
-                    // Restoring also sets this window as the application's main window and forces
-                    // a height of 675 pinned to the top of the screen.
+                    // Restoring forces a height of 675 pinned to the top of the screen.
                     this.WindowState = WindowState.Normal;
-                    Application.Current.MainWindow = this;
-                    Application.Current.MainWindow.Height = 675;
-                    Application.Current.MainWindow.Top = 0;
+                    this.Height = 675;
+                    this.Top = 0;
                 }
             };
             MinimizeButton.Click += (s, e) =>
@@ -480,7 +478,7 @@ namespace Ixnenex
             // "Vegosszeg >= 0 or Vegosszeg <= 0", which matches every non-null amount but still
             // drops rows whose header amount is NULL. Ertek is 0 when the text box is empty, so an
             // empty threshold with the filter on means ">= 0" or "<= 0".
-            var Mqueried_Vevoszlatfej = chklenyegesseg.IsChecked == true ? OperatorCmb.SelectedIndex == 0 ? "and ( a.Vegosszeg >= " + Ertek.ToString() + ")" : "and ( a.Vegosszeg <= " + Ertek.ToString() + ")" : "and ( a.Vegosszeg >= 0 or a.Vegosszeg <= 0)";
+            var Mqueried_Vevoszlatfej = chklenyegesseg.IsChecked == true ? OperatorCmb.SelectedIndex == 0 ? "and ( a.Vegosszeg >= {2})" : "and ( a.Vegosszeg <= {2})" : "and ( a.Vegosszeg >= 0 or a.Vegosszeg <= 0)";
             // Line-item rows (SzlaJel = 2) reuse the header-shaped columns: quantity goes into
             // EredetiSzlasorszam, unit into Szladatum, product name into Partner, tax rate into
             // Penznem and net HUF into VegOssz. The *Rend columns carry the parent invoice's
@@ -491,7 +489,7 @@ namespace Ixnenex
             PartnerRend = a.EladoNev, PenznemRend = a.Penznem, CASE WHEN EredetiSzlaszam is null THEN NULL ELSE EredetiSzlaszam END AS EredetiSzlaFelt, Konyveles = '' 
             FROM BeolvSzamlak a join BeolvSzamlakTetel b on a.BeolvSzamlakId = b.BeolvSzamlakId
             left join KapcsTablaMi c on a.BeolvSzamlakId = c.BeolvSzamlakId
-            where (c.sz like {0} or c.sz like {1} )" + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%").ToList();
+            where (c.sz like {0} or c.sz like {1} )" + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
             // Invoice header rows (SzlaJel = 1). The two patterns match the account number after a
             // "T " or "K " prefix anywhere in c.sz; an empty account box matches every linked row
             // that contains either prefix.
@@ -501,7 +499,7 @@ namespace Ixnenex
             Fizetesi_mod = Fiz_mod, IdoszakosElszJelzes, PenzugyiAfa, SzlasorszamRend = a.Szlasorszam, FORMAT(a.Szladatum, 'yyyy-MM-dd') as SzladatumRend, 
             PartnerRend = a.EladoNev, PenznemRend = a.Penznem, CASE WHEN EredetiSzlaszam is null THEN NULL ELSE EredetiSzlaszam END AS EredetiSzlaFelt, Konyveles = c.sz  
             FROM BeolvSzamlak a left join KapcsTablaMi c on a.BeolvSzamlakId = c.BeolvSzamlakId
-            where (c.sz like {0} or c.sz like {1} ) " + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%").ToList();
+            where (c.sz like {0} or c.sz like {1} ) " + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
             // Union removes duplicates by the row type's equality, which for a class without an
             // override is reference equality, so in practice it acts as a concatenation of the two
             // lists.
@@ -552,9 +550,8 @@ namespace Ixnenex
                 workSheet.Row(2).Height = 20;
                 workSheet.Row(2).Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
                 workSheet.Row(2).Style.Font.Bold = true;
-                // Row 1 holds the company name; this throws if the Cegneve setting is missing, and
-                // the catch below does not cover it.
-                workSheet.Cells[1, 1].Value = _context.AlapBeallitas.Where(b => b.Megnevezes == "Cegneve").FirstOrDefault().Ertek;
+                // Row 1 holds the company name; it stays empty if the Cegneve setting is missing.
+                workSheet.Cells[1, 1].Value = _context.AlapBeallitas.Where(b => b.Megnevezes == "Cegneve").FirstOrDefault()?.Ertek;
                 workSheet.Cells[2, 1].Value = "Sorszám/ÁfaKód";
                 workSheet.Cells[2, 2].Value = "SzámlaSorszám";
                 workSheet.Cells[2, 3].Value = "EredetiSzlaSorszám/Mennyiség";
@@ -833,14 +830,13 @@ namespace Ixnenex
         /// <summary>
         /// A checkbox click only persists for invoice header rows; on a line row the box is reset
         /// and the user is told to mark the invoice. The flag is toggled from the database value,
-        /// not read from the checkbox, so the row being clicked must also be the selected row for
-        /// the two to stay in step.
+        /// not read from the checkbox, for the row whose checkbox was clicked.
         /// </summary>
         private void OnChecked(object sender, RoutedEventArgs e)
         {
-            if (tetelekDataGrid.Items.Count > 0 && tetelekDataGrid.SelectedIndex > -1)
+            if (tetelekDataGrid.Items.Count > 0 && ((sender as FrameworkElement)?.DataContext is TetelekSor || tetelekDataGrid.SelectedIndex > -1))
             {
-                TetelekSor sorAdat = tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as TetelekSor;
+                TetelekSor sorAdat = (sender as FrameworkElement)?.DataContext as TetelekSor ?? tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as TetelekSor;
                 if (sorAdat != null)
                 {
                     if (sorAdat.SzlaJel == 2)

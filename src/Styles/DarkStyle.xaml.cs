@@ -64,7 +64,8 @@ namespace Ixnenex.Styles
                 // be lost.
                 cell.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(delegate { }));
 
-                comboBox.IsDropDownOpen = true;
+                if (cell.Content is ComboBox editingComboBox)
+                    editingComboBox.IsDropDownOpen = true;
             }
         }
 

@@ -277,10 +277,10 @@ namespace Ixnenex
                 string[] parts = splitcondition.Split(delimiters, StringSplitOptions.None);
                 // Splitting on "fk =" leaves " or " fragments between the codes. Those fragments
                 // are discarded, and the remaining pieces are cleaned of "or" and quotes. For
-                // example, "fk = '381' or fk = '382'" gives "381" and "382". The leading empty
-                // piece is kept, and it matches anything inside a LIKE pattern.
+                // example, "fk = '381' or fk = '382'" gives "381" and "382". Empty pieces, such
+                // as the leading one, are dropped, since they would match anything inside a LIKE pattern.
                 parts = parts.Where(val => val != " or ").ToArray();
-                parts = parts.Select(t => t.Replace("or", "").Replace("'", "").Trim()).ToArray();
+                parts = parts.Select(t => t.Replace("or", "").Replace("'", "").Trim()).Where(t => t != "").ToArray();
 
               
 
@@ -369,7 +369,7 @@ namespace Ixnenex
                     // Split the input string using the delimiters
                     string[] parts = splitcondition.Split(delimiters, StringSplitOptions.None);
                     parts = parts.Where(val => val != " or ").ToArray();
-                    parts = parts.Select(t => t.Replace("or", "").Replace("'", "").Trim()).ToArray();
+                    parts = parts.Select(t => t.Replace("or", "").Replace("'", "").Trim()).Where(t => t != "").ToArray();
 
                    
 
@@ -424,7 +424,7 @@ namespace Ixnenex
                 // min is the smallest mina over every Adatx row of the chosen account, regardless
                 // of the bank filter. It decides how many of the leading f/n/e column groups are
                 // hidden.
-                min = _context.Adatx.Where(x => x.fk == FkValasztCmb.SelectedItem.ToString()).Select(a => new { mina = a.mina }).Min(r => r.mina).Value;
+                min = _context.Adatx.Where(x => x.fk == FkValasztCmb.SelectedItem.ToString()).Select(a => new { mina = a.mina }).Min(r => r.mina) ?? min;
 
                 lblTetelszam.Content = tetelekDataGrid.Items.Count.ToString("N0") + " Tétel";
             }
@@ -499,7 +499,7 @@ namespace Ixnenex
 
                 tetelekDataGrid.ItemsSource = DataGridAdat;
 
-                min = _context.Adatx.Where(x => x.fk == FkValasztCmb.SelectedItem.ToString()).Select(a => new { mina = a.mina }).Min(r => r.mina).Value;
+                min = _context.Adatx.Where(x => x.fk == FkValasztCmb.SelectedItem.ToString()).Select(a => new { mina = a.mina }).Min(r => r.mina) ?? min;
 
 
                 // Specify the column name you want to hide
@@ -1214,7 +1214,7 @@ namespace Ixnenex
 
                     worksheet.Cells[row, 1].Value = cp.az;
                     // The "true" text comes from the CASE in the query.
-                    if (cp.chk == "true")
+                    if (string.Equals(cp.chk, "true", StringComparison.OrdinalIgnoreCase))
                     {
                         worksheet.Cells[row, 2].Value = "x";
                     }

@@ -404,8 +404,8 @@ namespace Ixnenex
 
             // The two constructor arguments select one of four queries. Both empty means all rows
             // with fl = 0. "kivetel" as the scheme means only rows whose pd is 0 or null. Any
-            // other scheme keeps rows whose sz equals it. An empty scheme with an fk joins on that
-            // fk.
+            // other scheme keeps rows whose sz equals it. An empty scheme with an fk keeps the
+            // rows of that fk.
             if (kapott_szlavaz == "" && kapott_fk == "") //Akk jön, amikor csak simán meghívjuk - a Listazemeny ablakban /Ezt nem használjuk, mert teljes tranzakcióra
             {
                 DataGridAdat = _context.Database.SqlQuery<Adatx>(@"SELECT az,fk,a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg,rel,ev,pd,aid,dt,kcs,pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, 
@@ -450,7 +450,7 @@ namespace Ixnenex
                 DataGridAdat = _context.Database.SqlQuery<Adatx>(@"SELECT az,fk,a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg,rel,ev,pd,aid,dt,kcs,pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, 
                 er, eer, aer, der, sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, 
                 e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
-                FROM Adatx a join sz b on a.fk = @p0 where fl = 0", kapott_fk).ToList();
+                FROM Adatx a where fl = 0 and a.fk = @p0", kapott_fk).ToList();
 
                 var bal = DataGridAdat.OrderBy(x => x.dt);
                 DataGridAdat = bal.ToList();
@@ -473,9 +473,12 @@ namespace Ixnenex
                           .ToList();
 
                 // min is the smallest mina across all Ad3 rows joined to Sz, not only across the
-                // rows displayed. Min throws on an empty result, and .Value throws when every mina
-                // is null.
-                min = result.Min(r => r.mina).Value;
+                // rows displayed. On an empty result min keeps its previous value, and .Value
+                // throws when every mina is null.
+                if (result.Count > 0)
+                {
+                    min = result.Min(r => r.mina).Value;
+                }
 
                 lblTetelszam.Content = tetelekDataGrid.Items.Count.ToString("N0") + " Tétel";
             }
@@ -757,7 +760,7 @@ namespace Ixnenex
                     // Only the first word of the partner name is used, as a LIKE prefix. A name
                     // starting with "%" or "_" widens the match.
                     string[] szk = sorAdat.pk.Split(' ');
-                    var bl2 = _context.Database.SqlQuery<int>(@"SELECT BeolvSzamlakId FROM [BeolvSzamlak] where EladoNev Like @p0 and Vegosszeghuf = (select Max(aer) from [Adatx] where az ='XXX')", szk[0] + "%").FirstOrDefault();
+                    var bl2 = _context.Database.SqlQuery<int>(@"SELECT BeolvSzamlakId FROM [BeolvSzamlak] where EladoNev Like @p0 and Vegosszeghuf = (select Max(aer) from [Adatx] where az = @p1)", szk[0] + "%", sorAdat.az).FirstOrDefault();
                     // SqlQuery<int>.FirstOrDefault gives 0 when no invoice matches, so 0 means not
                     // found.
                     if (bl2 == 0)
@@ -952,9 +955,9 @@ namespace Ixnenex
                 foreach (var adat in DataGridAdat)
                 {
                     worksheet.Cells[i, 1].Value = adat.az;
-                    // An "x" is written only when chk is exactly "True", the text the checkbox
-                    // binding produces.
-                    if (adat.chk == "True") { worksheet.Cells[i, 2].Value = "x"; }
+                    // An "x" is written when chk is "True" in any letter case, as produced by the
+                    // checkbox binding or the query.
+                    if (string.Equals(adat.chk, "True", StringComparison.OrdinalIgnoreCase)) { worksheet.Cells[i, 2].Value = "x"; }
                     else { worksheet.Cells[i, 2].Value = ""; }
                     worksheet.Cells[i, 3].Value = adat.dt;
                     worksheet.Cells[i, 4].Value = adat.ev;

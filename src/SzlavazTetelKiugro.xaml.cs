@@ -822,9 +822,9 @@ namespace Ixnenex
                 foreach (Adatx item in DataGridAdat)
                 {
                     ws.Cells[iRow, 1].Value = item.az;
-                    // Only the exact string "false" from the query leaves the cell blank. Any
+                    // Only the string "false", in any letter case, leaves the cell blank. Any
                     // other value is marked with "x".
-                    if (item.chk == "false") { ws.Cells[iRow, 2].Value = ""; } else { ws.Cells[iRow, 2].Value = "x"; }
+                    if (string.Equals(item.chk, "false", StringComparison.OrdinalIgnoreCase)) { ws.Cells[iRow, 2].Value = ""; } else { ws.Cells[iRow, 2].Value = "x"; }
                     ws.Cells[iRow, 3].Value = item.dt;
                     ws.Cells[iRow, 4].Value = item.ev;
                     ws.Cells[iRow, 5].Value = item.kcs;

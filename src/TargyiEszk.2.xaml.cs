@@ -142,7 +142,7 @@ namespace Ixnenex
                         oSheet.Cells["A5:B5"].Merge = true;
                         oSheet.Cells[5, 1].Value = "Munkaszám:";
                         oSheet.Cells["A5:B5"].Style.VerticalAlignment = ExcelVerticalAlignment.Center;
-                        oSheet.Cells[5, 2].Value = eszk.TeMuSzam;
+                        oSheet.Cells[5, 3].Value = eszk.TeMuSzam;
                         oSheet.Cells["C5:D5"].Style.VerticalAlignment = ExcelVerticalAlignment.Center;
                         oSheet.Cells["E5:F5"].Merge = true;
                         oSheet.Cells[5, 4].Value = "Szállító:";
@@ -204,10 +204,10 @@ namespace Ixnenex
                             oSheet.Cells[Sor1, 4].Value = rekord.TetelNev;
                             oSheet.Cells[Sor1, 5].Value = rekord.Brutto_ertek_nov;
                             oSheet.Cells[Sor1, 6].Value = rekord.Brutto_ertek_csok;
-                            // Gross balance is computed per row from that row's increase minus its
-                            // decrease, not carried over from earlier rows; for example 500,000
-                            // increase and 0 decrease gives 500,000.
-                            oSheet.Cells[Sor1, 7].Value = rekord.Brutto_ertek_nov - rekord.Brutto_ertek_csok;
+                            // Gross balance is the previous row's balance plus this row's increase
+                            // minus its decrease; for example 500,000 increase and 0 decrease on
+                            // the first row gives 500,000.
+                            oSheet.Cells[Sor1, 7].Formula = (Sor1 > 8 ? "G" + (Sor1 - 1).ToString() + "+" : "") + "E" + Sor1.ToString() + "-F" + Sor1.ToString();
                             // A zero depreciation increase is written as null so the cell stays
                             // empty instead of showing 0.
                             oSheet.Cells[Sor1, 8].Value = rekord.Ecs_nov == 0 ? null : rekord.Ecs_nov;
@@ -328,7 +328,7 @@ namespace Ixnenex
                         oSheet.Cells["A5:B5"].Merge = true;
                         oSheet.Cells[5, 1].Value = "Munkaszám:";
                         oSheet.Cells["A5:B5"].Style.VerticalAlignment = ExcelVerticalAlignment.Center;
-                        oSheet.Cells[5, 2].Value = eszk.TeMuSzam;
+                        oSheet.Cells[5, 3].Value = eszk.TeMuSzam;
                         oSheet.Cells["C5:D5"].Style.VerticalAlignment = ExcelVerticalAlignment.Center;
                         oSheet.Cells["E5:F5"].Merge = true;
                         oSheet.Cells[5, 4].Value = "Szállító:";
@@ -382,7 +382,7 @@ namespace Ixnenex
                             oSheet.Cells[Sor2, 4].Value = rekord.TetelNev;
                             oSheet.Cells[Sor2, 5].Value = rekord.Brutto_ertek_nov;
                             oSheet.Cells[Sor2, 6].Value = rekord.Brutto_ertek_csok;
-                            oSheet.Cells[Sor2, 7].Value = rekord.Brutto_ertek_nov - rekord.Brutto_ertek_csok;
+                            oSheet.Cells[Sor2, 7].Formula = (Sor2 > 8 ? "G" + (Sor2 - 1).ToString() + "+" : "") + "E" + Sor2.ToString() + "-F" + Sor2.ToString();
                             oSheet.Cells[Sor2, 8].Value = rekord.Ecs_nov == 0 ? null : rekord.Ecs_nov;
                             oSheet.Cells[Sor2, 9].Value = rekord.Ecs_csok;
                             oSheet.Cells[Sor2, 10].Value = rekord.Halm_Ecs;

@@ -208,10 +208,15 @@ namespace Ixnenex
                     }
                     catch (Exception ex)
                     {
-                        // If posting fails, the voucher is rolled back but the asset saved earlier
-                        // stays, and the method carries on to save the schedules.
+                        // If posting fails, the voucher is rolled back and its pending lines are
+                        // dropped; the asset saved earlier stays, but the schedules are not saved.
                         transaction.Rollback();
+                        foreach (var entry in _context.ChangeTracker.Entries().Where(x => x.State == EntityState.Added || (x.Entity is Bizonylat && ((Bizonylat)x.Entity).BizonylatId == ujBizID)).ToList())
+                        {
+                            entry.State = EntityState.Detached;
+                        }
                         CustomMessageBox.ShowOK("Nem tudtam könyvelni a tételt a következő miatt: " + ex.Message, "", "Értem");
+                        return;
                     }
                 }
 
@@ -358,11 +363,11 @@ namespace Ixnenex
                             // When opening depreciation is given, periods that close before the
                             // opening date get no charge, because that amount is already contained
                             // in the opening figure.
-                            if (ecs_nyito_dt.SelectedDate.Value > testdt){ ecs_ertek = 0; }
+                            if (ecs_nyito_dt.SelectedDate > testdt){ ecs_ertek = 0; }
                         }
                         if (Nyitoecs > 0)
                         {
-                            if(ecs_nyito_dt.SelectedDate.Value==testdt)
+                            if(ecs_nyito_dt.SelectedDate==testdt)
                             {
                                 int nyitonapdb = (testdt - Aktdt).Days;
                                 // In the period that closes on the opening date, the charge is the
@@ -375,7 +380,7 @@ namespace Ixnenex
                         // which absorbs rounding from the earlier periods.
                         if (testdt == dt2 && (Brutto_ert - Maradvany_ert - Convert.ToInt32(akkor_ecs)) != 0)
                         {
-                            ecs_ertek = Brutto_ert - Convert.ToInt32(akkor_ecs); 
+                            ecs_ertek = Brutto_ert - Maradvany_ert - Convert.ToInt32(akkor_ecs); 
                         }
                         napokszama_2 = napokszama_2 + napokszama_ert;
                         akkor_ecs = akkor_ecs + ecs_ertek;

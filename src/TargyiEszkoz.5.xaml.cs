@@ -95,7 +95,7 @@ namespace Ixnenex
                         {
                             // Periods closing on or before the opening-depreciation date get no
                             // charge, because the opening amount already covers them.
-                            if (ecs_nyito_dt.SelectedDate.Value >= dmax)
+                            if (ecs_nyito_dt.SelectedDate >= dmax)
                             {
                                 idoszakiEcs = 0d;
                             }
@@ -209,6 +209,11 @@ namespace Ixnenex
                 }
 
                 decimal evekSzama = decimal.Parse(evek.Text.Replace(" ", ""));
+                if (evekSzama == 0)
+                {
+                    border_sztv_evek.Stroke = new SolidColorBrush(Colors.DarkOrange);
+                    return;
+                }
                 // Rate = 100 / years, rounded to 2 decimals. For example, 3 years gives 33.33.
                 sztv_ecsszazalek.Text = decimal.Round(100m / evekSzama, 2).ToString();
             }
@@ -231,6 +236,11 @@ namespace Ixnenex
                 }
 
                 decimal evekSzama = decimal.Parse(evek.Text.Replace(" ", ""));
+                if (evekSzama == 0)
+                {
+                    border_adotv_evek.Stroke = new SolidColorBrush(Colors.DarkOrange);
+                    return;
+                }
                 // Same calculation as for the accounting rate, but it fills the tax-law rate used
                 // by Adotvszerinti_ecs.
                 ado_ecsszazalek.Text = decimal.Round(100m / evekSzama, 2).ToString();
@@ -242,6 +252,10 @@ namespace Ixnenex
             if (eszkozokDataGrid.Items.Count > 0)
             {
                 TargyiEszkS Eszk_sor = eszkozokDataGrid.SelectedItem as TargyiEszkS;
+                if (Eszk_sor == null)
+                {
+                    return;
+                }
                 if (tervDataGrid.ItemsSource == null)
                 {
                     tervDataGrid.ItemsSource = _context.TargyiEszkEcsadatok

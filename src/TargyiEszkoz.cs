@@ -29,6 +29,7 @@ namespace Ixnenex
                 // any step rolls back the voucher inserted by the earlier SaveChanges.
                 using (var ecselszamolas = _context.Database.BeginTransaction())
                 {
+                    Bizonylat rekord = null;
                     try
                     {
 
@@ -57,7 +58,7 @@ namespace Ixnenex
                             // The journal number is read from the highest stored value before this
                             // insert, so two postings running at the same time could compute the
                             // same number.
-                            Bizonylat rekord = new Bizonylat { NaploTipus = "Y", EgyediMegjeloles = 1, BizonylatSzam = sorAdat.TeBizszam, IktatoSzam = IktatoszamBeallítas() };
+                            rekord = new Bizonylat { NaploTipus = "Y", EgyediMegjeloles = 1, BizonylatSzam = sorAdat.TeBizszam, IktatoSzam = IktatoszamBeallítas() };
                             // The date picker wins when it is set; otherwise the voucher is dated
                             // on the schedule period.
                             rekord.Kelt = EcsElszdt.SelectedDate ?? e1.Datum;
@@ -140,6 +141,8 @@ namespace Ixnenex
                     catch (Exception b)
                     {
                         ecselszamolas.Rollback();
+                        if (rekord != null) _context.Entry(rekord).State = System.Data.Entity.EntityState.Detached;
+                        RollBack();
                         CustomMessageBox.ShowOK("Nem tudtam könyvelni a tételt a következő miatt: " + b.Message, "", "Értem");
                     }
                 }

@@ -79,6 +79,10 @@ namespace Ixnenex
                     }
                     if (chckrogzit.IsChecked == true)
                     {
+                        // The amount and quantity are parsed here the same way as below, so bad input
+                        // stops before any stored row is deleted.
+                        int.Parse(decimal.Parse(osszeg.Text.Replace(" ", "")).ToString());
+                        int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString());
                         // When saving, every stored row of the asset is deleted and saved first.
                         // The whole rebuilt schedule is then inserted again, not updated row by
                         // row.

@@ -86,7 +86,10 @@ namespace Ixnenex
                         if (fileInfo.Length != 333824)
                         {
                             File.Delete("Microsoft.Win32.TaskScheduler.dll");
+                            Mouse.OverrideCursor = null;
                             CustomMessageBox.ShowOK($"Probléma volt a szükséges összetevő letöltésével. Kérem értesítse a fejlesztőt.", "", "Rendben");
+                            Close();
+                            return;
                         }
                         FileInfo fileInfo2 = new FileInfo("Diszpecser.exe");
                         if (fileInfo2.Length != 12288)

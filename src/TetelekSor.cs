@@ -79,7 +79,7 @@ namespace Ixnenex
         public event PropertyChangedEventHandler PropertyChanged;
         private string _eredetiSzlasorszam; // Backing field
         private bool kimarad;
-        public bool Kimarad { get { return kimarad; } set { if (kimarad != value) { kimarad = value; OnPropertyChanged("kimarad"); } } }
+        public bool Kimarad { get { return kimarad; } set { if (kimarad != value) { kimarad = value; OnPropertyChanged("Kimarad"); } } }
         protected void OnPropertyChanged(string name)
         {
             // The local copy keeps the null check valid if the last handler unsubscribes before

@@ -196,10 +196,11 @@ namespace Ixnenex
 
                 // Lánc ellenőrzés
                 X509Chain chain = new X509Chain();
-                // The chain is built without revocation lookups, so no network check of revocation
-                // lists is made here.
-                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
+                // The chain is built with online revocation lookups, so a revoked signer
+                // certificate fails the chain check here. A revocation server that cannot be
+                // reached leaves the status unknown, which does not fail the check.
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreEndRevocationUnknown | X509VerificationFlags.IgnoreCertificateAuthorityRevocationUnknown;
 
                 if (!chain.Build(cert))
                 {

@@ -226,9 +226,9 @@ namespace Ixnenex.View
                     SaveData(fileMentes);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show("Hiba az adatbázis frissítése során: " + ex.Message);
             }
         }
         private void RichTextBox_LostFocus(object sender, RoutedEventArgs e)
@@ -270,18 +270,24 @@ namespace Ixnenex.View
         }
 
         int clickCount = 0;
+        ToggleButton lastToggleButton;
         bool csakegyszer = false;
         private RichTextBox lastFocusedRichTextBox;
         SolidColorBrush brush;
 
         /// <summary>
-        /// The counter belongs to the control, not to each button, so the true/false/null cycle
-        /// continues across different rows' Igen/Nem buttons.
+        /// The counter belongs to the control and restarts when a different button is clicked,
+        /// so each row's Igen/Nem button starts its true/false/null cycle from the beginning.
         /// </summary>
         private void ToggleButton_Click(object sender, RoutedEventArgs e)
         {
-            clickCount++;
             ToggleButton tb = (ToggleButton)sender;
+            if (tb != lastToggleButton)
+            {
+                clickCount = 0;
+                lastToggleButton = tb;
+            }
+            clickCount++;
             switch (clickCount)
             {
                 case 1:
@@ -330,7 +336,7 @@ namespace Ixnenex.View
                                 // Rows with MunkaProgId -1 hold the company data saved from the
                                 // registry, not any single work programme.
                                 File_mentes cectol = db.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion.Contains("Könyvvizsgáló Neve")).FirstOrDefault();
-                                cegnevFile.DataResponse = cectol.DataResponse;
+                                cegnevFile.DataResponse = cectol?.DataResponse;
                                 // The first two list items are taken to be the Készítette and
                                 // Készült header rows. ContainerFromIndex returns null for items
                                 // whose containers have not been generated, in which case no
@@ -341,7 +347,7 @@ namespace Ixnenex.View
                                     var textBox = FindVisualChild<TextBox>(listBoxItem);
                                     if (textBox != null)
                                     {
-                                        textBox.Text = cectol.DataResponse;
+                                        textBox.Text = cectol?.DataResponse;
                                     }
                                     var listBoxItem3 = Feladatok.ItemContainerGenerator.ContainerFromIndex(1) as ListBoxItem;
                                     var textBox2 = FindVisualChild<TextBox>(listBoxItem3);
@@ -465,9 +471,9 @@ namespace Ixnenex.View
 
         private void ApplyColorToSelectedText(Color color)
         {
-            // This finds the first RichTextBox named ValaszTrb in the visual tree, not necessarily
-            // the one that had focus.
-            var richTextBox = FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            // This uses the RichTextBox that last had focus, or the first one named ValaszTrb in
+            // the visual tree when none has had focus yet.
+            var richTextBox = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
             if (richTextBox != null)
             {
                 var selection = richTextBox.Selection;
@@ -530,11 +536,6 @@ namespace Ixnenex.View
                     try
                     {
                         ((MainWindow)Application.Current.MainWindow).KurzorWait();
-                        // Rows with Type1 "AR" are the Készítette/Készült/Ellenőrizte/Ellenőrizve
-                        // header lines. They survive the re-import and are only created again
-                        // further down when none exist.
-                        db.File_mentes.RemoveRange(db.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
-                        db.SaveChanges();
                         DataTable dtTable = new DataTable("tet");
                         dtTable.Columns.Add(new DataColumn("DataQuestion", typeof(string)));
                         dtTable.Columns.Add(new DataColumn("DataResponse", typeof(string)));
@@ -619,6 +620,10 @@ namespace Ixnenex.View
                         // rows are dropped.
                         if (dtTable.Rows.Count > 1)
                         {
+                            // Rows with Type1 "AR" are the Készítette/Készült/Ellenőrizte/Ellenőrizve
+                            // header lines. They survive the re-import and are only created again
+                            // further down when none exist.
+                            db.File_mentes.RemoveRange(db.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
                             List<File_mentes> lst = dtTable.AsEnumerable().Select(a => new File_mentes
                             {
                                 MunkaProgId = DokumentNew.Munkpid,
@@ -951,7 +956,7 @@ namespace Ixnenex.View
                 foreach (var item in eljarasok)
                 {
                     object[] parameters = { item };
-                    combinedContent.AppendLine(ExecuteProcedureByName_StringBuilder("EgyediMi", parameters).ToString());
+                    combinedContent.AppendLine(ExecuteProcedureByName_StringBuilder("EgyediMi", parameters)?.ToString());
                     // The shared clipboard buffer is emptied after each procedure so one section's
                     // text does not carry into the next.
                     DokuEljarasok.clipboardContent.Clear();
@@ -966,9 +971,9 @@ namespace Ixnenex.View
                 {
                     mutatoszamok = new object[] { "tort_ev" };
                 }
-                // This method returns null for an unknown name or a failing call, and ToString on
-                // that result throws.
-                string mtszam = ExecuteProcedureByName_StringBuilder("Mutato_szamok", mutatoszamok).ToString();
+                // This method returns null for an unknown name or a failing call, and the empty
+                // check below then stops.
+                string mtszam = ExecuteProcedureByName_StringBuilder("Mutato_szamok", mutatoszamok)?.ToString();
                 if (string.IsNullOrEmpty(mtszam)) { return; }
                 combinedContent.AppendLine(mtszam);
                 Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
@@ -1200,9 +1205,9 @@ namespace Ixnenex.View
         private RtfToDocxConverter _documentGenerator;
         public void cmdExecute(RoutedUICommand command, object par = null)
         {
-            // The command targets the first ValaszTrb found. _cmdIsRun is true only while it
-            // executes.
-            var toggleBtn = FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            // The command targets the last focused answer box, or the first ValaszTrb found.
+            // _cmdIsRun is true only while it executes.
+            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
             if (toggleBtn != null)
             {
                 _cmdIsRun = true;
@@ -1213,7 +1218,7 @@ namespace Ixnenex.View
 
         private void BoldButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
             if (toggleBtn != null)
             {
                 // The box is focused first so that the editing command acts on its selection.
@@ -1224,7 +1229,7 @@ namespace Ixnenex.View
 
         private void ItalicButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
             if (toggleBtn != null)
             {
                 toggleBtn.Focus();
@@ -1234,7 +1239,7 @@ namespace Ixnenex.View
 
         private void UnderlineButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
             if (toggleBtn != null)
             {
                 toggleBtn.Focus();

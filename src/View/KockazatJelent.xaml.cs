@@ -11,6 +11,7 @@ using System.Windows.Media;
 using Microsoft.Win32;
 using Ixnenex.Model;
 using System.Data.Entity;
+using System.Runtime.CompilerServices;
 namespace Ixnenex.View
 {
     public partial class KockazatJelent : UserControl
@@ -39,6 +40,7 @@ namespace Ixnenex.View
         private Ixnenex.ViewModel.KockazatJelentVM _viewModel;
         public bool LenyegFeletti = false;
         int clickCount = 0;
+        private readonly ConditionalWeakTable<ToggleButton, StrongBox<int>> toggleClicks = new ConditionalWeakTable<ToggleButton, StrongBox<int>>();
         /// <summary>
         /// This is a process-wide singleton created lazily. Handlers stay subscribed for the life
         /// of the application unless they unsubscribe.
@@ -113,12 +115,13 @@ namespace Ixnenex.View
         #region "ToggleButtons"
         private void ToggleButton_Click(object sender, RoutedEventArgs e)
         {
-            // A single counter is shared by every toggle button on the screen, so the state set
-            // depends on how many clicks happened before on any button, not on that button's
-            // current value. The cycle runs true, false, null and then starts over.
-            clickCount++;
+            // Each toggle button keeps its own counter, so the state set depends on how many
+            // clicks happened before on that button, not on its current value. The cycle runs
+            // true, false, null and then starts over.
             ToggleButton clickedButton = (ToggleButton)sender;
-            switch (clickCount)
+            var gombClick = toggleClicks.GetValue(clickedButton, _ => new StrongBox<int>());
+            gombClick.Value++;
+            switch (gombClick.Value)
             {
                 case 1:
                     clickedButton.IsChecked = true;
@@ -128,7 +131,7 @@ namespace Ixnenex.View
                     break;
                 case 3:
                     clickedButton.IsChecked = null;
-                    clickCount = 0;
+                    gombClick.Value = 0;
                     break;
 
             }
@@ -234,10 +237,8 @@ namespace Ixnenex.View
                 {
                     var mainWindow = (MainWindow)Application.Current.MainWindow;
                     mainWindow.KurzorWait();
-                    // Existing rows are deleted and saved before the sheet is read. If reading or
-                    // inserting fails after this point, the table stays empty.
-                    data.File_kockazat.RemoveRange(data.File_kockazat.ToList());
-                    data.SaveChanges();
+                    // Existing rows are deleted only after the sheet has been read, in the same
+                    // save that inserts the new rows.
                     DataTable tet = new DataTable("tet");
                     tet.Columns.Add(new DataColumn("Msor", typeof(string)));
                     tet.Columns.Add(new DataColumn("Mkod", typeof(string)));
@@ -253,9 +254,9 @@ namespace Ixnenex.View
                     var worksheet = package.Workbook.Worksheets.First();
                     var dimension = worksheet.Dimension;
                     // Dimension is null on a worksheet with no used cells, so an empty first sheet
-                    // fails here.
-                    var totalRows = dimension.Rows;
-                    var totalColumns = dimension.Columns;
+                    // is read as having no rows.
+                    var totalRows = dimension?.Rows ?? 0;
+                    var totalColumns = dimension?.Columns ?? 0;
                     for (int j = 1; j <= totalRows; j++)
                     {
                         // At most seven columns are read per row. If the sheet has fewer, each row
@@ -330,25 +331,26 @@ namespace Ixnenex.View
                                                    })
                                                    .ToList();
 
+                        data.File_kockazat.RemoveRange(data.File_kockazat.ToList());
                         data.File_kockazat.AddRange(munkaprogram);
                         data.SaveChanges();
+                        // This pass sets every flag to null, so the false values written at insert are
+                        // replaced and an import always leaves all flags in the third, unset state.
+                        foreach (Ixnenex.Model.File_kockazat n in data.File_kockazat.ToList())
+                        {
+                            n.Elof_csalas = null;
+                            n.Telj_csalas = null;
+                            n.Pont_csalas = null;
+                            n.Elhat_csalas = null;
+                            n.Bes_csalas = null;
+                            n.Elof_jelentos = null;
+                            n.Telj_jelentos = null;
+                            n.Pont_jelentos = null;
+                            n.Elhat_jelentos = null;
+                            n.Bes_jelentos = null;
+                        }
+                        data.SaveChanges();
                     }
-                    // This pass sets every flag to null, so the false values written at insert are
-                    // replaced and an import always leaves all flags in the third, unset state.
-                    foreach (Ixnenex.Model.File_kockazat n in data.File_kockazat.ToList())
-                    {
-                        n.Elof_csalas = null;
-                        n.Telj_csalas = null;
-                        n.Pont_csalas = null;
-                        n.Elhat_csalas = null;
-                        n.Bes_csalas = null;
-                        n.Elof_jelentos = null;
-                        n.Telj_jelentos = null;
-                        n.Pont_jelentos = null;
-                        n.Elhat_jelentos = null;
-                        n.Bes_jelentos = null;
-                    }
-                    data.SaveChanges();
                     LenyegFeletti = false;
                     // This call is not awaited, so the cursor is reset below before reloading
                     // finishes.
@@ -488,7 +490,7 @@ namespace Ixnenex.View
         }
         /// <summary>
         /// Only the description that matches the TextBox's x:Name is written. Any error, including
-        /// a row that no longer exists, is silently ignored.
+        /// a row that no longer exists, is reported to the user.
         /// </summary>
         void SaveData_2(Ixnenex.ViewModel.KockazatJelentVM.File_kockazat fileMentes, String kuldo_name)
         {
@@ -517,9 +519,9 @@ namespace Ixnenex.View
                     }
                     db.SaveChanges();
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    CustomMessageBox.ShowOK(ex.Message ?? "", "", "Rendben");
                 }
             }
         }
@@ -544,17 +546,25 @@ namespace Ixnenex.View
                 {
                     var mainWindow = (MainWindow)Application.Current.MainWindow;
                     mainWindow.KurzorWait();
-                    List<Ixnenex.ViewModel.KockazatJelentVM.File_kockazat> mainItemsList = _viewModel.MainItems.ToList();
+                    try
+                    {
+                        List<Ixnenex.ViewModel.KockazatJelentVM.File_kockazat> mainItemsList = _viewModel.MainItems.ToList();
 
 
-                    _documentGenerator = new RiskPrint(context);
-                    // The export uses the rows currently shown, so the filtered view exports only
-                    // the filtered rows. Any result containing "Hiba" is reported as the file
-                    // being open.
-                    string vissza = _documentGenerator.CreateWordDocument(saveFileDialog.FileName, mainItemsList);
-                    mainWindow.KurzorNull();
-                    if (vissza.Contains("Hiba") == false) { CustomMessageBox.ShowOK("Kész!", "", "Értem"); }
-                    else { CustomMessageBox.ShowOK("A fájl meg van nyitva.A folytatáshoz kérem, hogy zárja be ezt a fájlt.", "", "Értem"); }
+                        _documentGenerator = new RiskPrint(context);
+                        // The export uses the rows currently shown, so the filtered view exports only
+                        // the filtered rows. Any result containing "Hiba" is reported as the file
+                        // being open.
+                        string vissza = _documentGenerator.CreateWordDocument(saveFileDialog.FileName, mainItemsList);
+                        mainWindow.KurzorNull();
+                        if (vissza.Contains("Hiba") == false) { CustomMessageBox.ShowOK("Kész!", "", "Értem"); }
+                        else { CustomMessageBox.ShowOK("A fájl meg van nyitva.A folytatáshoz kérem, hogy zárja be ezt a fájlt.", "", "Értem"); }
+                    }
+                    catch (Exception ex)
+                    {
+                        mainWindow.KurzorNull();
+                        CustomMessageBox.ShowOK(ex.Message ?? "", "", "Rendben");
+                    }
 
                 }
             }

@@ -179,7 +179,7 @@ namespace Ixnenex.View
                 try
                 {
                     // Find returns null if the row has been removed; the following assignment then
-                    // throws and the empty catch drops the edit silently.
+                    // throws and the catch reports the error to the user.
                     var existingFileMentes = context.File_kockazat.Find(fileMentes.Id);
 
 
@@ -238,7 +238,10 @@ namespace Ixnenex.View
                     context.SaveChanges();
 
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    CustomMessageBox.ShowOK(ex.Message ?? "", "", "Rendben");
+                }
             }       
         }
         private void Next_Click(object sender, RoutedEventArgs e)
@@ -301,16 +304,24 @@ namespace Ixnenex.View
                 {
 
                     ((MainWindow)System.Windows.Application.Current.MainWindow).KurzorWait();
-                    // Takes a snapshot of the currently shown items, so the export follows the
-                    // materiality filter in effect.
-                    List<KockazatLenyegVM.File_kockazat> fileKockazatok = _viewModel.MainItems.ToList();
+                    try
+                    {
+                        // Takes a snapshot of the currently shown items, so the export follows the
+                        // materiality filter in effect.
+                        List<KockazatLenyegVM.File_kockazat> fileKockazatok = _viewModel.MainItems.ToList();
 
-                    _documentGenerator = new RiskPrint(context);
+                        _documentGenerator = new RiskPrint(context);
 
-                    _documentGenerator.CreateWordDocumentLenyeg(saveFileDialog.FileName, fileKockazatok);
+                        _documentGenerator.CreateWordDocumentLenyeg(saveFileDialog.FileName, fileKockazatok);
 
-                    ((MainWindow)System.Windows.Application.Current.MainWindow).KurzorNull();
-                    CustomMessageBox.ShowOK("Kész!", "", "Értem");
+                        ((MainWindow)System.Windows.Application.Current.MainWindow).KurzorNull();
+                        CustomMessageBox.ShowOK("Kész!", "", "Értem");
+                    }
+                    catch (Exception ex)
+                    {
+                        ((MainWindow)System.Windows.Application.Current.MainWindow).KurzorNull();
+                        CustomMessageBox.ShowOK(ex.Message ?? "", "", "Rendben");
+                    }
                 }
             }
         }

@@ -70,6 +70,9 @@ namespace Ixnenex.View
         private DateTime StartDate;
         private DateTime EndDate;
 
+        // Unscaled saved balance of the selected base, as loaded from the database.
+        private decimal mutatoAlapErtek;
+
         public Ixnenex.Model.ViewModel viewModel { get; set; }
 
         private RichTextBox lastFocusedRichTextBox;
@@ -253,7 +256,8 @@ namespace Ixnenex.View
                     // FirstOrDefault yields 0 when the code has no saved row for the year. "N"
                     // adds group separators, which later decimal.Parse calls accept under the same
                     // culture.
-                    MutatoSzErtek_txt.Text = context.Database.SqlQuery<decimal>("SELECT MEgyenlegE FROM MentettMerleg where MEvszam=@p0 and MMerlegkod=@p1", MainWindow.aktualYear, selectedMMerlegkod).FirstOrDefault().ToString("N");
+                    mutatoAlapErtek = context.Database.SqlQuery<decimal>("SELECT MEgyenlegE FROM MentettMerleg where MEvszam=@p0 and MMerlegkod=@p1", MainWindow.aktualYear, selectedMMerlegkod).FirstOrDefault();
+                    MutatoSzErtek_txt.Text = mutatoAlapErtek.ToString("N");
                     korrekcio_ertek_txt.Text = MutatoSzErtek_txt.Text;
 
                     // Itt mutatja a módosított lényegességet, ha van kitöltve a dátum
@@ -270,7 +274,12 @@ namespace Ixnenex.View
                         // A trailing dot is stripped and hyphens become dots, so "yyyy-MM-dd" and
                         // "yyyy.MM.dd." both match the exact format. IsValidDate uses
                         // culture-aware TryParse, which is looser than this format.
-                        EndDate = DateTime.ParseExact(datum_txt.Text.TrimEnd('.').Replace("-", "."), "yyyy.MM.dd", CultureInfo.InvariantCulture);
+                        if (!DateTime.TryParseExact(datum_txt.Text.TrimEnd('.').Replace("-", "."), "yyyy.MM.dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsedEndDate))
+                        {
+                            CustomMessageBox.ShowOK("Kérem, hogy adja meg a könyvelés utolsó dátumát.", "", "Rendben");
+                            return;
+                        }
+                        EndDate = parsedEndDate;
 
                         StartDate = new DateTime(EndDate.Year, 1, 1);
                         // Annualises a part-year figure by scaling it by 365 over the elapsed
@@ -314,9 +323,9 @@ namespace Ixnenex.View
 
                 if (!string.IsNullOrEmpty(MutatoSzErtek_txt.Text))
                 {
-                    // The displayed base is scaled again on every focus loss. Leaving the field
-                    // twice therefore applies the factor twice to the value already shown.
-                    MutatoSzErtek_txt.Text = (decimal.Parse(MutatoSzErtek_txt.Text) * (365 / diff)).ToString("N");
+                    // The unscaled saved base is scaled on every focus loss, so leaving the
+                    // field again gives the same result.
+                    MutatoSzErtek_txt.Text = (mutatoAlapErtek * (365 / diff)).ToString("N");
                     korrekcio_ertek_txt.Text = MutatoSzErtek_txt.Text;
                 }
             }
@@ -587,7 +596,7 @@ namespace Ixnenex.View
                         // is -1.
                         var file_mentes_contractor = context.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion.Contains("Könyvvizsgáló Neve")).FirstOrDefault();
 
-                        file_mentes_creator.DataResponse = file_mentes_contractor.DataResponse;
+                        file_mentes_creator.DataResponse = file_mentes_contractor?.DataResponse;
                         // Containers exist only for realised items, so the on-screen text is
                         // updated only when the first rows are currently generated. The database
                         // change happens regardless.
@@ -597,7 +606,7 @@ namespace Ixnenex.View
                             TextBox txtBox = FindVisualChild<TextBox>(item);
                             if (txtBox != null)
                             {
-                                txtBox.Text = file_mentes_contractor.DataResponse;
+                                txtBox.Text = file_mentes_contractor?.DataResponse;
                             }
                             ListBoxItem item2 = Feladatok.ItemContainerGenerator.ContainerFromIndex(1) as ListBoxItem;
                             TextBox txtBox2 = FindVisualChild<TextBox>(item2);
@@ -764,10 +773,6 @@ namespace Ixnenex.View
                     }
                     MainWindow mm = (MainWindow)Application.Current.MainWindow;
                     mm.KurzorWait();
-                    // Rows typed "AR" survive the wipe. All other rows of this work program are
-                    // deleted before any parsing, so a failed import leaves them deleted.
-                    context.File_mentes.RemoveRange(context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
-                    context.SaveChanges();
 
                     DataTable tet = new DataTable("tet");
 
@@ -781,6 +786,19 @@ namespace Ixnenex.View
                     ExcelWorksheet wsMatrix = new ExcelPackage(new FileInfo(openFileDialog.FileName)).Workbook.Worksheets.First();
 
                     ExcelAddressBase dimension = wsMatrix.Dimension;
+
+                    if (dimension == null)
+                    {
+                        mm.KurzorNull();
+                        CustomMessageBox.ShowOK("A munkalap üres.", "", "Rendben");
+                        return;
+                    }
+
+                    // Rows typed "AR" survive the wipe. All other rows of this work program are
+                    // deleted once the sheet is known to have content, so a later failure leaves
+                    // them deleted.
+                    context.File_mentes.RemoveRange(context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
+                    context.SaveChanges();
 
                     int rows = dimension.Rows;
                     int columns = dimension.Columns;
@@ -864,9 +882,9 @@ namespace Ixnenex.View
                      })
                            .ToList();
 
-                        // The four "AR" sign-off rows are added here only when a non-AR row of
-                        // this work program is found.
-                        if (context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").FirstOrDefault() != null)
+                        // The four "AR" sign-off rows are added here only when this work program
+                        // has no "AR" row yet.
+                        if (context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 == "AR").FirstOrDefault() == null)
                         {
                             List<File_mentes> arValtozasok = new List<File_mentes>()
                             {
@@ -1304,20 +1322,14 @@ Name = 'Likviditási ráta (Forgóeszközök / Rövid lejáratú kötelezettség
 ", aktYear, prevYear.ToString())
                    .FirstOrDefault());
 
-                // The quick ratio's zero check tests the numerator (current assets minus
-                // inventories), not the denominator.
+                // The quick ratio's zero check tests the denominator (short-term liabilities).
                 Ratios.Add(context.Database
                    .SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kötelezettségek)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = @p0) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = @p0) = 0 THEN NULL
         ELSE
@@ -1341,12 +1353,7 @@ SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kö
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = @p1) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = @p1) = 0 THEN NULL
         ELSE

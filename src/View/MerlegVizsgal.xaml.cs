@@ -568,12 +568,6 @@ namespace Ixnenex.View
                     }
 
                     (System.Windows.Application.Current.MainWindow as MainWindow).KurzorWait();
-                    // Rows with Type1 "AR" survive the re-import; every other row of this
-                    // programme is replaced.
-                    _adatKapcsolat.File_mentes.RemoveRange(_adatKapcsolat.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
-
-                    _adatKapcsolat.SaveChanges();
-
                     DataTable tDataTable = new DataTable("tet");
 
 
@@ -715,13 +709,16 @@ namespace Ixnenex.View
                                               Path = DokumentNew.file_Name,
                                               DataQuestion = line.Field<string>("DataQuestion").ToString().Trim(),
                                               OriginalName = line.Field<string>("Allitások").ToString().Trim(),
-                                              DataResponse = mer_sorok.Substring(0, mer_sorok.Length - 1),
+                                              DataResponse = mer_sorok.Length > 0 ? mer_sorok.Substring(0, mer_sorok.Length - 1) : "",
                                               MegjLatszik = line.Field<string>("DocType").ToString().Contains("Excel")? true: false,
                                               Type1 = line.Field<string>("Programozott").ToString().Trim()
                                           }).ToList();
 
 
 
+                        // Rows with Type1 "AR" survive the re-import; every other row of this
+                        // programme is replaced.
+                        _adatKapcsolat.File_mentes.RemoveRange(_adatKapcsolat.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.Type1 != "AR").ToList());
                         _adatKapcsolat.File_mentes.AddRange(_itemstest);
                         _adatKapcsolat.SaveChanges();
 
@@ -825,7 +822,7 @@ namespace Ixnenex.View
                     var kodok = new List<string>();
                     // The code list comes from the first File_mentes of the programme. All rows
                     // carry the same list, so any one of them will do.
-                    kodok = _file_mentes.DataResponse.Split(';').ToList();
+                    kodok = _file_mentes?.DataResponse?.Split(';').ToList() ?? new List<string>();
                     // The second join pairs each current-year balance row with the row that has
                     // the same code, type and name. Both inner joins drop risk records and lines
                     // that have no row in either year. Only MTipus "2" lines whose code is in the

@@ -140,9 +140,9 @@ namespace Ixnenex.View
                 // use the auditor's name, as "Készítette" (prepared by) and "Jóváhagyta" (approved
                 // by).
                 TableRow headerRow2 = new TableRow(
-                    CreateTableCell1("", JustificationValues.Left, columnWidth),
+                    CreateTableCell1("", JustificationValues.Left, columnWidth, MergedCellValues.Continue),
                      CreateTableCell1("Dátum: ", JustificationValues.Left, columnWidth),
-                     CreateTableCell1("Jóváhagyta: " + (!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : ""), JustificationValues.Left, columnWidth,MergedCellValues.Continue)
+                     CreateTableCell1("Jóváhagyta: " + (!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : ""), JustificationValues.Left, columnWidth)
                 ); 
 
                 // Append header and data rows
@@ -172,8 +172,8 @@ namespace Ixnenex.View
 
 
                 // These questions are matched exactly, unlike the name lookups above, so the
-                // stored text must be identical. If a row is missing, l_file is null, and reading
-                // DataResponse below throws.
+                // stored text must be identical. If a row is missing, l_file is null, and its
+                // value cell below is left empty.
                 var l_file = _context.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion == "Átfogó lényegesség értéke").FirstOrDefault();
                 var l_file2 = _context.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion == "Végrehajtási lényegesség értéke").FirstOrDefault();
                 var l_file3 = _context.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion == "E. elhanyagolható hiba értéke").FirstOrDefault();
@@ -183,19 +183,19 @@ namespace Ixnenex.View
                 // columns.
                 TableRow headerRow3 = new TableRow(
                     CreateTableCell("A pénzügyi kimutatások egészére vonatkozó lényegesség (eFt):", JustificationValues.Left, 4), // Merge first cell
-                     CreateTableCell(l_file.DataResponse, JustificationValues.Right)
+                     CreateTableCell(l_file?.DataResponse ?? "", JustificationValues.Right)
                 );
 
                 TableRow headerRow4 = new TableRow(
                     CreateTableCell("Végrehajtási lényegesség (eFt):", JustificationValues.Left, 4), // Merge first cell
-                     CreateTableCell(l_file2.DataResponse, JustificationValues.Right)
+                     CreateTableCell(l_file2?.DataResponse ?? "", JustificationValues.Right)
                 );
 
                 // Only this row sets explicit widths: 8000 + 2000 = 10000 dxa, or about 6.9
                 // inches. The rows above rely on Word's automatic sizing.
                 TableRow headerRow5 = new TableRow(
                     CreateTableCell("Elhanyagolható hiba (eFt):", JustificationValues.Left, 4, 8000)
-                , CreateTableCell(l_file3.DataResponse, JustificationValues.Right, 1, 2000)
+                , CreateTableCell(l_file3?.DataResponse ?? "", JustificationValues.Right, 1, 2000)
                 );
 
                 // Append header and data rows
@@ -422,7 +422,7 @@ namespace Ixnenex.View
             if (width > 0)
             {
                 // Dxa units are twentieths of a point, so 2000 is about 1.39 inches.
-                cellProperties.Append(new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = width.ToString() });
+                cellProperties.PrependChild(new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = width.ToString() });
             }
 
             // Set cell alignment: Vertical
@@ -435,7 +435,7 @@ namespace Ixnenex.View
             // index 0 is used rather than Append.
             cell.GetFirstChild<Paragraph>().InsertAt(paragraphProperties, 0);
 
-            cell.Append(cellProperties);
+            cell.PrependChild(cellProperties);
             return cell;
         }
 

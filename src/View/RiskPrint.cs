@@ -614,7 +614,7 @@ namespace Ixnenex.View
 
             if (width > 0)
             {
-                properties.Append(new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = width.ToString() });
+                properties.PrependChild(new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = width.ToString() });
             }
 
             // Vertical centering is always set, so short cells line up with tall description cells
@@ -627,7 +627,7 @@ namespace Ixnenex.View
             // schema, so they are inserted at index 0 rather than appended after the run.
             cell.GetFirstChild<Paragraph>().InsertAt(paragraphProperties, 0);
 
-            cell.Append(properties);
+            cell.PrependChild(properties);
             return cell;
         }
     }

@@ -135,8 +135,8 @@ internal class RtfToDocxConverter
         runPropertiestt.FontSize = new FontSize { Val = fontSize };
         runtt.Append(runPropertiestt);
 
-        // check is used without a null test, so a missing company-name record throws here.
-        runtt.Append(new Text($"A {check.DataResponse} fő tevékenységi köre a {(split != null && split.Length > 2 ? split[2] : "(A fő tevékenység kitöltendő)")}"));
+        // With no company-name record the name is left empty.
+        runtt.Append(new Text($"A {check?.DataResponse} fő tevékenységi köre a {(split != null && split.Length > 2 ? split[2] : "(A fő tevékenység kitöltendő)")}"));
         paragraphtt.Append(runtt);
         body.AppendChild(paragraphtt);
 

@@ -203,8 +203,8 @@ namespace Ixnenex.ViewModel
         /// <summary>
         /// Each save uses a new context, so Find always queries the database and never returns a
         /// copy tracked from an earlier save. If the row no longer exists, Find returns null and
-        /// the assignment throws. The catch only writes the message to the console, and the screen
-        /// is not told.
+        /// the assignment throws. The catch writes the message to the console and shows it to the
+        /// user.
         /// </summary>
         private void SaveData(File_kockazat fileMentes, string controlName, byte state)
         {
@@ -244,6 +244,7 @@ namespace Ixnenex.ViewModel
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
 
                 

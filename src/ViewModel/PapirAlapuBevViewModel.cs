@@ -100,19 +100,14 @@ Name = 'Likviditási ráta (Forgóeszközök / Rövid lejáratú kötelezettség
     END AS PreviousValue
 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // Quick ratio (Msor_f010 − Msor_k046) / Msor_r015. The zero test guards the
-                // numerator difference, not the denominator, so a zero Msor_r015 still reaches the
-                // division. Example: (1 500 000 − 500 000) / 1 000 000 = 1.0.
+                // denominator, so a zero Msor_r015 gives NULL instead of a division error.
+                // Example: (1 500 000 − 500 000) / 1 000 000 = 1.0.
                 Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kötelezettségek)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = {0}) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = {0}) = 0 THEN NULL
         ELSE
@@ -136,12 +131,7 @@ SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kö
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
               FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_f010'
-                AND MTipus = 1
-                AND MEvszam = {1}) -
-             (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
-              FROM MentettMerleg
-              WHERE MMerlegkod = 'Msor_k046'
+              WHERE MMerlegkod = 'Msor_r015'
                 AND MTipus = 1
                 AND MEvszam = {1}) = 0 THEN NULL
         ELSE

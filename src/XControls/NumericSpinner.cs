@@ -33,8 +33,7 @@ namespace Ixnenex.XControls
         private void NUDButtonUP_Click(object sender, RoutedEventArgs e)
         {
             double val;
-            // An empty box counts as 0, so Up from empty gives 1, which the TextChanged check then
-            // lifts to 9.
+            // An empty box counts as 0, so Up from empty gives the lower limit, 9.
             if (NUDTextBox.Text != "")
             {
                 val = Convert.ToDouble(NUDTextBox.Text);
@@ -49,7 +48,7 @@ namespace Ixnenex.XControls
             {
                 // Setting Text runs NUDTextBox_TextChanged before the value below is read and
                 // saved.
-                NUDTextBox.Text = Convert.ToString(val + 1);
+                NUDTextBox.Text = Convert.ToString(Math.Max(val + 1, minvalue));
             }
 
             Properties.Settings.Default.AlapBetuMeret = Convert.ToDouble(NUDTextBox.Text);
@@ -73,6 +72,10 @@ namespace Ixnenex.XControls
             if (val > minvalue)
             {
                 NUDTextBox.Text = Convert.ToString(val - 1);
+            }
+            else
+            {
+                NUDTextBox.Text = minvalue.ToString();
             }
 
             Properties.Settings.Default.AlapBetuMeret = Convert.ToDouble(NUDTextBox.Text);
@@ -116,15 +119,15 @@ namespace Ixnenex.XControls
         // numeric entries outside of the 9-16 range.
         private void NUDTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Empty text leaves val at 0, so clearing the box puts 9 in it at once.
+            // Empty text leaves val at 0; a value that further digits can still bring into range
+            // is left for the user to finish.
             double val = 0;
 
             if (NUDTextBox.Text != "")
             {
                 if (!Double.TryParse(NUDTextBox.Text, out val))
                 {
-                    // Non-numeric text goes back to the value read at construction; val stays 0,
-                    // so the check below then sets 9.
+                    // Non-numeric text goes back to the value read at construction.
                     NUDTextBox.Text = startvalue.ToString();
                 }
 
@@ -133,7 +136,7 @@ namespace Ixnenex.XControls
             if (val > maxvalue)
                 NUDTextBox.Text = maxvalue.ToString();
 
-            if (val < minvalue)
+            if (val < minvalue && val * 10 > maxvalue)
                 NUDTextBox.Text = minvalue.ToString();
             // Rewriting Text moves the caret to the start, so it is put back at the end.
             NUDTextBox.SelectionStart = NUDTextBox.Text.Length;  // Ez sorolja a kurzort az első üres hely elé

@@ -95,11 +95,9 @@ namespace Ixnenex
                 {
 
                     WindowState = WindowState.Normal;
-                    // Restoring re-points the application's MainWindow at this window before
-                    // resizing it to 675 high and moving it to the top edge.
-                    System.Windows.Application.Current.MainWindow = this;
-                    System.Windows.Application.Current.MainWindow.Height = 675;
-                    System.Windows.Application.Current.MainWindow.Top = 0;
+                    // Restoring resizes this window to 675 high and moves it to the top edge.
+                    this.Height = 675;
+                    this.Top = 0;
 
 
                 }
@@ -258,10 +256,9 @@ namespace Ixnenex
 
                 List<Partner> result = new List<Partner>();
 
-                // Buyers whose upper-cased name contains "KFT" or "E.V" are skipped; "Bt" and "Rt"
-                // have lowercase letters, so after ToUpper those two checks never exclude
-                // anything.
-                string[] wordsToCheck = { "KFT", "Bt", "E.V", "Rt" };
+                // Buyers whose upper-cased name contains "KFT" or "E.V", or the word "BT" or "RT",
+                // are skipped.
+                string[] wordsToCheck = { "KFT", "BT", "E.V", "RT" };
 
                 // Every element lookup below needs this namespace; without it Descendants and
                 // Element find nothing and the import adds no partners.
@@ -274,7 +271,7 @@ namespace Ixnenex
                 foreach (var invoice1 in doc1.Descendants(ns + "szamla"))
                 {
                     var name = invoice1.Element(ns + "vevo")?.Element(ns + "nev")?.Value.ToString().ToUpper();
-                    if (!string.IsNullOrEmpty(name) && !name.Contains(wordsToCheck[0]) && !name.Contains(wordsToCheck[1]) && !name.Contains(wordsToCheck[2]) && !name.Contains(wordsToCheck[3]))
+                    if (!string.IsNullOrEmpty(name) && !name.Contains(wordsToCheck[0]) && !System.Text.RegularExpressions.Regex.IsMatch(name, @"\b" + wordsToCheck[1] + @"\b") && !name.Contains(wordsToCheck[2]) && !System.Text.RegularExpressions.Regex.IsMatch(name, @"\b" + wordsToCheck[3] + @"\b"))
 
                     {
                         var vevonev = name.TrimStart().TrimEnd();

@@ -376,12 +376,12 @@ WITH AdatAtsorolasUnion AS (
     WHERE Cel = 1 
     GROUP BY Kfk, Kfkn
 )
-SELECT f.FokonyvId, f.Fokszam, f.Foknev, f.Tipus, f.Csoport, f.MerlegsorO, f.MerlegO, f.MerlegKod, f.Athelyezes
+SELECT f.FokonyvId, f.Fokszam, f.Foknev, f.Tipus, f.Csoport, f.MerlegsorO, f.MerlegO, f.MerlegKod, f.Athelyezes, f.CsoportMasodlagos
 INTO #TempFokonyv
 FROM Fokonyv f
 INNER JOIN Fok fk ON f.Fokszam = fk.fk
 UNION
-SELECT NULL AS FokonyvId, fk.fk AS Fokszam, fk.fkn AS Foknev, 1 AS Tipus, NULL AS Csoport, NULL AS MerlegsorO, NULL AS MerlegO, NULL AS MerlegKod, NULL AS Athelyezes
+SELECT NULL AS FokonyvId, fk.fk AS Fokszam, fk.fkn AS Foknev, 1 AS Tipus, NULL AS Csoport, NULL AS MerlegsorO, NULL AS MerlegO, NULL AS MerlegKod, NULL AS Athelyezes, NULL AS CsoportMasodlagos
 FROM Fok fk
 LEFT JOIN Fokonyv f ON fk.fk = f.Fokszam
 WHERE f.Fokszam IS NULL 
@@ -395,15 +395,16 @@ SELECT
     f.MerlegsorO, 
     f.MerlegO, 
     f.MerlegKod, 
-    f.Athelyezes
+    f.Athelyezes,
+    f.CsoportMasodlagos
 FROM AdatAtsorolasUnion a
 LEFT JOIN Fokonyv f ON a.fk = f.Fokszam
 order by f.Fokszam
 
 TRUNCATE TABLE Fokonyv
 
-INSERT INTO Fokonyv (Fokszam, Foknev, Tipus, Csoport, MerlegsorO, MerlegO, MerlegKod, Athelyezes)
-SELECT Fokszam, Foknev, Tipus, Csoport, MerlegsorO, MerlegO, MerlegKod, Athelyezes
+INSERT INTO Fokonyv (Fokszam, Foknev, Tipus, Csoport, MerlegsorO, MerlegO, MerlegKod, Athelyezes, CsoportMasodlagos)
+SELECT Fokszam, Foknev, Tipus, Csoport, MerlegsorO, MerlegO, MerlegKod, Athelyezes, CsoportMasodlagos
 FROM #TempFokonyv order by Fokszam
 
 DROP TABLE #TempFokonyv
@@ -1727,8 +1728,8 @@ DROP TABLE #TempFokonyv
                                     }
                                 }
                             }
-                            transaction.Commit();
                             _context.SaveChanges();
+                            transaction.Commit();
                         }
                         catch (Exception a)
                         {
@@ -1788,8 +1789,8 @@ DROP TABLE #TempFokonyv
                                 tmp.MerlegKod = "";
                             }
                         }
-                        transaction.Commit();
                         _context.SaveChanges();
+                        transaction.Commit();
                     }
                     catch (Exception a)
                     {
@@ -1856,8 +1857,8 @@ DROP TABLE #TempFokonyv
                                 dgrid.GetCell(tetelekDataGrid, rownumber, 4).Content = "";
                             }
                         }
-                        transaction.Commit();
                         _context.SaveChanges();
+                        transaction.Commit();
                     }
                     catch (Exception a)
                     {
@@ -1907,8 +1908,8 @@ DROP TABLE #TempFokonyv
                                 dgrid.GetCell(MasodlagosDataGrid, rownumber, 4).Content = "";
                             }
                         }
-                        transaction.Commit();
                         _context.SaveChanges();
+                        transaction.Commit();
                     }
                     catch (Exception a)
                     {
@@ -2020,10 +2021,11 @@ DROP TABLE #TempFokonyv
 
             if (saveFileDialog.ShowDialog() == true)
             {
-                // Reads only the FokonyviSzamlak entities already loaded into this context
-                // (Local), not the database table. Rows with a Torolt value are left out.
-                var result = _context.FokonyviSzamlak.Local
+                // Reads the FokonyviSzamlak rows from the database table. Rows with a Torolt
+                // value are left out.
+                var result = _context.FokonyviSzamlak
                     .Where(x => !x.Torolt.HasValue)
+                    .ToList()
                     .Select(x => new FokonyviSzamlak
                     {
                         Fokszam = x.Fokszam,

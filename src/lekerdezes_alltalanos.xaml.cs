@@ -245,11 +245,11 @@ namespace Ixnenex
         {
             if (chkCsakTart.IsChecked == true)
             {
-                tetelekDataGrid.ItemsSource = PartnerAlaplekerdezes.Where(b => string.IsNullOrEmpty(b.aza) && b.t != 0).OrderBy(x => x.az).ToList();
+                tetelekDataGrid.ItemsSource = PartnerAlaplekerdezes.Where(b => (chkNemAzonositott.IsChecked != true || string.IsNullOrEmpty(b.aza)) && b.t != 0).OrderBy(x => x.az).ToList();
             }
             if (chkCsakKov.IsChecked == true)
             {
-                tetelekDataGrid.ItemsSource = PartnerAlaplekerdezes.Where(b => string.IsNullOrEmpty(b.aza) && b.k != 0).OrderBy(x => x.az).ToList();
+                tetelekDataGrid.ItemsSource = PartnerAlaplekerdezes.Where(b => (chkNemAzonositott.IsChecked != true || string.IsNullOrEmpty(b.aza)) && b.k != 0).OrderBy(x => x.az).ToList();
             }
             if (chkCsakTart.IsChecked == false && chkCsakKov.IsChecked == false && chkNemAzonositott.IsChecked == true)
             {
@@ -294,9 +294,9 @@ namespace Ixnenex
                         this.tetelekDataGrid.ItemsSource = ExcelAdat = Alaplekerdezes.Where(b => !string.IsNullOrEmpty(b.ikt) && b.ikt.ToUpper().Contains(kereses_txt.Text.ToUpper())).ToList();
                         break;
                     case "KönyvelésiAzonosító":
-                        // Booking-ID search reads az without a null check, unlike the other
-                        // columns.
-                        this.tetelekDataGrid.ItemsSource = ExcelAdat = Alaplekerdezes.Where(b => b.az.ToUpper().StartsWith(kereses_txt.Text.ToUpper())).ToList();
+                        // Booking-ID search is a prefix match; rows with no booking ID are
+                        // skipped.
+                        this.tetelekDataGrid.ItemsSource = ExcelAdat = Alaplekerdezes.Where(b => b.az != null && b.az.ToUpper().StartsWith(kereses_txt.Text.ToUpper())).ToList();
                         break;
                     // Amounts are compared after rounding to whole units, on either side: typing
                     // 1500 finds a debit of 1499.6 or a credit of 1500.4. Text that does not parse

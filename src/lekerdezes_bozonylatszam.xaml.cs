@@ -413,11 +413,11 @@ ORDER BY b.a DESC, a.VevoSzallJelzes,a.Szladatum,a.Szlasorszam";
             chkCsakaHianyzok.IsChecked = false;
             chkStornok.IsChecked = false;
             // This clause flags a partner name mismatch (DIFFERENCE below 4), or a case where the
-            // absolute invoice total minus the booked amount exceeds 5. Only that one direction is
-            // flagged, unlike the two-sided check in OsszEgyezik.
+            // absolute invoice total and the booked amount differ by more than 5 in either
+            // direction, matching the two-sided check in OsszEgyezik.
             var hozzafuzendo_rekordlekerdezes = @" where (DIFFERENCE" +
             "(LTRIM(REPLACE(REPLACE(REPLACE(EladoNev,'\"',''),' & quot',''),'''','')),LTRIM(REPLACE" +
-           "(REPLACE(REPLACE(pk,'\"',''),'&quot',''),'''',''))) < 4) or (ABS(Vegosszeghuf) - " +
+           "(REPLACE(REPLACE(pk,'\"',''),'&quot',''),'''',''))) < 4) or ABS(ABS(Vegosszeghuf) - " +
            " b.aer) > 5 ";
 
             var _rekordlekerdezes = alaplekerdezes_text.Replace("&&", hozzafuzendo_rekordlekerdezes);

@@ -167,6 +167,7 @@ namespace Ixnenex
         }
         private void lekerdezes_click(object sender, RoutedEventArgs e)
         {
+            if (backgroundWorker.IsBusy) return;
             AdatokBetoltese();
         }
 
@@ -227,13 +228,13 @@ namespace Ixnenex
                     break;
 
                 case ("Vevők a megadott keltre"):
-                    // Unlike the date-filter case, this one has no null check on Szladatum before
-                    // taking the substring.
-                    tetelekDataGrid.ItemsSource = teljes_allomany.Where(b => b.VevoSzallJelzes == "V" && (honap_ComboBox.Text != "Mind" ? b.Szladatum.ToString().Substring(5, 2) == honap_ComboBox.Text : honapok.Contains(b.Szladatum.ToString().Substring(5, 2)))).ToList();
+                    // Like the date-filter case, this one checks Szladatum for null before taking
+                    // the substring.
+                    tetelekDataGrid.ItemsSource = teljes_allomany.Where(b => b.VevoSzallJelzes == "V" && b.Szladatum != null && (honap_ComboBox.Text != "Mind" ? b.Szladatum.ToString().Substring(5, 2) == honap_ComboBox.Text : honapok.Contains(b.Szladatum.ToString().Substring(5, 2)))).ToList();
                     break;
 
                 case ("Szállítók a megadott keltre"):
-                    tetelekDataGrid.ItemsSource = teljes_allomany.Where(b => b.VevoSzallJelzes == "S" && (honap_ComboBox.Text != "Mind" ? b.Szladatum.ToString().Substring(5, 2) == honap_ComboBox.Text : honapok.Contains(b.Szladatum.ToString().Substring(5, 2)))).ToList();
+                    tetelekDataGrid.ItemsSource = teljes_allomany.Where(b => b.VevoSzallJelzes == "S" && b.Szladatum != null && (honap_ComboBox.Text != "Mind" ? b.Szladatum.ToString().Substring(5, 2) == honap_ComboBox.Text : honapok.Contains(b.Szladatum.ToString().Substring(5, 2)))).ToList();
                     break;
             }
         }
@@ -386,14 +387,18 @@ namespace Ixnenex
                 // mid-update.
                 tetelekDataGrid.IsEnabled = false; // elkerüljük, hogy átkattintson a gridre cella váltaáskor
 
-                // Any exception inside rolls the transaction back with no message to the user. The
-                // cursor and grid are still restored after the block.
+                // Any exception inside rolls the transaction back, restores the previous label and
+                // shows the error. The cursor and grid are still restored after the block.
+                KonyvelesEllenorzes sorAdat = null;
+                BeolvSzamlak beolvszlafej = null;
+                string regiCimke = null;
                 using (var transaction = _context.Database.BeginTransaction())
                 {
                     try
                     {
-                        KonyvelesEllenorzes sorAdat = tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as KonyvelesEllenorzes;
-                        var beolvszlafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == sorAdat.BeolvSzamlakId).FirstOrDefault();
+                        sorAdat = tetelekDataGrid.Items[tetelekDataGrid.SelectedIndex] as KonyvelesEllenorzes;
+                        regiCimke = sorAdat.BizCimke;
+                        beolvszlafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == sorAdat.BeolvSzamlakId).FirstOrDefault();
 
                         // Zero-based column 19 is the "Címke" column.
                         DataGridCell celltartalom = dgrid.GetCell(tetelekDataGrid, tetelekDataGrid.SelectedIndex, 19);
@@ -419,9 +424,13 @@ namespace Ixnenex
 
                         transaction.Commit();
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         transaction.Rollback();
+                        if (sorAdat != null) sorAdat.BizCimke = regiCimke;
+                        if (beolvszlafej != null) beolvszlafej.BizCimke = _context.Entry(beolvszlafej).Property(p => p.BizCimke).OriginalValue;
+                        tetelekDataGrid.Items.Refresh();
+                        CustomMessageBox.ShowOK(ex.Message, "", "Rendben");
                     }
                 }
                 tetelekDataGrid.IsEnabled = true;
@@ -830,6 +839,7 @@ namespace Ixnenex
 
         private void Kulcsszo_lekerdezes_click(object sender, RoutedEventArgs e)
         {
+            if (backgroundWorker.IsBusy) return;
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => // Állítsa az egérmutatót homokórára, hogy tudjuk nem történt mégsem leállás.
             {
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;

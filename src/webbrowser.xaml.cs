@@ -642,11 +642,12 @@ namespace Ixnenex
                 }
 
                 // Order matters here. The -1 answers whose question the extract does not fill are
-                // read first. Then every -1 row is deleted and committed. Finally the extract rows
+                // read first. Then every -1 row is deleted. Finally the extract rows
                 // and the kept answers are added and written by a second SaveChanges. Reading
                 // after the delete would lose the kept answers.
                 using (Context context = new Context(Felvitel_Cegek.Connstring))
                 {
+                    var tran = context.Database.BeginTransaction();
                     // Átmentjük az összes FileMentes értéket
                     List<File_mentes> fileMentesek = context.Database.SqlQuery<File_mentes>(
                                             @"
@@ -679,8 +680,8 @@ namespace Ixnenex
                     List<File_mentes> cegkivonatFileMentesek = context.File_mentes
                                           .Where(x => x.MunkaProgId == -1)
                                           .ToList();
-                    // This delete is committed on its own by the next line; the inserts below
-                    // reach the database only with the later SaveChanges.
+                    // This delete is written by the next line; it is committed together with
+                    // the inserts below, after the later SaveChanges.
                     context.File_mentes.RemoveRange(cegkivonatFileMentesek);
                     context.SaveChanges();
 
@@ -769,15 +770,19 @@ namespace Ixnenex
                     // Visszarakjuk a korábban törölt FileMentes értékeket
                     foreach (File_mentes fileMentes in fileMentesek)
                     {
-                        // Only OriginalName, MunkaProgId, DataQuestion, DocType, DataResponse and
-                        // MegjLatszik are copied. Data, Ext, Path, Kelt, IgenValasz and Type1 read
-                        // above are not set on the re-added rows.
+                        // Every column read above except Id is copied to the re-added rows.
                         try
                         {
                             // Létrehozzuk az adatbázisba kerülő objektumot
                             File_mentes ins = new File_mentes
                             {
                                 OriginalName = fileMentes.OriginalName,
+                                Data = fileMentes.Data,
+                                Ext = fileMentes.Ext,
+                                Path = fileMentes.Path,
+                                Kelt = fileMentes.Kelt,
+                                IgenValasz = fileMentes.IgenValasz,
+                                Type1 = fileMentes.Type1,
                                 MunkaProgId = fileMentes.MunkaProgId,
                                 DataQuestion = fileMentes.DataQuestion,
                                 DocType = fileMentes.DocType,
@@ -794,6 +799,7 @@ namespace Ixnenex
                     }
                     // Mentés
                     context.SaveChanges();
+                    tran.Commit();
                     //csak az utolsót hagyom meg ugyfél adatból a tevkenységeknek
                     context.Database.ExecuteSqlCommand("delete FROM File_mentes where DataQuestion like '%A cég tevékenysége%' ");
 

@@ -201,15 +201,15 @@ namespace Ixnenex
                     ///Mivel ha a mezők Varchar-ban vannak akkor muszáj ezt a sotort SQL-ben csinálni mert a C#-os Where nem működött
                     string[] dup = (MainWindow.vevo_feltetel).Split(new string[] { "fk =" }, StringSplitOptions.None);
                     dup = dup.Where(val => val != " ").ToArray();
-                    dup = dup.Select(t => t.Replace("or", "").Replace("'", "").Trim()).ToArray();
+                    dup = dup.Select(t => t.Replace("or", "").Replace("'", "").Trim()).Where(t => t != "").ToArray();
 
                     string[] dup2 = (MainWindow.szallito_feltetel).Split(new string[] { "fk =" }, StringSplitOptions.None);
                     dup2 = dup2.Where(val => val != " or ").ToArray();
-                    dup2 = dup2.Select(t => t.Replace("or", "").Replace("'", "").Trim()).ToArray();
+                    dup2 = dup2.Select(t => t.Replace("or", "").Replace("'", "").Trim()).Where(t => t != "").ToArray();
 
                     string[] dup3 = (MainWindow.penztar_feltetel).Split(new string[] { "fk =" }, StringSplitOptions.None);
                     dup3 = dup3.Where(val => val != " or ").ToArray();
-                    dup3 = dup3.Select(t => t.Replace("or", "").Replace("'", "").Trim()).ToArray();
+                    dup3 = dup3.Select(t => t.Replace("or", "").Replace("'", "").Trim()).Where(t => t != "").ToArray();
 
                     string mi_filter = "";
 

@@ -238,9 +238,10 @@ namespace Ixnenex.ViewModel
                 catch (Exception ex)
                 {
                     
-                    // Failures only reach the console. The item on screen keeps its new values
-                    // even when the save does not go through.
+                    // Failures reach the console and the user. The item on screen keeps its new
+                    // values even when the save does not go through.
                     Console.WriteLine(ex.Message);
+                    System.Windows.MessageBox.Show(ex.Message);
                 }
             }
         }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using ExcelDataReader;
 using Ixnenex.Modszerek;
@@ -35,6 +37,23 @@ namespace Ixnenex.Tests
             Assert.Equal("többsoros", sorok[1].Megnevezes);
             Assert.Equal("466", sorok[1].FokonyviSzamlaszam);
             Assert.Equal("1000", sorok[1].KovetelOsszeg);
+        }
+
+        [Fact]
+        public void NavisionCsv_RowWithTooManySeparatorsDoesNotSwallowTheRowsAfterIt()
+        {
+            string fajl = Path.GetTempFileName();
+            File.WriteAllText(fajl,
+                "\"6\",\"24.01.30\",\"\",\"\",\"\",\"B-0\",\"a\",\"b\",\"311\",\"Vevők\",\"1\",\"0\"\n" +
+                "\"7\",\"24.01.31\",\"\",\"SZ01\",\"K-1\",\"B-1\",\"Árú\",\"311\",\"Vevők\",\"1000\",\"0\"\n" +
+                "\"8\",\"24.02.01\",\"\",\"SZ01\",\"K-2\",\"B-2\",\"Díj\",\"466\",\"ÁFA\",\"0\",\"1000\"\n", Encoding.GetEncoding(852));
+            object service = Activator.CreateInstance(typeof(TetelekImport).Assembly.GetType("Ixnenex.Modszerek.CsvImportService"));
+            var sorok = (List<TetelekImport>)service.GetType().GetMethod("ImportCsvFile").Invoke(service, new object[] { fajl });
+            File.Delete(fajl);
+
+            Assert.Equal(2, sorok.Count);
+            Assert.Equal("B-1", sorok[0].Bizonylatszam);
+            Assert.Equal("B-2", sorok[1].Bizonylatszam);
         }
 
         [Fact]
@@ -84,6 +103,30 @@ namespace Ixnenex.Tests
             Assert.Equal("454", tetel.Kovetel);
             Assert.Equal(2500m, tetel.Osszeg);
             Assert.Equal(new DateTime(2024, 3, 1), tetel.TeljDatum);
+        }
+
+        [Fact]
+        public void AuditXml_EmptyElementKeepsTheNextFieldAndDotAmountsReadUnderHungarianCulture()
+        {
+            var reader = XmlReader.Create(new StringReader(
+                "<Tet><BizID>B1</BizID><Szoveg/><Tartozik>161</Tartozik><Osszeg>2500.50</Osszeg></Tet>"),
+                new XmlReaderSettings { IgnoreWhitespace = true });
+            reader.MoveToContent();
+            CultureInfo eredeti = CultureInfo.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("hu-HU");
+            try
+            {
+                var tetel = (Importer.FkTetelObjektum)typeof(Importer).GetMethod("BeolvasFkTetelt", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(FormatterServices.GetUninitializedObject(typeof(Importer)), new object[] { reader });
+
+                Assert.Equal("", tetel.Szoveg);
+                Assert.Equal("161", tetel.Tartozik);
+                Assert.Equal(2500.50m, tetel.Osszeg);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = eredeti;
+            }
         }
     }
 }

@@ -1154,7 +1154,7 @@ namespace Ixnenex.View
             {
                 textRange.Save(ms, DataFormats.Rtf);
                 // The RTF is passed as UTF-8 text, and the editor's result is read back as UTF-8.
-                var editorWindow = new Window1(Encoding.UTF8.GetString(ms.ToArray()));
+                var editorWindow = new RtfSzerkeszto(Encoding.UTF8.GetString(ms.ToArray()));
                 editorWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
                 if (editorWindow.ShowDialog() == true)

@@ -10,13 +10,13 @@ namespace Ixnenex.View
     /// RTF editor for an AlapDoc answer: opens with the given RTF text and, on Rendben, hands the
     /// edited text back in ReturnedFormattedText.
     /// </summary>
-    public partial class Window1 : Window
+    public partial class RtfSzerkeszto : Window
     {
         public Ixnenex.Model.ViewModel viewModel { get; set; }
 
         public string ReturnedFormattedText { get; private set; }
 
-        public Window1(string rtf)
+        public RtfSzerkeszto(string rtf)
         {
             InitializeComponent();
             viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };

@@ -2162,8 +2162,7 @@ DROP TABLE #TempFokonyv
         }
 
         /// <summary>
-        /// Sums the assessed liability and the cash-flow amount over the selected tax rows. The
-        /// (decimal) casts throw if either field of a row is null.
+        /// Sums the assessed liability and the cash-flow amount over the selected tax rows.
         /// </summary>
         private void BevalSorokOsszege_Click(object sender, RoutedEventArgs e)
         {
@@ -2173,8 +2172,8 @@ DROP TABLE #TempFokonyv
             {
                 AdoTetel tetel = item as AdoTetel;
 
-                koteles = (koteles == null ? null : koteles) + (decimal)tetel.KotelezettsegEloiras;
-                penzforg = (penzforg == null ? null : penzforg) + (decimal)tetel.PenzforgalomBefizetes;
+                koteles += tetel.KotelezettsegEloiras;
+                penzforg += tetel.PenzforgalomBefizetes;
             }
 
             BevallasOsszeg.Text = "Köt.Összesen: " + string.Format("{0:n2}", koteles) + " | Pénzforg.Összesen: " + string.Format("{0:n2}", penzforg);

@@ -9,7 +9,7 @@ namespace Ixnenex
     /// <summary>
     /// The outbound download's checks on the invoice XML and the stored invoices.
     /// </summary>
-    public static class BrutAdoalapCherry
+    public static class KimenoSzamlaEllenorzes
     {
         /// <summary>
         /// The first of the 5-character codes in kodok (e.g. "A13.1A13.2") that the invoice XML
@@ -65,7 +65,7 @@ namespace Ixnenex
     public static class BejovoSzamlakDiv
     {
         /// <summary>The XML text from the given element on, on one line, as it is stored.</summary>
-        public static string _paramos_annotation(string xml, int elem)
+        public static string XmlEgySorban(string xml, int elem)
         {
             return XElement.Parse(xml).DescendantsAndSelf().ElementAt(elem).ToString(SaveOptions.DisableFormatting);
         }
@@ -76,7 +76,7 @@ namespace Ixnenex
         /// <summary>
         /// The currency of the invoice already stored under this number and direction, or "".
         /// </summary>
-        public static string XMLVizsgalat(Context context, string szamlaszam, string irany)
+        public static string TaroltPenznem(Context context, string szamlaszam, string irany)
         {
             string jel = irany == "INBOUND" ? "S" : "V";
             return context.BeolvSzamlak.Where(x => x.Szlasorszam == szamlaszam && x.VevoSzallJelzes == jel).Select(x => x.Penznem).FirstOrDefault() ?? "";

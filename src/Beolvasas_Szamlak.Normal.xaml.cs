@@ -546,9 +546,7 @@ namespace Ixnenex
 
                         var nevv_vd = queryreseult_leszallito.Elements().Descendants(XName.Get("supplierName", ns_az.NamespaceName));
                         // The supplier name is required; First() throws when it is missing.
-                        var rovid_le_nev = nevv_vd.First().Value;
-
-                        _beolv.EladoNev = rovid_le_nev;
+                        _beolv.EladoNev = nevv_vd.First().Value;
                     }
 
 
@@ -598,7 +596,7 @@ namespace Ixnenex
                         { _beolv.AlanyiMentesid = 3; }
                         else if (xmldoc.Root.Descendants(ns_az + "invoiceAppearance").First().Value == "EDI")
                         { _beolv.AlanyiMentesid = 4; }
-                        else if (xmldoc.Root.Descendants(ns_az + "invoiceAppearance").First().Value == "UNKOWN")
+                        else if (xmldoc.Root.Descendants(ns_az + "invoiceAppearance").First().Value == "UNKNOWN")
                         { _beolv.AlanyiMentesid = 5; }
                         else { _beolv.AlanyiMentesid = 5; }
                     }
@@ -606,20 +604,20 @@ namespace Ixnenex
 
 
                     //Állítjuk az xml fileokat.
-                    _beolv.SzamlaXml = BejovoSzamlakDiv._paramos_annotation(xmldoc.Root.ToString(), 0);
+                    _beolv.SzamlaXml = BejovoSzamlakDiv.XmlEgySorban(xmldoc.Root.ToString(), 0);
 
                     //Mindig kinyerjük a koad értékét, mert ebben határozza meg, hogy teljesítés idejéhez képest milyen kelteződátuma van az aktuális számlának
-                    string koad = BejovoSzamlakDiv._paramos_annotation(_beolv.SzamlaXml, 0);
+                    string koad = BejovoSzamlakDiv.XmlEgySorban(_beolv.SzamlaXml, 0);
 
                     // The KOAD value is stored only when the lookup returns a non-empty value. An
-                    // empty KOAD or an empty lookup result leaves KoadErtek empty. The lookup
-                    // depends on the query time, and it is called up to three times with the same
-                    // arguments.
+                    // empty KOAD or an empty lookup result leaves KoadErtek empty. The lookup only
+                    // compares the issue and delivery dates in the XML, and it is called up to three
+                    // times with the same arguments.
                     if (string.IsNullOrEmpty(koad))
                     { _beolv.KoadErtek = ""; }
-                    else if (BrutAdoalapCherry.KoadErtekLekeres(_context, koad, lekerdezes_idopont) != "" && BrutAdoalapCherry.KoadErtekLekeres(_context, koad, lekerdezes_idopont) != null)
+                    else if (KimenoSzamlaEllenorzes.KoadErtekLekeres(_context, koad, lekerdezes_idopont) != "" && KimenoSzamlaEllenorzes.KoadErtekLekeres(_context, koad, lekerdezes_idopont) != null)
                     {
-                        _beolv.KoadErtek = BrutAdoalapCherry.KoadErtekLekeres(_context, koad, lekerdezes_idopont);
+                        _beolv.KoadErtek = KimenoSzamlaEllenorzes.KoadErtekLekeres(_context, koad, lekerdezes_idopont);
                     }
                     //Ebben az esetben pedig nem alkalmazunk semmilyen KOAD-ot mert ez esetben együk a normál tempót.
                     else
@@ -627,15 +625,15 @@ namespace Ixnenex
 
 
                     //Ense Xml kezelés (NOSALESANDPURCHASE esetén)
-                    if (BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == null && xmldoc.Root.ToString().Contains("NOSALESANDPURCHASE"))
+                    if (KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == null && xmldoc.Root.ToString().Contains("NOSALESANDPURCHASE"))
                     {
                         _beolv.EnseErtek = "A132";
                     }
-                    else if (BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A23.1A23.2"))
+                    else if (KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A23.1A23.2"))
                     { _beolv.EnseErtek = "A132"; }
-                    else if (BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == "A13.2")
+                    else if (KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == "A13.2")
                     { _beolv.EnseErtek = "A132"; }
-                    else if (BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == "A13.1")
+                    else if (KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A13.1A13.2") == "A13.1")
                     { _beolv.EnseErtek = "A131"; }
                     else
                     { _beolv.EnseErtek = "A131"; }
@@ -644,7 +642,7 @@ namespace Ixnenex
 
                     // A171 here needs both the A17.1 result and the AGRICULTURE text. The check
                     // further below sets A171 on the text alone.
-                    if (BrutAdoalapCherry.EnseVizsgalat(_context, xmldoc.Root, "A17.1") == "A17.1" && xmldoc.Root.ToString().Contains("AGRICULTURE"))
+                    if (KimenoSzamlaEllenorzes.EnseVizsgalat(_context, xmldoc.Root, "A17.1") == "A17.1" && xmldoc.Root.ToString().Contains("AGRICULTURE"))
                     {
                         _beolv.EnseErtek = "A171";
                     }
@@ -666,7 +664,7 @@ namespace Ixnenex
                     _beolv.Teljdatum = DateTime.Parse(xmldoc.Root.Descendants(ns_invoice + "invoiceDelivery").First().Value);
 
                     //Penznem ///CURRENTDOC && FOREIGNDOC XML  vizsgálat
-                    var penznem = NavAdatlekeres.XMLVizsgalat(_context, item, irany);
+                    var penznem = NavAdatlekeres.TaroltPenznem(_context, item, irany);
 
                     //invoiceAppearance lekérdezés
                     XNamespace nsiADAT = "http://schemas.nav.gov.hu/OSA/3.0/api";
@@ -690,7 +688,7 @@ namespace Ixnenex
                     { _beolv.Kuldes = 1; }
                     else { _beolv.Kuldes = 1; }
 
-                    // The currency from XMLVizsgalat wins. The invoice's currencyCode is used only
+                    // The currency from TaroltPenznem wins. The invoice's currencyCode is used only
                     // when that returns an empty string.
                     _beolv.Penznem = penznem == "" ? (queryreseult_szamlaAdatai.Elements().Descendants(ns_invoice + "currencyCode").First().Value) : penznem;
 
@@ -818,7 +816,7 @@ namespace Ixnenex
                                                     .Descendants(ns_invoice + "invoiceData")
                                                          select nm_zsK);
                             //Gépkocsi javítás miatt de kell minden tételt külön venni
-                            vegosszeg = (decimal)queryreseult_szamlaAdatai.Sum(
+                            vegosszeg = queryreseult_szamlaAdatai.Sum(
                             delegate (System.Xml.Linq.XElement x)
                             {
                                 return decimal.Parse(CsakSzamokEsPont(x.Element(ns_invoice + "invoiceNetAmount").Value));
@@ -873,7 +871,7 @@ namespace Ixnenex
                     // VAT falls back to the sum of invoiceVatAmount.
                     if (_beolv.NemAfas == 0 && afakompfeltsums == 0)
                     {
-                        afakompfeltsums = (decimal)xmldoc.Root.Descendants(XName.Get("invoiceVatAmount", ns_az.NamespaceName)).Sum(ah => decimal.Parse(CsakSzamokEsPont(ah.Value)));
+                        afakompfeltsums = xmldoc.Root.Descendants(XName.Get("invoiceVatAmount", ns_az.NamespaceName)).Sum(ah => decimal.Parse(CsakSzamokEsPont(ah.Value)));
 
                     }
 
@@ -930,8 +928,8 @@ namespace Ixnenex
 
                         string szlaszjogging = "";
                         string szlaszjogging_zar = "";
-                        // Each returned item gets the previous item's line number and value passed
-                        // back in on the next call.
+                        // The iterator is called once, with the values these locals have at this
+                        // point (both empty); the updates made to them in the loop do not reach it.
                         foreach (var item_OsaValue in OsaValueXmlBetoltes(item, irany, felhaszn.Text.Trim(), jelszotxt.Text.Trim(), adoszamtxt.Text.Trim(), alairokulcs.Text.Trim(), szlaszjogging, szlaszjogging_zar))
                         {
                             _context.BeolvSzamlakTetel.Add(item_OsaValue);
@@ -1018,7 +1016,7 @@ namespace Ixnenex
                         decimal vat_multiplier_x = 1.0M + vat_rate_for_calculations_x;
                         
                         // Check if total amount is consistent with VAT included
-                        decimal total_with_interpreted_as_brutto_x = (vegosszegszamolt_eredeti / vat_multiplier_x) + Math.Abs((decimal)(afakompfeltsums ?? 0));
+                        decimal total_with_interpreted_as_brutto_x = (vegosszegszamolt_eredeti / vat_multiplier_x) + Math.Abs(afakompfeltsums ?? 0);
                         // The amounts are treated as VAT-inclusive when the original total divided
                         // by the multiplier, plus the absolute VAT, matches the computed total
                         // within 0.01. Example: 1270 / 1.27 + 270 = 1270.
@@ -1082,10 +1080,10 @@ namespace Ixnenex
 
                         
                         if (applicationsettings.Instance.AfaWindow_voltNyitva == true)
-                            { BrutAdoalapCherry.AfakulcsFrissit(_context, _beolv); }
-                        // The row-splitting step runs after SaveChanges, because it works on the
-                        // invoice already stored.
-                        BrutAdoalapCherry.vess_Szamlasor_haTobb(_context, _beolv.Szlasorszam);
+                            { KimenoSzamlaEllenorzes.AfakulcsFrissit(_context, _beolv); }
+                        // Older rows stored under the same invoice number are deleted with their
+                        // lines; only the newest (just saved) row stays.
+                        KimenoSzamlaEllenorzes.vess_Szamlasor_haTobb(_context, _beolv.Szlasorszam);
 
                         // The newest invoice row with no group value gets the current group value
                         // and is saved straight away.

@@ -184,9 +184,9 @@ namespace Ixnenex
 
                 //Eladó adatok
                 string[] eladoadoszam = TetelTorzs.EladoAdoszama.Split(']');
-                asz_valt = eladoadoszam[0].ToString();
-                k_asz_valt = eladoadoszam[1].ToString(); ;
-                csop_asz = eladoadoszam[2].ToString();
+                asz_valt = eladoadoszam[0];
+                k_asz_valt = eladoadoszam[1]; ;
+                csop_asz = eladoadoszam[2];
                 if (TetelTorzs.VevoSzallJelzes == "V")
                 {
                     var partnerbeolvasas = _context.AlapBeallitas.Where(x => x.Megnevezes == "Prop6").FirstOrDefault();
@@ -312,7 +312,7 @@ namespace Ixnenex
                 // Számviteli telj
                 if (!string.IsNullOrEmpty(TetelTorzs.SzamviteliTelj))
                 {
-                    DateSzamvTelj.Content = TetelTorzs.SzamviteliTelj.ToString().Replace(" ", "").Substring(2, 8);
+                    DateSzamvTelj.Content = TetelTorzs.SzamviteliTelj.Replace(" ", "").Substring(2, 8);
                 }
                 DevNem.Content = TetelTorzs.Penznem;
 
@@ -324,11 +324,11 @@ namespace Ixnenex
 
                 if (!string.IsNullOrEmpty(TetelTorzs.Teljidoszaktol))
                 {
-                    szla_teljidoszak.Content = TetelTorzs.Teljidoszaktol.ToString();
+                    szla_teljidoszak.Content = TetelTorzs.Teljidoszaktol;
                 }
                 if (!string.IsNullOrEmpty(TetelTorzs.Teljidoszakig))
                 {
-                    szla_teljidoszak.Content += "-" + TetelTorzs.Teljidoszakig.ToString();
+                    szla_teljidoszak.Content += "-" + TetelTorzs.Teljidoszakig;
                 }
 
                 // Tételek feltöltése

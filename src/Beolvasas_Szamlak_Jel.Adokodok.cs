@@ -109,7 +109,7 @@ namespace Ixnenex {
             // Prop7 is set to '1' before any item is examined, even when no item ends up changed.
             _context.Database.ExecuteSqlCommand("UPDATE AlapBeallitas SET Ertek = '1' WHERE Megnevezes = 'Prop7'",
                 Array.Empty<object>());
-            Ixnenex.Model.BeolvSzamlakTetel b, n8, n9, n10, n11;
+            Ixnenex.Model.BeolvSzamlakTetel b;
             decimal? n1, n2;
             decimal num;
             // Only entities already loaded into the context (Local) take part. The product-name
@@ -135,7 +135,6 @@ namespace Ixnenex {
                 // tax 270 become net 1270 and tax 0. If either value is null, net becomes null,
                 // but the tax is still set to 0.
                 if (item.AdoKod == "Y5") {
-                    n8 = b;
                     n1 = b.Nettoar;
                     n2 = b.Adoertek;
                     decimal? arruf;
@@ -145,8 +144,7 @@ namespace Ixnenex {
                     } else
                         arruf = new decimal?();
 
-                    n8.Nettoar = arruf;
-                    n9 = b;
+                    b.Nettoar = arruf;
                     n2 = b.Nettoarhuf;
                     n1 = b.Adoertekhuf;
                     decimal? arhuf;
@@ -156,13 +154,9 @@ namespace Ixnenex {
                     } else
                         arhuf = new decimal?();
 
-                    n9.Nettoarhuf = arhuf;
-                    n10 = b;
-                    num = 0.0M;
-                    n10.Adoertek = new decimal?(num);
-                    n11 = b;
-                    num = 0.0M;
-                    n11.Adoertekhuf = new decimal?(num);
+                    b.Nettoarhuf = arhuf;
+                    b.Adoertek = 0.0M;
+                    b.Adoertekhuf = 0.0M;
                 }
 
                 // M1 keeps 10% of each amount, rounded to 2 decimals. Example: 1234.56 becomes

@@ -140,7 +140,11 @@ namespace Ixnenex
             _context.SaveChanges();
         }
 
-        /// <summary>Lines of the sales journal get their tax codes from the knowledge base.</summary>
+        /// <summary>
+        /// Every loaded line that has no tax code gets one from the knowledge base. The timestamp
+        /// (null) and the journal type ("V") only limit the supplier P2 reverse-charge rows, and
+        /// with "V" none are built.
+        /// </summary>
         private void tax_conformit_bejovoosfak()
         {
             AdokodokAutomatikusKitoltese(null, "V");

@@ -56,8 +56,8 @@ namespace Ixnenex
 
 
             string lekertNev = (from m in _context.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes  where DataQuestion ='CsoportosÁfaSajátNév'") select m).FirstOrDefault();
-            // An empty stored name means no filtering by name. The user must confirm before all
-            // inbound invoices are queried.
+            // An empty stored name means no filtering by name. The user must confirm before the
+            // invoices are queried.
             if (String.IsNullOrEmpty(lekertNev))
             {
                 lekertNev = null;
@@ -277,8 +277,9 @@ namespace Ixnenex
 
 
 
-            // VAT codes are filled in only for invoices stored in this run. They are identified by
-            // the shared query timestamp.
+            // Tax codes are filled in for every loaded line that has none. The shared query
+            // timestamp and the journal type only limit which supplier P2 lines get reverse-charge
+            // rows.
             await Task.Factory.StartNew(() => { AdokodokAutomatikusKitoltese(lekerdezes_idopont, naplo); });
 
             if (Info_1.Text == "Még egy kis türelmet az áfa összeállításához ...") { Info_1.Text = ""; }

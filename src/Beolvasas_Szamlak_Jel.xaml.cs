@@ -133,7 +133,7 @@ namespace Ixnenex
                         }
                         System.IO.File.WriteAllText(
                             System.IO.Path.Combine(folderPath, "Ixnenex", filename),
-                            xmldata.ToString()
+                            xmldata
                         );
                     }
                     // The invoice is wrapped in a "results" element so that Descendants below also
@@ -155,7 +155,7 @@ namespace Ixnenex
                     // These values are read once for the whole document. For batch invoices every
                     // stored head therefore gets the first invoice number and issue date found.
                     XElement invoiceNum = doc.Descendants(ns + "invoiceNumber").FirstOrDefault();
-                    XElement amount = doc.Descendants(ns + "invoiceIssueDate").FirstOrDefault();
+                    XElement szamlaKelte = doc.Descendants(ns + "invoiceIssueDate").FirstOrDefault();
                     // "V" is the default direction and "S" is used only for INBOUND. Elsewhere "S"
                     // means the partner data comes from the supplier side, and every other
                     // direction reads the customer side.
@@ -972,7 +972,7 @@ namespace Ixnenex
                                     : invoiceNum.Value.Substring(0, 30);
                             // DateTime.Parse uses the current culture. ISO dates such as
                             // 2024-01-31 parse under the common cultures.
-                            Szamlak.Szladatum = DateTime.Parse(amount.Value);
+                            Szamlak.Szladatum = DateTime.Parse(szamlaKelte.Value);
                             Szamlak.EredetiSzlaszam = elemek
                                 .Element(ns + "invoice")
                                 .Element(ns + "invoiceReference")

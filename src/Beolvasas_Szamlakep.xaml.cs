@@ -188,9 +188,9 @@ namespace Ixnenex
                 // first part is the tax number, and an empty third part selects the tax-number
                 // partner lookup below.
                 string[] split1 = TetelTorzs.EladoAdoszama.Split(']');
-                asz_valt = split1[0].ToString();
-                string male = split1[1].ToString();
-                string female = split1[2].ToString();
+                asz_valt = split1[0];
+                string k_asz_valt = split1[1];
+                string csop_asz = split1[2];
 
                 // "V" marks an outgoing invoice: our own company is the seller, and the imported
                 // party named in EladoNev is printed as the buyer. Otherwise the roles stay as
@@ -215,21 +215,21 @@ namespace Ixnenex
                     // a tax number exists and the third part is empty; otherwise it is matched by
                     // exact name. asz_valt must be at least 8 characters long, or Substring
                     // throws.
-                    if (asz_valt != "" && string.IsNullOrEmpty(female))
+                    if (asz_valt != "" && string.IsNullOrEmpty(csop_asz))
                     {
                         // This branch queries the database, as the incoming branch below does.
-                        var lista = _context.Partner.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
-                        if (lista != null) vevo_cim_mezo = lista.Iranyitoszam + " " + lista.Helyiseg + ", " + lista.Cim;
+                        var partner = _context.Partner.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
+                        if (partner != null) vevo_cim_mezo = partner.Iranyitoszam + " " + partner.Helyiseg + ", " + partner.Cim;
                     }
                     else
                     {
-                        var lista = (_context.Partner.Where(x => x.PartnerNev == TetelTorzs.EladoNev && x.Torolt != true)).FirstOrDefault();
-                        if (lista != null) vevo_cim_mezo = lista.Iranyitoszam + " " + lista.Helyiseg + ", " + lista.Cim;
+                        var partner = (_context.Partner.Where(x => x.PartnerNev == TetelTorzs.EladoNev && x.Torolt != true)).FirstOrDefault();
+                        if (partner != null) vevo_cim_mezo = partner.Iranyitoszam + " " + partner.Helyiseg + ", " + partner.Cim;
                     }
 
                     // Splits the same field again, so the same rule about three parts applies. The
-                    // second and third parts are joined with a space to form the group tax number
-                    // shown as KozAsz.
+                    // second and third parts (community VAT number and group tax number) are joined
+                    // with a space and shown as KozAsz.
                     string[] split_bch = TetelTorzs.EladoAdoszama.Split(']');
                     vevo_asz_mezo = split_bch[0];
                     kozosasz_mezo = split_bch[1] + " " + split_bch[2];
@@ -239,15 +239,15 @@ namespace Ixnenex
                 {
                     bank_mezo = TetelTorzs.EladoBankszamla;
                     elado_mezo = "Eladó: " + TetelTorzs.EladoNev;
-                    if (asz_valt != "" && string.IsNullOrEmpty(female))
+                    if (asz_valt != "" && string.IsNullOrEmpty(csop_asz))
                     {
-                        var lista = _context.Partner.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
-                        if (lista != null) elado_cim_mezo = lista.Iranyitoszam + " " + lista.Helyiseg + ", " + lista.Cim;
+                        var partner = _context.Partner.Where(x => (x.Adoszam.Length > 7 && x.Adoszam.Substring(0, 8) == asz_valt.Substring(0, 8) && x.Torolt != true)).FirstOrDefault();
+                        if (partner != null) elado_cim_mezo = partner.Iranyitoszam + " " + partner.Helyiseg + ", " + partner.Cim;
                     }
                     else
                     {
-                        var lista = (_context.Partner.Where(x => x.PartnerNev == TetelTorzs.EladoNev && x.Torolt != true)).FirstOrDefault();
-                        if (lista != null) elado_cim_mezo = lista.Iranyitoszam + " " + lista.Helyiseg + ", " + lista.Cim;
+                        var partner = (_context.Partner.Where(x => x.PartnerNev == TetelTorzs.EladoNev && x.Torolt != true)).FirstOrDefault();
+                        if (partner != null) elado_cim_mezo = partner.Iranyitoszam + " " + partner.Helyiseg + ", " + partner.Cim;
                     }
 
                     string[] split_bch = TetelTorzs.EladoAdoszama.Split(']');

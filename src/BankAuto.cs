@@ -279,8 +279,7 @@ namespace Ixnenex
 
         private AfaBevallasSorok AfaBevSorKikeresese(string sorszam)
         {
-            AfaBevallasSorok afabevsorok = _context.AfaBevallasSorok.Where(x => x.Sorszam == sorszam).FirstOrDefault();
-            return afabevsorok;
+            return _context.AfaBevallasSorok.Where(x => x.Sorszam == sorszam).FirstOrDefault();
         }
 
         private int FokonyviSzamIdKikereses(string fkszlasz)

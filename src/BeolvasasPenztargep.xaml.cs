@@ -418,8 +418,9 @@ namespace Ixnenex
                 case 0x0046: //WM_WINDOWPOSCHANGING
                     {
                         WINDOWPOS wp = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                        // When the move flag is set, the message is left to default handling.
-                        if ((wp.flags & 0x0002) != 0)
+                        // When SWP_NOMOVE is set (the window is not being moved), the message is left
+                        // to default handling.
+                        if ((wp.flags & (int)SWP.NOMOVE) != 0)
                         {
                             return IntPtr.Zero; //SWP_NOMOVE
                         }

@@ -169,7 +169,7 @@ namespace Ixnenex
             txt_devnem = new TextBox { Width = 50, Margin = new Thickness(4) };
             egyenleg = new TextBox { Width = 120, Margin = new Thickness(4) };
             Tortenet = new XControls.ToggleButton { Content = "Történet", Margin = new Thickness(4) };
-            Tortenet.Click += ToggleButton_MouseLeftButtonDown;
+            Tortenet.Click += Tortenet_Click;
             segitoPanel.Children.Add(BankBeolvasasa);
             segitoPanel.Children.Add(chk_napikivonat);
             segitoPanel.Children.Add(chk_datumfigyeles);
@@ -291,7 +291,7 @@ namespace Ixnenex
             tartoziktkjel = new TextBox { IsReadOnly = true };
             Tartozik_border = new System.Windows.Shapes.Rectangle { StrokeThickness = 2, Stroke = new SolidColorBrush(Colors.Transparent) };
             tartozik_ComboBox = new ComboBox { Name = "tartozik_ComboBox", IsEditable = true, Margin = new Thickness(2), DisplayMemberPath = "Fokszam", SelectedValuePath = "FokonyviSzamlakId" };
-            tartozik_ComboBox.PreviewTextInput += AfaBevSorComboBox_PreviewTextInput;
+            tartozik_ComboBox.PreviewTextInput += FokszamComboBox_PreviewTextInput;
             tartozik_ComboBox.LostFocus += LostFocus_validating;
             tartozik_ComboBox.DropDownClosed += Kijeloles;
             Grid.SetRow(Tartozik_border, 1);
@@ -308,7 +308,7 @@ namespace Ixnenex
             koveteltkjel = new TextBox { IsReadOnly = true };
             Kovetel_border = new System.Windows.Shapes.Rectangle { StrokeThickness = 2, Stroke = new SolidColorBrush(Colors.Transparent) };
             kovetel_ComboBox = new ComboBox { Name = "kovetel_ComboBox", IsEditable = true, Margin = new Thickness(2), DisplayMemberPath = "Fokszam", SelectedValuePath = "FokonyviSzamlakId" };
-            kovetel_ComboBox.PreviewTextInput += AfaBevSorComboBox_PreviewTextInput;
+            kovetel_ComboBox.PreviewTextInput += FokszamComboBox_PreviewTextInput;
             kovetel_ComboBox.LostFocus += LostFocus_validating;
             kovetel_ComboBox.DropDownClosed += Kijeloles;
             Grid.SetRow(Kovetel_border, 1);
@@ -462,29 +462,29 @@ namespace Ixnenex
             textBox.ScrollToHome();
             // LostFocus also bubbles up from the inner text box while focus stays inside the
             // ComboBox; marking is done only once focus has really left it.
-            if (!((ComboBox)sender).IsKeyboardFocusWithin)
+            if (!comboBox.IsKeyboardFocusWithin)
             {
                 // A typed text matching no item leaves SelectedIndex at -1, which gets the orange
                 // frame; a real selection clears it.
-                if (((ComboBox)sender).SelectedIndex == -1)
+                if (comboBox.SelectedIndex == -1)
                 {
                     // The switch goes by the control's Name, so the frame only changes for boxes
                     // whose Name is one of these three strings.
-                    switch (((ComboBox)sender).Name)
+                    switch (comboBox.Name)
                     {
-                        case "tartozik_ComboBox": { Tartozik_border.Stroke = (Brush)new SolidColorBrush(Colors.DarkOrange); break; }
-                        case "kovetel_ComboBox": { Kovetel_border.Stroke = (Brush)new SolidColorBrush(Colors.DarkOrange); break; }
-                        case "partvalaszt_ComboBox": { partvalaszt_border.Stroke = (Brush)new SolidColorBrush(Colors.DarkOrange); break; }
+                        case "tartozik_ComboBox": { Tartozik_border.Stroke = new SolidColorBrush(Colors.DarkOrange); break; }
+                        case "kovetel_ComboBox": { Kovetel_border.Stroke = new SolidColorBrush(Colors.DarkOrange); break; }
+                        case "partvalaszt_ComboBox": { partvalaszt_border.Stroke = new SolidColorBrush(Colors.DarkOrange); break; }
                         default: { break; }
                     }
                 }
                 else
                 {
-                    switch (((ComboBox)sender).Name)
+                    switch (comboBox.Name)
                     {
-                        case "tartozik_ComboBox": { Tartozik_border.Stroke = (Brush)new SolidColorBrush(Colors.Transparent); break; }
-                        case "kovetel_ComboBox": { Kovetel_border.Stroke = (Brush)new SolidColorBrush(Colors.Transparent); break; }
-                        case "partvalaszt_ComboBox": { partvalaszt_border.Stroke = (Brush)new SolidColorBrush(Colors.Transparent); break; }
+                        case "tartozik_ComboBox": { Tartozik_border.Stroke = new SolidColorBrush(Colors.Transparent); break; }
+                        case "kovetel_ComboBox": { Kovetel_border.Stroke = new SolidColorBrush(Colors.Transparent); break; }
+                        case "partvalaszt_ComboBox": { partvalaszt_border.Stroke = new SolidColorBrush(Colors.Transparent); break; }
                         default: { break; }
                     }
                 }
@@ -537,7 +537,7 @@ namespace Ixnenex
         /// Opening the drop-down on each typed character shows the matching items while the user
         /// types.
         /// </summary>
-        private void AfaBevSorComboBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void FokszamComboBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             var comboBox = sender as ComboBox;
             comboBox.IsDropDownOpen = true;
@@ -644,7 +644,7 @@ namespace Ixnenex
                     }
                 case "Közlemény":
                     {
-                        banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(b => b.Kozlemeny.ToUpper().ToString().Contains(kereses_txt.Text.ToUpper())).ToList();
+                        banktetelekDataGrid.ItemsSource = _context.Bank.Local.Where(b => b.Kozlemeny.ToUpper().Contains(kereses_txt.Text.ToUpper())).ToList();
                         break;
                     }
                 case "Partner Számlaszáma":
@@ -672,7 +672,7 @@ namespace Ixnenex
             // them and locks them again.
             if (!this.bekapcsolva)
             {
-                this.SorAtir.Foreground = (Brush)new SolidColorBrush(Colors.DarkOrange);
+                this.SorAtir.Foreground = new SolidColorBrush(Colors.DarkOrange);
                 this.bekapcsolva = true;
                 this.Tipus.IsReadOnly = false;
                 this.Pszala.IsReadOnly = false;

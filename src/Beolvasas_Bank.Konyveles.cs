@@ -35,7 +35,7 @@ namespace Ixnenex
                     banktetelekDataGrid.SelectedItem = sor;
                     banktetelekDataGrid.ScrollIntoView(sor);
 
-                    var bankszla_id = _context.FokonyviSzamlak.Where(x => x.Fokszam == BankszlaszamComboBox.SelectedValue.ToString()).FirstOrDefault();
+                    var bankszla = _context.FokonyviSzamlak.Where(x => x.Fokszam == BankszlaszamComboBox.SelectedValue.ToString()).FirstOrDefault();
                     int? fizeto_szla_id = null;
                     int vevo_szla = 0;
                     // The parsed id stays 0 when the setting value does not parse, and 0 means "no
@@ -84,14 +84,14 @@ namespace Ixnenex
                         Osszeg.Text = string.Format("{0:#,0}", BankAdat.Tartozik + BankAdat.Kovetel);
                         if (BankAdat.Kovetel == 0)
                         {
-                            tartozik_ComboBox.SelectedValue = bankszla_id.FokonyviSzamlakId;
+                            tartozik_ComboBox.SelectedValue = bankszla.FokonyviSzamlakId;
                             Tartozik_border.Stroke = new SolidColorBrush(Colors.Transparent);
                             kovetel_ComboBox.SelectedValue = fizeto_szla_id;
                             kovetel_ComboBox.Focus();
                         }
                         else
                         {
-                            kovetel_ComboBox.SelectedValue = bankszla_id.FokonyviSzamlakId;
+                            kovetel_ComboBox.SelectedValue = bankszla.FokonyviSzamlakId;
                             Kovetel_border.Stroke = new SolidColorBrush(Colors.Transparent);
 
                             tartozik_ComboBox.SelectedValue = fizeto_szla_id;
@@ -124,8 +124,6 @@ namespace Ixnenex
 
 
 
-                    DbSet<Bizonylat> bizonylats = _context.Bizonylat;
-                    DbSet<Tetel> tets = _context.Tetel;
                     // az egyezés a kritérium
                     System.Linq.Expressions.Expression<Func<Bizonylat, int?>> keyBizonylat = (Bizonylatok => Bizonylatok.BizonylatId);
                     System.Linq.Expressions.Expression<Func<Tetel, int?>> keyTetelEgyenleg = (Tetelek => Tetelek.BizonylatId);
@@ -133,8 +131,8 @@ namespace Ixnenex
                     // bank's ledger account dated on or before the line's date are kept, so the
                     // balance shown is the one up to that day, including other postings made on
                     // the same date.
-                    var ujq = System.Linq.Queryable.Join(bizonylats, tets, keyBizonylat, keyTetelEgyenleg, (Bizonylatok, Tetelek) => new { Bizonylatok, Tetelek });
-                    var testbond = System.Linq.Queryable.Where(ujq, par => par.Tetelek.FokszamId == bankszla_id.FokonyviSzamlakId &&
+                    var ujq = System.Linq.Queryable.Join(_context.Bizonylat, _context.Tetel, keyBizonylat, keyTetelEgyenleg, (Bizonylatok, Tetelek) => new { Bizonylatok, Tetelek });
+                    var testbond = System.Linq.Queryable.Where(ujq, par => par.Tetelek.FokszamId == bankszla.FokonyviSzamlakId &&
                                               par.Bizonylatok.Kelt <= BankAdat.Datum);
 
                     var query = System.Linq.Queryable.Select(testbond, par => new { Biztip = par.Bizonylatok.NaploTipus, szla = par.Tetelek.FokszamId, par.Tetelek.Tartozik, par.Tetelek.Kovetel }).ToList();
@@ -164,20 +162,20 @@ namespace Ixnenex
 
         private string FokonyviSzamKikereses(int fkszlaid)
         {
-            var fkLista = _context.FokonyviSzamlak.Where(x => x.FokonyviSzamlakId == fkszlaid).FirstOrDefault();
-            if (fkLista != null)
+            var fokonyviSzamla = _context.FokonyviSzamlak.Where(x => x.FokonyviSzamlakId == fkszlaid).FirstOrDefault();
+            if (fokonyviSzamla != null)
             {
-                return fkLista.Fokszam;
+                return fokonyviSzamla.Fokszam;
             }
             else return null;
         }
 
         private int FokonyviSzamIdKikereses(string fkszlasz)
         {
-            var fkLista = _context.FokonyviSzamlak.Where(x => x.Fokszam == fkszlasz && x.Torolt!=true).FirstOrDefault();
-            if (fkLista != null)
+            var fokonyviSzamla = _context.FokonyviSzamlak.Where(x => x.Fokszam == fkszlasz && x.Torolt!=true).FirstOrDefault();
+            if (fokonyviSzamla != null)
             {
-                return fkLista.FokonyviSzamlakId;
+                return fokonyviSzamla.FokonyviSzamlakId;
             }
             else return -1;
         }
@@ -194,11 +192,12 @@ namespace Ixnenex
 
         /// <summary>
         /// Each click flips between showing only unposted lines (BizonylatId == 0) and showing all
-        /// lines of the selected bank account. In both cases the lines come from the already loaded
-        /// Local set, ordered by date. The detail fields are then cleared because the previous
-        /// selection no longer applies.
+        /// lines of the selected bank account. In both cases the lines are first taken from the
+        /// already loaded Local set, then BeolvasottBankBetoltese reloads them from the database,
+        /// ordered by date. The detail fields are then cleared because the previous selection no
+        /// longer applies.
         /// </summary>
-        private void ToggleButton_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        private void Tortenet_Click(object sender, RoutedEventArgs e)
         {
             if (osszestetel_kapcsolo == false)
             {
@@ -387,11 +386,11 @@ namespace Ixnenex
                                 // This partner lookup requires Bank to equal the partner account
                                 // and Bank1 to equal the partner name, which differs from the
                                 // either-field match used when a posting is reversed.
-                                var bank = _context.Partner.Where(x => x.Bank == Pszala.Text && x.Bank1 == Pneve.Text).FirstOrDefault();
-                                if(bank!=null)
+                                var partner = _context.Partner.Where(x => x.Bank == Pszala.Text && x.Bank1 == Pneve.Text).FirstOrDefault();
+                                if(partner!=null)
                                 {
-                                    bank.Bank = "";
-                                    bank.Bank1 = "";
+                                    partner.Bank = "";
+                                    partner.Bank1 = "";
                                 }
 
                                 _context.SaveChanges();

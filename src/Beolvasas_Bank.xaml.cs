@@ -248,12 +248,11 @@ namespace Ixnenex
             // + current year digits + "-00042".
             iktatoSzamTextBox.Text = "B" + DateTime.Now.Year.ToString().Substring(2) + "-" + (int.Parse(naplofoglalt) + 1).ToString().PadLeft(5, '0');
         }
-        Model.Bank AktualisBankNeve()
+        Model.Bank AktualisBank()
         {
             // SelectedValue is null when the combo box has no item, and then no bank is returned.
             if (BankszlaszamComboBox.SelectedValue == null) return null;
             var bankfokszam = _context.Bank.Where(x => x.BankszlaSzam == BankszlaszamComboBox.SelectedValue.ToString()).FirstOrDefault();
-            if (bankfokszam == null) return null;
             return bankfokszam;
         }
         private void BeolvasottBankBetoltese()
@@ -270,10 +269,10 @@ namespace Ixnenex
             {
                 banktetelekDataGrid.ItemsSource = _context.Bank.Where(x => x.BankszlaSzam == (String)BankszlaszamComboBox.SelectedValue).OrderBy(y => y.Datum).ToList();
             }
-            // AktualisBankNeve runs a query on each call, so each of these lines queries the bank
+            // AktualisBank runs a query on each call, so each of these lines queries the bank
             // table twice.
-            bank_nev.Text = AktualisBankNeve() != null ? AktualisBankNeve().BankNeve : "";
-            txt_devnem.Text = AktualisBankNeve() != null ? AktualisBankNeve().DevizaNem : "";
+            bank_nev.Text = AktualisBank() != null ? AktualisBank().BankNeve : "";
+            txt_devnem.Text = AktualisBank() != null ? AktualisBank().DevizaNem : "";
 
             if (banktetelekDataGrid.Items.Count > 0)
             {
@@ -317,13 +316,13 @@ namespace Ixnenex
                         {
                             // FirstOrDefault gives null when the learned account no longer exists,
                             // and then no counter account is proposed.
-                            var sorted = _context.FokonyviSzamlak.Where(x => x.Fokszam == masodik_szla).FirstOrDefault();
-                            TudFokszamAzonosito = sorted != null ? (int?)sorted.FokonyviSzamlakId : null;
+                            var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == masodik_szla).FirstOrDefault();
+                            TudFokszamAzonosito = szla != null ? (int?)szla.FokonyviSzamlakId : null;
                         }
                         else
                         {
-                            var sorted = _context.FokonyviSzamlak.Where(x => x.Fokszam == elso_szla).FirstOrDefault();
-                            TudFokszamAzonosito = sorted != null ? (int?)sorted.FokonyviSzamlakId : null;
+                            var szla = _context.FokonyviSzamlak.Where(x => x.Fokszam == elso_szla).FirstOrDefault();
+                            TudFokszamAzonosito = szla != null ? (int?)szla.FokonyviSzamlakId : null;
                         }
                     }
                     // Removing all spaces and taking 10 characters assumes a culture date format

@@ -12,8 +12,7 @@ using System.Windows.Media.Imaging;
 namespace Ixnenex
 {
     /// <summary>
-    /// The title bar and the Excel export of the check windows Lefedettseg, Elemzes_KiugroSzallitok,
-    /// Lekerdezes_Egyeb, Lekerdezes_AfaBevallas, EgyebTetelek_kivalasztasa and Beolvasas_Folyoszamla.
+    /// The title bar and the Excel export shared by several windows.
     /// </summary>
     public static class AblakSeged
     {

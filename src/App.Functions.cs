@@ -10,10 +10,10 @@ namespace Ixnenex
         public static class Functions
         {
             /// <summary>
-            /// The risks saved under the given codes in the chosen company's database (ceg is its
-            /// name), each with its balance lines of year ev.
+            /// The risks saved under the given codes in the open company's database
+            /// (Felvitel_Cegek.Connstring; ceg is not used), each with its balance lines of year ev.
             /// </summary>
-            public static async Task<List<Model.File_kockazat>> GengedMentettTobbAdatok(string ceg, string ev, List<string> kodok)
+            public static async Task<List<Model.File_kockazat>> MentettKockazatokLekerese(string ceg, string ev, List<string> kodok)
             {
                 using (var context = new Context(Felvitel_Cegek.Connstring))
                 {

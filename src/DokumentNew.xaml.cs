@@ -101,7 +101,7 @@ namespace Ixnenex
         /// class is first used.
         /// </summary>
         private static string path_ceg_folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ZalsaRia",
-                                                                      Felvitel_Cegek.Connstring.ToString().Substring(Felvitel_Cegek.Connstring.ToString().IndexOf("=3") + 1, 5));
+                                                                      Felvitel_Cegek.Connstring.Substring(Felvitel_Cegek.Connstring.IndexOf("=3") + 1, 5));
         private string _tempLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZalsaRia", "temp");
 
 
@@ -205,12 +205,12 @@ namespace Ixnenex
             // the previous year, and green only when both exist.
             if (result == null || result1 == null)
             {
-                StatusTextBlock.Background = (Brush)new SolidColorBrush
+                StatusTextBlock.Background = new SolidColorBrush
                     ((Color)ColorConverter.ConvertFromString("#8D021F"));
                 return;
             }
 
-            StatusTextBlock.Background = (Brush)new SolidColorBrush
+            StatusTextBlock.Background = new SolidColorBrush
          ((Color)ColorConverter.ConvertFromString("#39FF14"));
         }
 
@@ -497,7 +497,6 @@ VALUES
                 Mouse.OverrideCursor = Cursors.Wait;
 
                 Image c = null;
-                string _tempLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZalsaRia", "temp");
                 if (!Directory.Exists(_tempLocation))
                 {
                     Directory.CreateDirectory(_tempLocation);
@@ -508,12 +507,12 @@ VALUES
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".doc" ||
                     System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".docx")
                 {
-                    _Convert = WordToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
+                    _Convert = WordToPdf(dlg.FileName, out _outputTempFilePath);
                 }
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".xls" ||
                    System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".xlsx")
                 {
-                    _Convert = ExcelToPdf(dlg.FileName.ToString(), out _outputTempFilePath);
+                    _Convert = ExcelToPdf(dlg.FileName, out _outputTempFilePath);
                 }
                 if (System.IO.Path.GetExtension(dlg.FileName).ToLower() == ".pdf")
                 {
@@ -686,14 +685,14 @@ VALUES
             dynamic item1 = ListBox_1.SelectedItem;
             string modifiedText = item1.Megnevezes;
 
-            var file_path = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
+            var fajlAdat = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
                             Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
 
             try
             {
                 using (FileStream stream = new FileStream(target_path, FileMode.Create, FileAccess.Write))
                 {
-                    stream.Write(file_path, 0, file_path.Length);
+                    stream.Write(fajlAdat, 0, fajlAdat.Length);
                 }
             }
             catch (IOException ex)
@@ -756,12 +755,12 @@ VALUES
                 }
 
 
-                var file_path = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
+                var fajlAdat = _context.Database.SqlQuery<byte[]>("SELECT Data_m FROM File_mell_mentes WHERE Path_m = @p0 AND OriginalName_m LIKE @p1",
                                 Munkpid.ToString(), modifiedText.Replace("ő", "_").Replace("ű", "_")).FirstOrDefault();
 
                 using (FileStream stream = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write))
                 {
-                    stream.Write(file_path, 0, file_path.Length);
+                    stream.Write(fajlAdat, 0, fajlAdat.Length);
                 }
 
                 System.Diagnostics.Process.Start(targetFilePath);
@@ -863,8 +862,8 @@ VALUES
         public bool WordToPdf(String _sourcePath, out string _outputTempFilePath)
         {
             // Each conversion starts its own Word instance, which is quit and released in finally.
-            Word.ApplicationClass publisher = new Word.ApplicationClass();
-            Word.Documents doccs = publisher.Documents;
+            Word.ApplicationClass wordApp = new Word.ApplicationClass();
+            Word.Documents doccs = wordApp.Documents;
             Word.Document doc = null;
             object OleSource = _sourcePath;
             object OleMissing = Type.Missing;
@@ -915,8 +914,8 @@ VALUES
                 }
                 NAR(doc);
                 NAR(doccs);
-                publisher.Quit(ref OleMissing, ref OleMissing, ref OleMissing);
-                NAR(publisher);
+                wordApp.Quit(ref OleMissing, ref OleMissing, ref OleMissing);
+                NAR(wordApp);
             }
         }
 
@@ -1254,7 +1253,7 @@ VALUES
 
                     for (int k = 1; k <= rows; k++)
                     {
-                        for (int m = 1; m <= Math.Min(5, (int)columns); m++)
+                        for (int m = 1; m <= Math.Min(5, columns); m++)
                         {
                             ExcelRange cell = worksheet.Cells[k, m];
                             targetCells_1.Add(cell);
@@ -1437,8 +1436,7 @@ VALUES
 
         private void ImageSelector_ImageSelected(object sender, ImageSelectedEventArgs e)
         {
-            byte[] imageData = e.ImageData;
-            DisplayImage(imageData);
+            DisplayImage(e.ImageData);
         }
 
         private void DisplayImage(byte[] imageData)
@@ -1622,7 +1620,7 @@ VALUES
 
             for (int k = 1; k <= rows; k++)
             {
-                for (int m = 1; m <= Math.Min(4, (int)columns); m++)
+                for (int m = 1; m <= Math.Min(4, columns); m++)
                 {
                     ExcelRange cell = worksheet.Cells[k, m];
                     targetCells_1.Add(cell);
@@ -1721,7 +1719,7 @@ VALUES
 
             for (int k = 1; k <= rows; k++)
             {
-                for (int m = 1; m <= Math.Min(3, (int)columns); m++)
+                for (int m = 1; m <= Math.Min(3, columns); m++)
                 {
                     ExcelRange cell = worksheet.Cells[k, m];
                     targetCells_1.Add(cell);
@@ -1814,7 +1812,7 @@ VALUES
 
             for (int k = 1; k <= rows; k++)
             {
-                for (int m = 1; m <= Math.Min(7, (int)columns); m++)
+                for (int m = 1; m <= Math.Min(7, columns); m++)
                 {
                     ExcelRange cell = worksheet.Cells[k, m];
                     targetCells_1.Add(cell);
@@ -1933,7 +1931,7 @@ VALUES
 
             for (int k = 1; k <= rows; k++)
             {
-                for (int m = 1; m <= Math.Min(1, (int)columns); m++)
+                for (int m = 1; m <= Math.Min(1, columns); m++)
                 {
                     ExcelRange cell = worksheet.Cells[k, m];
                     targetCells_2.Add(cell);
@@ -1959,7 +1957,7 @@ VALUES
                     num2_ = 0;
                     str_ += num3_.ToString();
                     string[] strArray = str_.Split('đ');
-                    mer_sorok = mer_sorok + strArray[0].ToString() + ";";
+                    mer_sorok = mer_sorok + strArray[0] + ";";
                     num2_ = 0;
                     str_ = "";
                     num3_ += 1;
@@ -1977,7 +1975,7 @@ VALUES
 
             for (int k = 1; k <= rows1; k++)
             {
-                for (int m = 1; m <= Math.Min(4, (int)columns1); m++)
+                for (int m = 1; m <= Math.Min(4, columns1); m++)
                 {
                     ExcelRange cell = worksheet1.Cells[k, m];
                     targetCells_1.Add(cell);

@@ -91,7 +91,6 @@ namespace Ixnenex.View
             cmbFontSize.SelectedItem = UserPreferences.BetuMeret;
 
             var colorsPropertyInfoList = typeof(Colors).GetProperties()
-                .Cast<PropertyInfo>()
                 .OrderBy(property => property.Name)
                 .Select(property => new ColorInfo(property.Name, (Color)property.GetValue(null, null)));
 
@@ -323,20 +322,20 @@ namespace Ixnenex.View
                     // edit is not stored and the check repeats on the next save.
                     if (!csakegyszer)
                     {
-                        File_mentes cegnevFile = db.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.DataQuestion.Contains("Készítette")).FirstOrDefault();
-                        if (cegnevFile == null)
+                        File_mentes keszitetteSor = db.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.DataQuestion.Contains("Készítette")).FirstOrDefault();
+                        if (keszitetteSor == null)
                         {
                             CustomMessageBox.ShowOK("Nincs a munkaprogramban Készítette sor.", "", "Rendben");
                             return;
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(cegnevFile.DataResponse))
+                            if (string.IsNullOrEmpty(keszitetteSor.DataResponse))
                             {
                                 // Rows with MunkaProgId -1 hold the company data saved from the
                                 // registry, not any single work programme.
                                 File_mentes cectol = db.File_mentes.Where(x => x.MunkaProgId == -1 && x.DataQuestion.Contains("Könyvvizsgáló Neve")).FirstOrDefault();
-                                cegnevFile.DataResponse = cectol?.DataResponse;
+                                keszitetteSor.DataResponse = cectol?.DataResponse;
                                 // The first two list items are taken to be the Készítette and
                                 // Készült header rows. ContainerFromIndex returns null for items
                                 // whose containers have not been generated, in which case no
@@ -359,9 +358,9 @@ namespace Ixnenex.View
                                         // becomes "yyyy.MM.dd".
                                         textBox2.Text = DateTime.Now.ToString().Replace(" ", "").Substring(0, 10);
                                     }
-                                    File_mentes cegnevFile2 = db.File_mentes
+                                    File_mentes keszultSor = db.File_mentes
                                         .Where(x => x.MunkaProgId == DokumentNew.Munkpid && x.DataQuestion.Contains("Készült")).FirstOrDefault();
-                                    cegnevFile2.DataResponse = DateTime.Now.ToString().Replace(" ", "").Substring(0, 10);
+                                    keszultSor.DataResponse = DateTime.Now.ToString().Replace(" ", "").Substring(0, 10);
                                 }
                             }
                         }
@@ -464,8 +463,7 @@ namespace Ixnenex.View
                 var selectedColor = (Color)ColorConverter.ConvertFromString(currentColor.HexValue);
                 brush = new SolidColorBrush(selectedColor);
 
-                var color = selectedColor;
-                ApplyColorToSelectedText(color);
+                ApplyColorToSelectedText(selectedColor);
             }
         }
 
@@ -513,9 +511,9 @@ namespace Ixnenex.View
             {
                 try
                 {
-                    // Opening with FileMode.Open requests read/write access with no sharing, so
-                    // this throws while another program holds the file. It is used only as an "is
-                    // the file open" probe before anything is deleted.
+                    // Opening with FileMode.Open requests read/write access; other processes may
+                    // still read. This throws while another program holds the file. It is used
+                    // only as an "is the file open" probe before anything is deleted.
                     using (FileStream stream = new FileStream(dialog.FileName, FileMode.Open))
                     {
                         // File
@@ -921,16 +919,16 @@ namespace Ixnenex.View
                 {
                     // In SQL LIKE, '_' matches any single character, so the accented letters of
                     // the stored question text match without spelling them out.
-                    string leltarsor = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak'").FirstOrDefault();
-                    if (string.IsNullOrEmpty(leltarsor))
+                    string idoszakSzoveg = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak'").FirstOrDefault();
+                    if (string.IsNullOrEmpty(idoszakSzoveg))
                     {
-                        leltarsor = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak (el_zetes)'").FirstOrDefault();
-                        if (leltarsor != null)
+                        idoszakSzoveg = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak (el_zetes)'").FirstOrDefault();
+                        if (idoszakSzoveg != null)
                         {
                             // The Length < 11 check applies only to the fallback "(el_zetes)"
                             // value. A value from the first query goes straight to the Substring
                             // below.
-                            if (string.IsNullOrEmpty(leltarsor) || leltarsor.Length < 11)
+                            if (string.IsNullOrEmpty(idoszakSzoveg) || idoszakSzoveg.Length < 11)
                             {
                                 CustomMessageBox.ShowOK("Nem tudom megállapítani a figyelembevehető időszak végét.", "", "Rendben");
                                 return;
@@ -942,7 +940,7 @@ namespace Ixnenex.View
                             return;
                         }
                     }
-                    datum_feltetel = leltarsor.Replace(" ", "");
+                    datum_feltetel = idoszakSzoveg.Replace(" ", "");
                     datum_feltetel = datum_feltetel.Replace(".-", "-");
                     // After spaces are removed and ".-" becomes "-", a range
                     // "yyyy.MM.dd.-yyyy.MM.dd." reads "yyyy.MM.dd-yyyy.MM.dd.". The 10 characters
@@ -1096,13 +1094,13 @@ namespace Ixnenex.View
             egyedi_hivas = true;
             using (Context db = new Context(Felvitel_Cegek.Connstring))
             {
-                string leltarsor = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak'").FirstOrDefault();
-                if (string.IsNullOrEmpty(leltarsor))
+                string idoszakSzoveg = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak'").FirstOrDefault();
+                if (string.IsNullOrEmpty(idoszakSzoveg))
                 {
-                    leltarsor = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak (el_zetes)'").FirstOrDefault();
-                    if (leltarsor != null)
+                    idoszakSzoveg = db.Database.SqlQuery<string>("SELECT DataResponse FROM File_mentes where MunkaProgId = -1 and DataQuestion Like 'Figyelembe vett id_szak (el_zetes)'").FirstOrDefault();
+                    if (idoszakSzoveg != null)
                     {
-                        if (string.IsNullOrEmpty(leltarsor) || leltarsor.Length < 11)
+                        if (string.IsNullOrEmpty(idoszakSzoveg) || idoszakSzoveg.Length < 11)
                         {
                             CustomMessageBox.ShowOK("Nem tudom megállapítani a figyelembevehető időszak végét.", "", "Rendben");
                             return;
@@ -1114,7 +1112,7 @@ namespace Ixnenex.View
                         return;
                     }
                 }
-                datum_feltetel = leltarsor.Replace(" ", "");
+                datum_feltetel = idoszakSzoveg.Replace(" ", "");
                 datum_feltetel = datum_feltetel.Replace(".-", "-");
                 datum_feltetel = datum_feltetel.Substring(11, 10);
                 datum_feltetel = datum_feltetel.Replace(".", "-");
@@ -1207,42 +1205,42 @@ namespace Ixnenex.View
         {
             // The command targets the last focused answer box, or the first ValaszTrb found.
             // _cmdIsRun is true only while it executes.
-            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
-            if (toggleBtn != null)
+            var richTextBox = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            if (richTextBox != null)
             {
                 _cmdIsRun = true;
-                command.Execute(par, toggleBtn);
+                command.Execute(par, richTextBox);
                 _cmdIsRun = false;
             }
         }
 
         private void BoldButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
-            if (toggleBtn != null)
+            var richTextBox = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            if (richTextBox != null)
             {
                 // The box is focused first so that the editing command acts on its selection.
-                toggleBtn.Focus();
+                richTextBox.Focus();
                 cmdExecute(EditingCommands.ToggleBold);
             }
         }
 
         private void ItalicButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
-            if (toggleBtn != null)
+            var richTextBox = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            if (richTextBox != null)
             {
-                toggleBtn.Focus();
+                richTextBox.Focus();
                 cmdExecute(EditingCommands.ToggleItalic);
             }
         }
 
         private void UnderlineButton_Click(object sender, RoutedEventArgs e)
         {
-            var toggleBtn = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
-            if (toggleBtn != null)
+            var richTextBox = lastFocusedRichTextBox ?? FindVisualChild1<RichTextBox>(this, "ValaszTrb");
+            if (richTextBox != null)
             {
-                toggleBtn.Focus();
+                richTextBox.Focus();
                 cmdExecute(EditingCommands.ToggleUnderline);
             }
         }

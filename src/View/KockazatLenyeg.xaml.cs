@@ -159,7 +159,7 @@ namespace Ixnenex.View
                 KockazatLenyegVM.File_kockazat fileMentes = (KockazatLenyegVM.File_kockazat)textBox.DataContext;
                 if (textBox != null && textBox.DataContext is KockazatLenyegVM.File_kockazat)
                 {
-                    // fileMentes = the modified File_mentes object.
+                    // fileMentes = the modified File_kockazat row.
                     SaveData_2(fileMentes, textBox.Name);
                 }
             }

@@ -143,7 +143,6 @@ namespace Ixnenex.View
             // preselected below.
             var colorPropertyList = typeof(Colors)
                                 .GetProperties()
-                                .Cast<PropertyInfo>()
                                 .OrderBy(property => property.Name)
                                 .Select(property => new ColorInfo(property.Name, (Color)property.GetValue(null, null)));
             ColorCmb.ItemsSource = colorPropertyList;
@@ -176,10 +175,10 @@ namespace Ixnenex.View
                 {
                     using (Context context = new Context(Felvitel_Cegek.Connstring))
                     {
-                        int MergedCount = context.Database.SqlQuery<int>("SELECT Count(MentettMerlegId) FROM MentettMerleg where MEvszam=@p0", MainWindow.aktualYear).FirstOrDefault();
+                        int mentettMerlegDb = context.Database.SqlQuery<int>("SELECT Count(MentettMerlegId) FROM MentettMerleg where MEvszam=@p0", MainWindow.aktualYear).FirstOrDefault();
                         // This is only a warning. LenyegAlapja still runs below, and the combo
                         // then has no saved rows to offer.
-                        if (MergedCount == 0)
+                        if (mentettMerlegDb == 0)
                         {
                             MainWindow mm = (MainWindow)Application.Current.MainWindow;
                             mm.KurzorNull();
@@ -716,9 +715,8 @@ namespace Ixnenex.View
             if (ColorCmb.SelectedItem is ColorInfo selectedColorInfo && selectedColorInfo.HexValue != null)
             {
                 // Átalakítjuk a Color objektumot SolidColorBrush-á
-                var hex = selectedColorInfo.HexValue;
-                var avalami = (Color)ColorConverter.ConvertFromString(hex);
-                brush = new SolidColorBrush(avalami);
+                var szin = (Color)ColorConverter.ConvertFromString(selectedColorInfo.HexValue);
+                brush = new SolidColorBrush(szin);
             }
         }
 
@@ -920,9 +918,9 @@ namespace Ixnenex.View
             {
                 LenyegVM.Items.Clear();
 
-                var sulis = context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid).ToList();
+                var mentettSorok = context.File_mentes.Where(x => x.MunkaProgId == DokumentNew.Munkpid).ToList();
 
-                foreach (var item in sulis)
+                foreach (var item in mentettSorok)
                 {
                     LenyegVM.Items.Add(item);
                 }
@@ -1194,8 +1192,8 @@ namespace Ixnenex.View
                 int prevYear = 0;
                 if (aktYear != null)
                 {
-                    // A non-numeric year would throw here. Without a year, the previous year is
-                    // -1.
+                    // A non-numeric year would throw here. Without a year, the previous year
+                    // stays 0.
                     prevYear = int.Parse(aktYear) - 1;
                 }
                 int msCount = context.Database.SqlQuery<int>(@"

@@ -191,8 +191,8 @@ namespace Ixnenex.View
 
                         using ( Stream stream = File.OpenRead(fileurlname) )
                     {
-                        byte[] wordData = new byte[stream.Length];
-                        stream.Read(wordData, 0, wordData.Length);
+                        byte[] munkalapAdat = new byte[stream.Length];
+                        stream.Read(munkalapAdat, 0, munkalapAdat.Length);
 
                         using ( Context _adatKapcsolat = new Context(Felvitel_Cegek.Connstring) )
                         {
@@ -201,15 +201,13 @@ namespace Ixnenex.View
                                 // Frissítés a Data mezőre
                                 int affectedRows = _adatKapcsolat.Database.ExecuteSqlCommand(@"
                                     UPDATE [File_mentes] SET [Data] = {0}, [Kelt] = {1} WHERE Id = {2}",
-                                    wordData, DateTime.Now, irkod.Id);
-
-                                string temp_I = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DocuSinf", "temp");
+                                    munkalapAdat, DateTime.Now, irkod.Id);
 
                                 // The PDF export writes into this folder, which is the same path
                                 // as _tempLocation, so it must exist before ExcelToPdf runs.
-                                if ( !Directory.Exists(temp_I) )
+                                if ( !Directory.Exists(_tempLocation) )
                                 {
-                                    Directory.CreateDirectory(temp_I);
+                                    Directory.CreateDirectory(_tempLocation);
                                 }
 
 
@@ -827,7 +825,7 @@ namespace Ixnenex.View
                     // the same code, type and name. Both inner joins drop risk records and lines
                     // that have no row in either year. Only MTipus "2" lines whose code is in the
                     // list are kept.
-                    var test = _adatKapcsolat.File_kockazat
+                    var kockazatTeruletek = _adatKapcsolat.File_kockazat
                     .Join(_adatKapcsolat.MentettMerleg,
                         fk => fk.Mkod,
                         mm => mm.MMerlegkod,
@@ -902,7 +900,7 @@ namespace Ixnenex.View
                         _items_1.Add(item);
                     }
                     _documentGenerator = new MunkaProgPrint(_adatKapcsolat);
-                    String msg = _documentGenerator.CreateWordDocument(saveFileDlg.FileName, test, _items_1);
+                    String msg = _documentGenerator.CreateWordDocument(saveFileDlg.FileName, kockazatTeruletek, _items_1);
                     (System.Windows.Application.Current.MainWindow as MainWindow).KurzorNull();
                     // "Hiba" is the failure marker from CreateWordDocument. Any other string
                     // counts as success.

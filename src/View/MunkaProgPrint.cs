@@ -52,12 +52,12 @@ namespace Ixnenex.View
             // Rows with MunkaProgId -1 hold the general data for the engagement rather than a
             // single programme step. Contains is used here, so a longer question text still
             // matches. FirstOrDefault picks the first match when there are several.
-            var Elmarad = _context.File_mentes.Where(x=>x.MunkaProgId== -1 && x.DataQuestion.Contains("Könyvvizsgáló Neve")).FirstOrDefault();
+            var Konyvvizsgalo = _context.File_mentes.Where(x=>x.MunkaProgId== -1 && x.DataQuestion.Contains("Könyvvizsgáló Neve")).FirstOrDefault();
             var Cég = _context.File_mentes.Where(x=>x.MunkaProgId== -1 && x.DataQuestion.Contains("A cég elnevezése")).FirstOrDefault();
 
             // Both names are checked before Create, so a missing name leaves any existing file at
             // filePath untouched.
-            if (Elmarad== null)
+            if (Konyvvizsgalo== null)
             {
                 CustomMessageBox.ShowOK("Kérem, hogy töltse ki a könyvvizsgáló nevét a Fő képrnyőn.", "", "Rendben");
                 return "Hiba";
@@ -133,7 +133,7 @@ namespace Ixnenex.View
                 TableRow headerRow = new TableRow(
                     CreateTableCell1("Ügyfél: " + (!string.IsNullOrEmpty(Cég.DataResponse) ? Cég.DataResponse : ""), JustificationValues.Left, columnWidth, MergedCellValues.Restart), // Merge first cell
                      CreateTableCell1("Dátum: ", JustificationValues.Left, columnWidth),
-                     CreateTableCell1("Készítette: " + (!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : ""), JustificationValues.Left, columnWidth)
+                     CreateTableCell1("Készítette: " + (!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : ""), JustificationValues.Left, columnWidth)
                 );
 
                 // This second row pairs with the first as a two-line approval header. Both rows
@@ -142,7 +142,7 @@ namespace Ixnenex.View
                 TableRow headerRow2 = new TableRow(
                     CreateTableCell1("", JustificationValues.Left, columnWidth, MergedCellValues.Continue),
                      CreateTableCell1("Dátum: ", JustificationValues.Left, columnWidth),
-                     CreateTableCell1("Jóváhagyta: " + (!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : ""), JustificationValues.Left, columnWidth)
+                     CreateTableCell1("Jóváhagyta: " + (!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : ""), JustificationValues.Left, columnWidth)
                 ); 
 
                 // Append header and data rows
@@ -232,7 +232,7 @@ namespace Ixnenex.View
                     TableRow dataRow41 = new TableRow(
                         CreateTableCell("A területen feltárt hibás állításokat felvezették a nem helyesbített hibás állítások összesítő lapjára ", JustificationValues.Left, 3), // Merge first cell
                          CreateTableCell("", JustificationValues.Right, 1),
-                         CreateTableCell(!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : "", JustificationValues.Center, 1)
+                         CreateTableCell(!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : "", JustificationValues.Center, 1)
                     );
                     // The widths here total 6000 + 2000 + 2000 = 10000 dxa, which matches the
                     // materiality table. Only the header and the first data row of this table
@@ -240,17 +240,17 @@ namespace Ixnenex.View
                     TableRow dataRow42 = new TableRow(
                         CreateTableCell("A területen feltárt rendszerbeli gyengeségeket felvezették a Vezetőségi levél pontok összesítő lapjára ", JustificationValues.Left, 3, 6000), // Merge first cell
                          CreateTableCell("", JustificationValues.Center, 1, 2000),
-                         CreateTableCell(!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : "", JustificationValues.Center, 1, 2000)
+                         CreateTableCell(!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : "", JustificationValues.Center, 1, 2000)
                     );
                     TableRow dataRow43 = new TableRow(
                         CreateTableCell("A területen kijelölt eljárásokat teljeskörűen elvégezték", JustificationValues.Left, 3, 6000), // Merge first cell
                          CreateTableCell("", JustificationValues.Right, 1, 2000),
-                         CreateTableCell(!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : "", JustificationValues.Center, 1, 2000)
+                         CreateTableCell(!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : "", JustificationValues.Center, 1, 2000)
                     );
                     TableRow dataRow44 = new TableRow(
                         CreateTableCell("A területen elegendő és megfelelő könyvvizsgálati bizonyítékot szereztek az összes releváns állítás tekintetében ", JustificationValues.Left, 3, 6000), // Merge first cell
                          CreateTableCell("", JustificationValues.Right, 1, 2000),
-                         CreateTableCell(!string.IsNullOrEmpty(Elmarad.DataResponse) ? Elmarad.DataResponse : "", JustificationValues.Center, 1, 2000)
+                         CreateTableCell(!string.IsNullOrEmpty(Konyvvizsgalo.DataResponse) ? Konyvvizsgalo.DataResponse : "", JustificationValues.Center, 1, 2000)
                     );
 
                     table3.Append(headerRow6);
@@ -268,7 +268,7 @@ namespace Ixnenex.View
                 // tables, but the separator paragraph after the loop is still appended.
                 foreach (File_kockazat1 File_Items in Merleg_List)
                 {
-                    Table File_Item = new Table(
+                    Table teruletTabla = new Table(
               new TableProperties(
                   new TableBorders(
                       new TopBorder { Val = new EnumValue<BorderValues>(BorderValues.Single), Size = 12 },
@@ -290,7 +290,7 @@ namespace Ixnenex.View
                                     CreateTableCell("TárgyÉv", JustificationValues.Right)
                     );
 
-                    File_Item.Append(headerRow02);
+                    teruletTabla.Append(headerRow02);
 
                 // An area with no items still gets its header and its risk rows.
                 foreach (var File_Item_TetelAlap in File_Items.BalanceSheetItem)
@@ -300,7 +300,7 @@ namespace Ixnenex.View
                     CreateTableCell(File_Item_TetelAlap.PreviousValue.ToString("N0"), JustificationValues.Right),
                     CreateTableCell(File_Item_TetelAlap.CurrentValue.ToString("N0"), JustificationValues.Right)
                 );
-                        File_Item.Append(File_Item1);
+                        teruletTabla.Append(File_Item1);
 
                     }
 
@@ -323,21 +323,21 @@ namespace Ixnenex.View
                     // Each assertion's risk byte becomes a label. Five cells of 2000 dxa give the
                     // same 10000 dxa total as the other tables.
                     TableRow riskValuesRow = new TableRow(
-                                              CreateTableCell(GetByteString1(File_Items.Elof_Lenyeg), JustificationValues.Center, 1, 2000),
-                                              CreateTableCell(GetByteString1(File_Items.Telj_Lenyeg), JustificationValues.Center, 1, 2000),
-                                              CreateTableCell(GetByteString1(File_Items.Pont_Lenyeg), JustificationValues.Center, 1, 2000),
-                                              CreateTableCell(GetByteString1(File_Items.Elhat_Lenyeg), JustificationValues.Center, 1, 2000),
+                                              CreateTableCell(GetKockazatSzint(File_Items.Elof_Lenyeg), JustificationValues.Center, 1, 2000),
+                                              CreateTableCell(GetKockazatSzint(File_Items.Telj_Lenyeg), JustificationValues.Center, 1, 2000),
+                                              CreateTableCell(GetKockazatSzint(File_Items.Pont_Lenyeg), JustificationValues.Center, 1, 2000),
+                                              CreateTableCell(GetKockazatSzint(File_Items.Elhat_Lenyeg), JustificationValues.Center, 1, 2000),
 
-                                              CreateTableCell(GetByteString1(File_Items.Bes_Lenyeg), JustificationValues.Center, 1, 2000)
+                                              CreateTableCell(GetKockazatSzint(File_Items.Bes_Lenyeg), JustificationValues.Center, 1, 2000)
                     );
 
                     // The title, column and value rows are appended after all item rows, so the
                     // risk block always closes each area's table.
-                    File_Item.Append(riskTitleRow);
-                    File_Item.Append(riskColumnsRow);
-                    File_Item.Append(riskValuesRow);
+                    teruletTabla.Append(riskTitleRow);
+                    teruletTabla.Append(riskColumnsRow);
+                    teruletTabla.Append(riskValuesRow);
 
-                    body.Append(File_Item);
+                    body.Append(teruletTabla);
                 }
                 body.Append(new Paragraph());
                 Table table4 = new Table(
@@ -366,11 +366,11 @@ namespace Ixnenex.View
 
                     // One row is added per programme step, in list order. The performer and
                     // date/reference cells stay blank for manual completion.
-                    foreach (Model.File_mentes File_ItemArray in Vizsg_List)
+                    foreach (Model.File_mentes programPont in Vizsg_List)
                     {
                         TableRow dataRow1 = new TableRow(
-                   CreateTableCell(File_ItemArray.DataQuestion, JustificationValues.Left, 2), // Merge first cell
-                    CreateTableCell(File_ItemArray.OriginalName, JustificationValues.Left),
+                   CreateTableCell(programPont.DataQuestion, JustificationValues.Left, 2), // Merge first cell
+                    CreateTableCell(programPont.OriginalName, JustificationValues.Left),
                     CreateTableCell("", JustificationValues.Left, 1),
                     CreateTableCell("", JustificationValues.Left, 1)
                     );
@@ -391,7 +391,7 @@ namespace Ixnenex.View
         /// Maps a risk level to its label: 0 gives "Standard", 1 gives "Fokozott", 2 gives
         /// "Jelentős". Any other value gives "n/a".
         /// </summary>
-        private static string GetByteString1(byte value)
+        private static string GetKockazatSzint(byte value)
         {
             if (value == (byte)0) return "Standard";
             else if (value == (byte)1) return "Fokozott";

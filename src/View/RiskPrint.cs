@@ -269,7 +269,7 @@ namespace Ixnenex.View
 
                     TableRow valoszRow = new TableRow();
                     // The likelihood and magnitude scales use GetByteString; the risk levels below
-                    // use GetByteString1.
+                    // use GetKockazatSzint.
                     valoszRow.Append(CreateTableCell(GetByteString(item.Elof_Valosz), JustificationValues.Center, 1, 2000));
                     valoszRow.Append(CreateTableCell(GetByteString(item.Telj_Valosz), JustificationValues.Center, 1, 2000));
                     valoszRow.Append(CreateTableCell(GetByteString(item.Pont_Valosz), JustificationValues.Center, 1, 2000));
@@ -309,12 +309,12 @@ namespace Ixnenex.View
                     table.Append(eredHeader);
 
                     TableRow eredRow = new TableRow();
-                    // GetByteString1 maps 0-2 to the Standard, Fokozott and Jelentős levels.
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Elof_Ered), JustificationValues.Center, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Telj_Ered), JustificationValues.Center, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Pont_Ered), JustificationValues.Center, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Elhat_Ered), JustificationValues.Center, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Bes_Ered), JustificationValues.Center, 1, 2000));
+                    // GetKockazatSzint maps 0-2 to the Standard, Fokozott and Jelentős levels.
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Elof_Ered), JustificationValues.Center, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Telj_Ered), JustificationValues.Center, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Pont_Ered), JustificationValues.Center, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Elhat_Ered), JustificationValues.Center, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Bes_Ered), JustificationValues.Center, 1, 2000));
                     table.Append(eredRow);
 
                     body.Append(table);
@@ -484,11 +484,11 @@ namespace Ixnenex.View
                     table.Append(eredHeader);
 
                     TableRow eredRow = new TableRow();
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Elof_Ered), JustificationValues.Left, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Telj_Ered), JustificationValues.Left, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Pont_Ered), JustificationValues.Left, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Elhat_Ered), JustificationValues.Left, 1, 2000));
-                    eredRow.Append(CreateTableCell(GetByteString1(item.Bes_Ered), JustificationValues.Left, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Elof_Ered), JustificationValues.Left, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Telj_Ered), JustificationValues.Left, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Pont_Ered), JustificationValues.Left, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Elhat_Ered), JustificationValues.Left, 1, 2000));
+                    eredRow.Append(CreateTableCell(GetKockazatSzint(item.Bes_Ered), JustificationValues.Left, 1, 2000));
                     table.Append(eredRow);
 
                     TableRow ellHeader = new TableRow();
@@ -497,11 +497,11 @@ namespace Ixnenex.View
                     table.Append(ellHeader);
 
                     TableRow ellRow = new TableRow();
-                    ellRow.Append(CreateTableCell(GetByteString1(item.Elof_Ellkock), JustificationValues.Left, 1, 2000));
-                    ellRow.Append(CreateTableCell(GetByteString1(item.Telj_Ellkock), JustificationValues.Left, 1, 2000));
-                    ellRow.Append(CreateTableCell(GetByteString1(item.Pont_Ellkock), JustificationValues.Left, 1, 2000));
-                    ellRow.Append(CreateTableCell(GetByteString1(item.Elhat_Ellkock), JustificationValues.Left, 1, 2000));
-                    ellRow.Append(CreateTableCell(GetByteString1(item.Bes_Ellkock), JustificationValues.Left, 1, 2000));
+                    ellRow.Append(CreateTableCell(GetKockazatSzint(item.Elof_Ellkock), JustificationValues.Left, 1, 2000));
+                    ellRow.Append(CreateTableCell(GetKockazatSzint(item.Telj_Ellkock), JustificationValues.Left, 1, 2000));
+                    ellRow.Append(CreateTableCell(GetKockazatSzint(item.Pont_Ellkock), JustificationValues.Left, 1, 2000));
+                    ellRow.Append(CreateTableCell(GetKockazatSzint(item.Elhat_Ellkock), JustificationValues.Left, 1, 2000));
+                    ellRow.Append(CreateTableCell(GetKockazatSzint(item.Bes_Ellkock), JustificationValues.Left, 1, 2000));
                     table.Append(ellRow);
 
                     TableRow lenHeader = new TableRow();
@@ -510,11 +510,11 @@ namespace Ixnenex.View
                     table.Append(lenHeader);
 
                     TableRow lenRow = new TableRow();
-                    lenRow.Append(CreateTableCell(GetByteString1(item.Elof_Lenyeg), JustificationValues.Left, 1, 2000));
-                    lenRow.Append(CreateTableCell(GetByteString1(item.Telj_Lenyeg), JustificationValues.Left, 1, 2000));
-                    lenRow.Append(CreateTableCell(GetByteString1(item.Pont_Lenyeg), JustificationValues.Left, 1, 2000));
-                    lenRow.Append(CreateTableCell(GetByteString1(item.Elhat_Lenyeg), JustificationValues.Left, 1, 2000));
-                    lenRow.Append(CreateTableCell(GetByteString1(item.Bes_Lenyeg), JustificationValues.Left, 1, 2000));
+                    lenRow.Append(CreateTableCell(GetKockazatSzint(item.Elof_Lenyeg), JustificationValues.Left, 1, 2000));
+                    lenRow.Append(CreateTableCell(GetKockazatSzint(item.Telj_Lenyeg), JustificationValues.Left, 1, 2000));
+                    lenRow.Append(CreateTableCell(GetKockazatSzint(item.Pont_Lenyeg), JustificationValues.Left, 1, 2000));
+                    lenRow.Append(CreateTableCell(GetKockazatSzint(item.Elhat_Lenyeg), JustificationValues.Left, 1, 2000));
+                    lenRow.Append(CreateTableCell(GetKockazatSzint(item.Bes_Lenyeg), JustificationValues.Left, 1, 2000));
                     table.Append(lenRow);
 
                     TableRow kontHeader = new TableRow();
@@ -586,7 +586,7 @@ namespace Ixnenex.View
         /// Same 0-2 range as GetByteString but with risk-level labels; values out of range print
         /// "n/a".
         /// </summary>
-        private static string GetByteString1(byte value)
+        private static string GetKockazatSzint(byte value)
         {
             if (value == 0)
                 return "Standard";

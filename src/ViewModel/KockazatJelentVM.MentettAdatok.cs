@@ -14,9 +14,6 @@ namespace Ixnenex.ViewModel {
         /// for display. An empty fetch result yields an empty collection.
         /// </summary>
         private async Task<ObservableCollection<File_kockazat>> EgyedMentettTobbAdat(bool kapott_lenyeg_feletti) {
-            // The year goes to the query as text, in the current culture's integer format.
-            string aktualYear = MainWindow.aktualYear;
-
             // Only rows under these codes are requested. Adding or removing a code changes which
             // entries the report lists.
             var kodok = new List<string> {
@@ -24,7 +21,8 @@ namespace Ixnenex.ViewModel {
             "KOVELSZ", "TOBB", "KEZFOG", "EMBKP", "ALTXPOL"
         };
 
-            var result = await App.Functions.GengedMentettTobbAdatok(Felvitel_Cegek.SelectedUgyfel, aktualYear, kodok);
+            // The year is passed as the stored text of MainWindow.aktualYear.
+            var result = await App.Functions.MentettKockazatokLekerese(Felvitel_Cegek.SelectedUgyfel, MainWindow.aktualYear, kodok);
 
             // Every row is mapped on the same rule per assertion (Elof, Telj, Pont, Elhat, Bes),
             // and an empty or null description drives the defaults. The *_rel flag is null when

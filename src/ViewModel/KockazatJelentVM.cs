@@ -158,7 +158,7 @@ namespace Ixnenex.ViewModel
                 {
                     // Reloads the row by key in a fresh context, so only the fields assigned below
                     // are written to the database.
-                    var name = context.File_kockazat.Find(fileMentes.Id);//megtalálja a titokt a sor adatok alapjan
+                    var taroltKockazat = context.File_kockazat.Find(fileMentes.Id);//megtalálja a titokt a sor adatok alapjan
 
                     // The likelihood and magnitude cases copy the changed input from the item and
                     // write the computed level to both Ered and Lenyeg. The Ered cases copy the
@@ -167,70 +167,70 @@ namespace Ixnenex.ViewModel
                     switch (controlName)
                     {
                         case "Togl_Elof_Valosz":
-                            name.Elof_Valosz = fileMentes.Elof_Valosz;
-                            name.Elof_Ered = state;
-                            name.Elof_Lenyeg = state;
+                            taroltKockazat.Elof_Valosz = fileMentes.Elof_Valosz;
+                            taroltKockazat.Elof_Ered = state;
+                            taroltKockazat.Elof_Lenyeg = state;
                             break;
                         case "Togl_Telj_Valosz":
-                            name.Telj_Valosz = fileMentes.Telj_Valosz;
-                            name.Telj_Ered = state;
-                            name.Telj_Lenyeg = state;
+                            taroltKockazat.Telj_Valosz = fileMentes.Telj_Valosz;
+                            taroltKockazat.Telj_Ered = state;
+                            taroltKockazat.Telj_Lenyeg = state;
                             break;
                         case "Togl_Pont_Valosz":
-                            name.Pont_Valosz = fileMentes.Pont_Valosz;
-                            name.Pont_Ered = state;
-                            name.Pont_Lenyeg = state;
+                            taroltKockazat.Pont_Valosz = fileMentes.Pont_Valosz;
+                            taroltKockazat.Pont_Ered = state;
+                            taroltKockazat.Pont_Lenyeg = state;
                             break;
                         case "Togl_Elhat_Valosz":
-                            name.Elhat_Valosz = fileMentes.Elhat_Valosz;
-                            name.Elhat_Ered = state;
-                            name.Elhat_Lenyeg = state;
+                            taroltKockazat.Elhat_Valosz = fileMentes.Elhat_Valosz;
+                            taroltKockazat.Elhat_Ered = state;
+                            taroltKockazat.Elhat_Lenyeg = state;
                             break;
                         case "Togl_Bes_Valosz":
-                            name.Bes_Valosz = fileMentes.Bes_Valosz;
-                            name.Bes_Ered = state;
-                            name.Bes_Lenyeg = state;
+                            taroltKockazat.Bes_Valosz = fileMentes.Bes_Valosz;
+                            taroltKockazat.Bes_Ered = state;
+                            taroltKockazat.Bes_Lenyeg = state;
                             break;
                         case "Togl_Elof_Nagys":
-                            name.Elof_Nagys = fileMentes.Elof_Nagys;
-                            name.Elof_Ered = state;
-                            name.Elof_Lenyeg = state;
+                            taroltKockazat.Elof_Nagys = fileMentes.Elof_Nagys;
+                            taroltKockazat.Elof_Ered = state;
+                            taroltKockazat.Elof_Lenyeg = state;
                             break;
                         case "Togl_Telj_Nagys":
-                            name.Telj_Nagys = fileMentes.Telj_Nagys;
-                            name.Telj_Ered = state;
-                            name.Telj_Lenyeg = state;
+                            taroltKockazat.Telj_Nagys = fileMentes.Telj_Nagys;
+                            taroltKockazat.Telj_Ered = state;
+                            taroltKockazat.Telj_Lenyeg = state;
                             break;
                         case "Togl_Pont_Nagys":
-                            name.Pont_Nagys = fileMentes.Pont_Nagys;
-                            name.Pont_Ered = state;
-                            name.Pont_Lenyeg = state;
+                            taroltKockazat.Pont_Nagys = fileMentes.Pont_Nagys;
+                            taroltKockazat.Pont_Ered = state;
+                            taroltKockazat.Pont_Lenyeg = state;
                             break;
                         case "Togl_Elhat_Nagys":
-                            name.Elhat_Nagys = fileMentes.Elhat_Nagys;
-                            name.Elhat_Ered = state;
-                            name.Elhat_Lenyeg = state;
+                            taroltKockazat.Elhat_Nagys = fileMentes.Elhat_Nagys;
+                            taroltKockazat.Elhat_Ered = state;
+                            taroltKockazat.Elhat_Lenyeg = state;
                             break;
                         case "Togl_Bes_Nagys":
-                            name.Bes_Nagys = fileMentes.Bes_Nagys;
-                            name.Bes_Ered = state;
-                            name.Bes_Lenyeg = state;
+                            taroltKockazat.Bes_Nagys = fileMentes.Bes_Nagys;
+                            taroltKockazat.Bes_Ered = state;
+                            taroltKockazat.Bes_Lenyeg = state;
                             break;
 
                         case "Togl_Elof_Ered":
-                            name.Elof_Ered = name.Elof_Lenyeg = fileMentes.Elof_Ered;
+                            taroltKockazat.Elof_Ered = taroltKockazat.Elof_Lenyeg = fileMentes.Elof_Ered;
                             break;
                         case "Togl_Telj_Ered":
-                            name.Telj_Ered = name.Telj_Lenyeg = fileMentes.Telj_Ered;
+                            taroltKockazat.Telj_Ered = taroltKockazat.Telj_Lenyeg = fileMentes.Telj_Ered;
                             break;
                         case "Togl_Pont_Ered":
-                            name.Pont_Ered = name.Pont_Lenyeg = fileMentes.Pont_Ered;
+                            taroltKockazat.Pont_Ered = taroltKockazat.Pont_Lenyeg = fileMentes.Pont_Ered;
                             break;
                         case "Togl_Elhat_Ered":
-                            name.Elhat_Ered = name.Elhat_Lenyeg = fileMentes.Elhat_Ered;
+                            taroltKockazat.Elhat_Ered = taroltKockazat.Elhat_Lenyeg = fileMentes.Elhat_Ered;
                             break;
                         case "Togl_Bes_Ered":
-                            name.Bes_Ered = name.Bes_Lenyeg = fileMentes.Bes_Ered;
+                            taroltKockazat.Bes_Ered = taroltKockazat.Bes_Lenyeg = fileMentes.Bes_Ered;
                             break;
                     }
                     context.SaveChanges();

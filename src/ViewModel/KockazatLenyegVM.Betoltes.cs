@@ -87,7 +87,7 @@ where MunkaProgId = -1 and DataQuestion like 'Végrehajtási lényegesség ért�
                     // strictly greater than the threshold. For example, with a threshold of 1000,
                     // a line of -1500 gives "true" and a line of exactly 1000 gives "false". Lines
                     // with a null balance never count.
-                    var proba = await (
+                    var kockazatok = await (
 
                     from fk in context.File_kockazat
                     join mm in context.MentettMerleg on fk.Mkod equals mm.MMerlegkod
@@ -178,7 +178,7 @@ where MunkaProgId = -1 and DataQuestion like 'Végrehajtási lényegesség ért�
                     // normalised _Ered of the same phase. Any other stored _Lenyeg, even one above
                     // 3, passes through unchanged. This block must stay identical to the one in
                     // the other branch, so the two modes show the same codes.
-                    returnCollection = new ObservableCollection<File_kockazat>(proba.Select(r => new File_kockazat
+                    returnCollection = new ObservableCollection<File_kockazat>(kockazatok.Select(r => new File_kockazat
                     {
                         Id = r.Id,
                         Mkod = r.Mkod,
@@ -239,7 +239,7 @@ where MunkaProgId = -1 and DataQuestion like 'Végrehajtási lényegesség ért�
                     // MentettMerleg list therefore holds only the above-threshold lines, not all
                     // of its lines as in the other branch. LenyegFeletti is fixed to "true"
                     // because every surviving entry has at least one such line.
-                    var proba = await context.File_kockazat.Join(context.MentettMerleg,
+                    var kockazatok = await context.File_kockazat.Join(context.MentettMerleg,
                         fk => fk.Mkod, mm => mm.MMerlegkod,
                         (fk, mm) => new
                         {
@@ -324,7 +324,7 @@ where MunkaProgId = -1 and DataQuestion like 'Végrehajtási lényegesség ért�
 
                     // This mapping repeats the normalisation in the other branch, and any change
                     // to the code rules must be made in both places.
-                    returnCollection = new ObservableCollection<File_kockazat>(proba.Select(r => new File_kockazat
+                    returnCollection = new ObservableCollection<File_kockazat>(kockazatok.Select(r => new File_kockazat
                     {
                         Id = r.Id,
                         Mkod = r.Mkod,

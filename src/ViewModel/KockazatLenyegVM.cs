@@ -161,8 +161,7 @@ namespace Ixnenex.ViewModel
             if (!(e.DataContext is File_kockazat fileMentes))
                 return; // Ha nem sikerült castolni, itt legkésőbb kilépünk
 
-            byte param = 0;
-            SaveData(fileMentes, e.ControlName,param);
+            SaveData(fileMentes, e.ControlName, 0);
 
 
             // IndexOf compares references, because the row type does not override Equals. A row

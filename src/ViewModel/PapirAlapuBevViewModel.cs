@@ -31,7 +31,7 @@ namespace Ixnenex.ViewModel
         /// </summary>
         private void LoadData()
         {
-            using (Context features = new Context(Felvitel_Cegek.Connstring))
+            using (Context context = new Context(Felvitel_Cegek.Connstring))
             {
                 // The year arrives as a string; int.Parse throws if it is not a plain integer, and
                 // that exception is not caught here.
@@ -58,7 +58,7 @@ namespace Ixnenex.ViewModel
                 // NULL instead of a division error. A code with no rows also gives NULL, since SUM
                 // over no rows is NULL and NULL = 0 is not true. Example: 1 500 000 / 1 000 000 =
                 // 1.5.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT
 Name = 'Likviditási ráta (Forgóeszközök / Rövid lejáratú kötelezettségek)',
     CASE
@@ -102,7 +102,7 @@ Name = 'Likviditási ráta (Forgóeszközök / Rövid lejáratú kötelezettség
                 // Quick ratio (Msor_f010 − Msor_k046) / Msor_r015. The zero test guards the
                 // denominator, so a zero Msor_r015 gives NULL instead of a division error.
                 // Example: (1 500 000 − 500 000) / 1 000 000 = 1.0.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kötelezettségek)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -154,7 +154,7 @@ SELECT Name = 'Gyorsráta ((Forgóeszközök-Készletek) / Rövid lejáratú kö
 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // Indebtedness Msor_k066 / Msor_e112, with NULL when the total in Msor_e112 is
                 // zero. Example: 600 000 / 2 000 000 = 0.3.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Eladósodottsági mutató (Kötelezettségek / Mérlegfőösszeg)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -196,7 +196,7 @@ SELECT Name = 'Eladósodottsági mutató (Kötelezettségek / Mérlegfőösszeg)
 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // Equity ratio Msor_s004 / Msor_e112, using the same zero guard. Example: 1 400
                 // 000 / 2 000 000 = 0.7.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Saját tőke arány (Saját tőke / Mérlegfőösszeg)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -238,7 +238,7 @@ SELECT Name = 'Saját tőke arány (Saját tőke / Mérlegfőösszeg)',
 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // ROS Eksor_a012 / Eksor_e107. It reads income-statement codes from the same
                 // MentettMerleg table with MTipus = 1. Example: 200 000 / 4 000 000 = 0.05.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Árbevétel-arányos nyereség (ROS) (Adózott eredmény / Értékesítés nettó árbevétele)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -280,7 +280,7 @@ SELECT Name = 'Árbevétel-arányos nyereség (ROS) (Adózott eredmény / Érté
 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // ROA mixes an income-statement numerator (Eksor_a012) with the balance-sheet
                 // total (Msor_e112). Example: 200 000 / 2 000 000 = 0.1.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Eszközarányos nyereség (ROA) (Adózott eredmény / Eszközök összesen)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -322,7 +322,7 @@ SELECT Name = 'Eszközarányos nyereség (ROA) (Adózott eredmény / Eszközök 
                 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // ROE Eksor_a012 / Msor_s004. A zero equity yields NULL; a negative equity still
                 // divides and flips the sign.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Sajáttőke-arányos nyereség (ROE) (Adózott eredmény / Saját tőke)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))
@@ -363,7 +363,7 @@ SELECT Name = 'Sajáttőke-arányos nyereség (ROE) (Adózott eredmény / Saját
     END AS PreviousValue
                 ", evszamAktual, evszamElozo).FirstOrDefault());
                 // Asset turnover Eksor_e107 / Msor_e112. Example: 4 000 000 / 2 000 000 = 2.0.
-                Ratios.Add(features.Database.SqlQuery<FinancialRatio>(@"
+                Ratios.Add(context.Database.SqlQuery<FinancialRatio>(@"
 SELECT Name = 'Eszközforgási sebesség (Értékesítés nettó árbevétele / Eszközök összesen)',
     CASE
         WHEN (SELECT SUM(CAST(MEgyenlegHUF AS FLOAT))

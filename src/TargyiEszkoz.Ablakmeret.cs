@@ -11,7 +11,8 @@ using System.Windows.Forms;
 namespace Ixnenex
 {
     /// <summary>
-    /// Interaction logic for TargyiEszkoz.xaml
+    /// Part of the fixed-asset window; its controls are built in code (InitializeComponent in
+    /// TargyiEszkoz.Felulet.cs).
     /// </summary>
     ///
     public partial class TargyiEszkoz : Window
@@ -40,10 +41,7 @@ namespace Ixnenex
 
         private static System.Windows.Forms.Screen GetScreenFromHandle(IntPtr hWnd)
         {
-            System.Windows.Forms.Screen screen;
-            screen =
-            System.Windows.Forms.Screen.FromHandle(hWnd);
-            return screen;
+            return System.Windows.Forms.Screen.FromHandle(hWnd);
         }
 
         // Folytatás a csak ablakméret változtatás miatt

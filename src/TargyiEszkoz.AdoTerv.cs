@@ -78,8 +78,8 @@ namespace Ixnenex
                 foreach (var day in MyExtensions.EachDay(kezdet, veg))
                 {
                     // The +1 counts both period ends, so the 10th–30th period above is 21 days.
-                    double eltrozottnapok = (dmax - dmin).TotalDays + 1d;
-                    double idoszakiEcs = bekertErtek * napiArany * eltrozottnapok;
+                    double idoszakNapok = (dmax - dmin).TotalDays + 1d;
+                    double idoszakiEcs = bekertErtek * napiArany * idoszakNapok;
                     // Caps the charge so the accumulated total never exceeds the acquisition
                     // value.
                     if (halmozott + idoszakiEcs > bekertErtek)
@@ -106,7 +106,7 @@ namespace Ixnenex
                         {
                             idoszakiEcs = bekertErtek - Convert.ToInt32(halmozott);
                         }
-                        elszamoltNapok += eltrozottnapok;
+                        elszamoltNapok += idoszakNapok;
                         halmozott += idoszakiEcs;
 
                         ado_ecs_table.Add(new TargyiEszkEcsadatok()
@@ -117,7 +117,7 @@ namespace Ixnenex
                             Datum = veg != dmax ? Convert.ToDateTime(day) : dmax,
                             Idoszak = dmin.ToString().Replace(" ", "").Substring(0, 10) + " - " + dmax.ToString().Replace(" ", "").Substring(0, 10),
                             Ecs_kulcs = double.Parse(ado_ecsszazalek.Text),
-                            Napok_szama = dmax != veg ? Convert.ToInt32(eltrozottnapok) : Convert.ToInt32(eltrozottnapok) - 1,
+                            Napok_szama = dmax != veg ? Convert.ToInt32(idoszakNapok) : Convert.ToInt32(idoszakNapok) - 1,
                             Ecs_nov = Convert.ToInt32(idoszakiEcs),
                             Halm_Ecs = Convert.ToInt32(halmozott),
                             Netto_ertek = bekertErtek - Convert.ToInt32(halmozott),

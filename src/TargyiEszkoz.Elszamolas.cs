@@ -67,16 +67,16 @@ namespace Ixnenex
                     // Idoszak is read as "start - end"; its first 10 characters are parsed as the
                     // period's start date, so a shorter or differently formatted value throws and
                     // the whole close-out rolls back.
-                    DateTime utsonapidopont = DateTime.Parse(mentett_sztvtv.Idoszak.Substring(0, 10));
+                    DateTime kezdonapidopont = DateTime.Parse(mentett_sztvtv.Idoszak.Substring(0, 10));
 
                     var kulcs = mentett_sztvtv.Ecs_kulcs;
 
-                    var elozo_nevelleser = _context.TargyiEszkEcsadatok.Local.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 1).Sum(x => x.Brutto_ertek_nov);
+                    var brutto_ertek = _context.TargyiEszkEcsadatok.Local.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 1).Sum(x => x.Brutto_ertek_nov);
 
                     // Daily depreciation: gross value times the annual rate over 365 days. For
                     // example, 3,650,000 at a rate of 20 gives 3,650,000 * 0.2 / 365 = 2,000 per
                     // day.
-                    var nevelleser = (double?)elozo_nevelleser * (kulcs / 100) / 365;
+                    var napi_ecs = (double?)brutto_ertek * (kulcs / 100) / 365;
 
                     var adatlistaszerv = from x in _context.TargyiEszkEcsadatok
                                          where x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 1
@@ -104,11 +104,11 @@ namespace Ixnenex
 
                     var elozoman_halm_ecs = mentett_sztvtv.Ecs_nov;
                     DateTime utolsonapidopont = EcsElszdt.SelectedDate.Value.Date;
-                    double napokszama = (utolsonapidopont - utsonapidopont).TotalDays;
+                    double napokszama = (utolsonapidopont - kezdonapidopont).TotalDays;
 
                     // Days from the period start to the settlement date times the daily amount,
                     // rounded to the nearest whole. 45 days at 2,000 per day gives 90,000.
-                    var szamitott_ecs = Convert.ToInt32(napokszama * nevelleser);
+                    var szamitott_ecs = Convert.ToInt32(napokszama * napi_ecs);
 
                         // The prorated amount only ever lowers the stored period depreciation,
                         // never raises it above the planned value.
@@ -116,7 +116,7 @@ namespace Ixnenex
                          
                         mentett_sztvtv.Napok_szama = Convert.ToInt32(napokszama);
                         mentett_sztvtv.Datum = EcsElszdt.SelectedDate.Value.Date;
-                        mentett_sztvtv.Idoszak = utsonapidopont.ToShortDateString().Replace(" ", "") + " - " + utolsonapidopont.ToShortDateString().Replace(" ", "");
+                        mentett_sztvtv.Idoszak = kezdonapidopont.ToShortDateString().Replace(" ", "") + " - " + utolsonapidopont.ToShortDateString().Replace(" ", "");
                         // The cumulative value is rebuilt by taking out the old period amount and
                         // adding the prorated one, so earlier periods stay untouched.
                         mentett_sztvtv.Halm_Ecs = mentett_sztvtv.Halm_Ecs - elozoman_halm_ecs + mentett_sztvtv.Ecs_nov;
@@ -124,7 +124,7 @@ namespace Ixnenex
                         // The displayed list holds entities loaded from the same context, so this
                         // row mirrors the values just set on the tracked entity.
                         var lista_sor = lista.Where(x => x.TargyiEszkEcsadatokId == mentett_sztvtv.TargyiEszkEcsadatokId).FirstOrDefault();
-                        lista_sor.Idoszak = utsonapidopont.ToShortDateString().Replace(" ", "") + " - " + utolsonapidopont.ToShortDateString().Replace(" ", "");
+                        lista_sor.Idoszak = kezdonapidopont.ToShortDateString().Replace(" ", "") + " - " + utolsonapidopont.ToShortDateString().Replace(" ", "");
                         lista_sor.Ecs_nov = mentett_sztvtv.Ecs_nov;
                         lista_sor.Napok_szama = Convert.ToInt32(napokszama);
                         lista_sor.Datum = EcsElszdt.SelectedDate.Value.Date;

@@ -218,17 +218,17 @@ namespace Ixnenex
             Eszkozok_felvitel_Grid.Children.Add(bizszam = new TextBox());
             Eszkozok_felvitel_Grid.Children.Add(border_bekertek = new Rectangle());
             bekertek = new TextBox { Text = "0" };
-            bekertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            bekertek.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(bekertek);
             Eszkozok_felvitel_Grid.Children.Add(bekdt = new DatePicker { SelectedDate = DateTime.Today });
             Eszkozok_felvitel_Grid.Children.Add(aktivalasdt = new DatePicker { SelectedDate = DateTime.Today });
             Eszkozok_felvitel_Grid.Children.Add(ecs_nyito_dt = new DatePicker());
             nyitoecs = new TextBox { Text = "0" };
-            nyitoecs.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            nyitoecs.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(nyitoecs);
             Eszkozok_felvitel_Grid.Children.Add(border_sztvecsszazalek = new Rectangle());
             sztv_ecsszazalek = new TextBox();
-            sztv_ecsszazalek.LostKeyboardFocus += bekertek_LostKeyboardFocus;
+            sztv_ecsszazalek.LostKeyboardFocus += szazalek_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(sztv_ecsszazalek);
             Eszkozok_felvitel_Grid.Children.Add(border_sztv_evek = new Rectangle());
             sztv_evekszama = new TextBox();
@@ -238,18 +238,18 @@ namespace Ixnenex
             Ecskulcsvaltas_btn.Click += Raaktivalas_Click;
             Eszkozok_felvitel_Grid.Children.Add(Ecskulcsvaltas_btn);
             maradvanyertek = new TextBox { Text = "0" };
-            maradvanyertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            maradvanyertek.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(maradvanyertek);
             Eszkozok_felvitel_Grid.Children.Add(border_adoecsszazalek = new Rectangle());
             ado_ecsszazalek = new TextBox();
-            ado_ecsszazalek.LostKeyboardFocus += bekertek_LostKeyboardFocus;
+            ado_ecsszazalek.LostKeyboardFocus += szazalek_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(ado_ecsszazalek);
             Eszkozok_felvitel_Grid.Children.Add(border_adotv_evek = new Rectangle());
             ado_evekszama = new TextBox();
             ado_evekszama.LostKeyboardFocus += evekbol_szazalek_adoszerint_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(ado_evekszama);
             fejltartalek = new TextBox { Text = "0" };
-            fejltartalek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            fejltartalek.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(fejltartalek);
             Eszkozok_felvitel_Grid.Children.Add(border_eszkszla = new Rectangle());
             Eszkozok_felvitel_Grid.Children.Add(eszkszla_cmb = new ComboBox());
@@ -269,7 +269,7 @@ namespace Ixnenex
             Eszkozok_felvitel_Grid.Children.Add(Raaktivalas_btn);
             Eszkozok_felvitel_Grid.Children.Add(chckrogzit1 = new CheckBox { Content = "Rögzítés", VerticalAlignment = VerticalAlignment.Center });
             raaktertek = new TextBox();
-            raaktertek.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            raaktertek.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             Eszkozok_felvitel_Grid.Children.Add(raaktertek);
 
             // Egy sor a felviteli rácson: a felirat a 0. oszlopban, a mezők utána; felirat nélkül
@@ -437,7 +437,7 @@ namespace Ixnenex
             GombSor.Children.Add(buttonEcsCsoportos);
             GombSor.Children.Add(new Label { Content = "Terven felüli écs összege", VerticalAlignment = VerticalAlignment.Center });
             osszeg = new TextBox { Width = 120, Margin = new Thickness(4), TextAlignment = TextAlignment.Right };
-            osszeg.LostKeyboardFocus += bekertek_LostKeyboardFocus1;
+            osszeg.LostKeyboardFocus += osszeg_formazas_LostKeyboardFocus;
             GombSor.Children.Add(osszeg);
             btn_Tervenfeluli_ecs = new Button { Content = "Terven felüli écs", Margin = new Thickness(4) };
             btn_Tervenfeluli_ecs.Click += Tervenfeluli_ecs_elszamolas;
@@ -457,7 +457,7 @@ namespace Ixnenex
         /// Formats a percentage box to two decimals after spaces are removed, e.g. "12,5" or "12.5"
         /// becomes "12.50" (the separator accepted follows the current culture).
         /// </summary>
-        private void bekertek_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        private void szazalek_formazas_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             try
             {
@@ -484,7 +484,7 @@ namespace Ixnenex
         /// Formats an amount box as a whole number with group separators, e.g. "1 234 567.6"
         /// becomes "1,234,568" under a culture using comma grouping; shared by every amount field.
         /// </summary>
-        private void bekertek_LostKeyboardFocus1(object sender, KeyboardFocusChangedEventArgs e)
+        private void osszeg_formazas_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // Spaces are stripped before parsing because the formatted text of cultures that group
             // digits with a space could not be parsed back otherwise.

@@ -61,22 +61,22 @@ namespace Ixnenex
         /// </summary>
         private void btn_eszkozfelvitel_Click(object sender, RoutedEventArgs e)
         {
-            if (!eszk_felvitel_btn)
+            if (!eszk_felvitel_lathato)
             {
-                eszk_felvitel_btn = true;
+                eszk_felvitel_lathato = true;
             }
             else
             {
-                eszk_felvitel_btn = false;
+                eszk_felvitel_lathato = false;
             }
-            if (eszk_felvitel_btn == true)
+            if (eszk_felvitel_lathato == true)
             {
                 EszkozokGrid.SetValue(Grid.ColumnProperty, 4);
                 EszkozokGrid.SetValue(Grid.ColumnSpanProperty, 6);
                 Eszkozok_felvitel_Grid.Visibility = Visibility.Visible;
                 Eszkozok_felvitelScv.Visibility = Visibility.Visible;
             }
-            if (eszk_felvitel_btn == false)
+            if (eszk_felvitel_lathato == false)
             {
                 EszkozokGrid.SetValue(Grid.ColumnProperty, 2);
                 EszkozokGrid.SetValue(Grid.ColumnSpanProperty, 8);

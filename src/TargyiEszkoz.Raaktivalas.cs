@@ -11,7 +11,8 @@ using System.Windows.Input;
 namespace Ixnenex
 {
     /// <summary>
-    /// Interaction logic for TargyiEszk.xaml
+    /// Part of the fixed-asset window; its controls are built in code (InitializeComponent in
+    /// TargyiEszkoz.Felulet.cs).
     /// </summary>
     public partial class TargyiEszkoz : Window
     {
@@ -23,7 +24,7 @@ namespace Ixnenex
         /// </summary>
         private void Raaktivalas_Click(object sender, RoutedEventArgs e)
         {
-            int iry = 1;
+            int arfolyam = 1;
             if (aktivalasdt.SelectedDate == null)
             {
                 CustomMessageBox.ShowOK("Nem adta meg az elszámolás időpontját.", "", "Értem");
@@ -53,14 +54,14 @@ namespace Ixnenex
                         TargyiEszkS Eszk_sor = eszkozokDataGrid.SelectedItem as TargyiEszkS;
                         // Only an asset with stored accounting (type 1) rows can take an added
                         // value. The tax rows are read here too, before anything is deleted.
-                        var ellenszamla = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 1).ToList();
+                        var eszk_ecs_sztv = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 1).ToList();
 
-                        if (ellenszamla == null || ellenszamla.Count == 0)
+                        if (eszk_ecs_sztv == null || eszk_ecs_sztv.Count == 0)
                         {
                             CustomMessageBox.ShowOK("Csak aktivált eszközökre lehet elvégezni ezt a műveletet.", "", "Értem");
                             return;
                         }
-                        var ellenszamla2 = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 2).ToList();
+                        var eszk_ecs_adotv = _context.TargyiEszkEcsadatok.Where(x => x.TargyiEszkId == Eszk_sor.TargyiEszkId && x.Ecs_Tipus == 2).ToList();
 
 
                         // When saving, every stored schedule row of the asset, both types, is
@@ -80,7 +81,7 @@ namespace Ixnenex
                         List<TargyiEszkEcsadatok> aktivalas_elotti = new List<TargyiEszkEcsadatok>();
                         int? Ecshal = 0;
                         DateTime? datumkezd = null;
-                        foreach (TargyiEszkEcsadatok dt in ellenszamla.Where(x => x.Datum < aktivalasdt.SelectedDate.Value.Date).OrderBy(x => x.Datum))
+                        foreach (TargyiEszkEcsadatok dt in eszk_ecs_sztv.Where(x => x.Datum < aktivalasdt.SelectedDate.Value.Date).OrderBy(x => x.Datum))
                         {
                             if (chckrogzit1.IsChecked == true)
                             {
@@ -112,7 +113,7 @@ namespace Ixnenex
                         // into. Its Napok_szama is the full length of that period and is split
                         // into the days before and after the date. If no such row exists,
                         // utolso_ell is null and the access below throws into the catch.
-                        var utolso_ell = ellenszamla.Where(x => x.Datum >= aktivalasdt.SelectedDate.Value.Date).FirstOrDefault();
+                        var utolso_ell = eszk_ecs_sztv.Where(x => x.Datum >= aktivalasdt.SelectedDate.Value.Date).FirstOrDefault();
 
                         // A period of zero days cannot be split, so the value cannot be added on
                         // the first day.
@@ -125,9 +126,9 @@ namespace Ixnenex
                         // Daily accounting charge on the old gross value. Example: gross 3,650,000
                         // at 10% gives 365,000 a year, so 1,000 a day. The year is always taken as
                         // 365 days, leap years included.
-                        double? brutto = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov) * (Eszk_sor.Sztv_ecsszazalek / 100);
+                        double? eves_ecs = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov) * (Eszk_sor.Sztv_ecsszazalek / 100);
                         double ev_napok = 365;
-                        double? evnapi_ertek = brutto / ev_napok;
+                        double? evnapi_ertek = eves_ecs / ev_napok;
 
                         DateTime regend = aktivalasdt.SelectedDate.Value;
                         // Days already elapsed in the split period. maradonap is what is left of
@@ -137,10 +138,10 @@ namespace Ixnenex
                         // New gross value, the old gross plus the added amount. From here on the
                         // daily rate netto is computed on this figure, using the rate stored on
                         // the split period's row.
-                        int? Ecshal2 = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov) + bekert;
-                        double? netto = Ecshal2 * (utolso_ell.Ecs_kulcs / 100) / ev_napok;
+                        int? uj_brutto = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov) + bekert;
+                        double? netto = uj_brutto * (utolso_ell.Ecs_kulcs / 100) / ev_napok;
 
-                        int? nettoszum = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov);
+                        int? regi_brutto = aktivalas_elotti.Sum(x => x.Brutto_ertek_nov);
                         int? becs = Eszk_sor.Maradvanyertek;
                         int? Megjovobej_ertek;
 
@@ -148,7 +149,7 @@ namespace Ixnenex
                         // Catch-up charge for the elapsed days at the old daily rate, rounded to
                         // whole units.
                         int? osszecs = Convert.ToInt32(regidonap * evnapi_ertek);
-                        int? maradvany_netto = nettoszum - becs;
+                        int? maradvany_netto = regi_brutto - becs;
                         int? elotte_aktival = maradvany_netto - Ecshal;
 
                         // The catch-up charge for the elapsed days is capped at what is still
@@ -219,7 +220,7 @@ namespace Ixnenex
                             Napok_szama = 0,
                             Ecs_nov = 0,
                             Halm_Ecs = Ecshal,
-                            Netto_ertek = Ecshal2 - Ecshal,
+                            Netto_ertek = uj_brutto - Ecshal,
                             Elszamolva = 1,
                             TargyiEszkId = Eszk_sor.TargyiEszkId
                         });
@@ -238,7 +239,7 @@ namespace Ixnenex
                                 Napok_szama = 0,
                                 Ecs_nov = 0,
                                 Halm_Ecs = Ecshal,
-                                Netto_ertek = Ecshal2 - Ecshal,
+                                Netto_ertek = uj_brutto - Ecshal,
                                 Elszamolva = 2,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -247,7 +248,7 @@ namespace Ixnenex
 
 
                             // Voucher header for the capitalisation, in HUF with an exchange rate
-                            // of 1 (iry), dated on the capitalisation date.
+                            // of 1 (arfolyam), dated on the capitalisation date.
                             Bizonylat Bizonylat = new Bizonylat
                             {
                                 NaploTipus = "Y",
@@ -257,7 +258,7 @@ namespace Ixnenex
                                 Kelt = aktivalasdt.SelectedDate.Value,
                                 SzamviteliTelj = aktivalasdt.SelectedDate.Value,
                                 Devizanem = "HUF",
-                                Arfolyam = iry,
+                                Arfolyam = arfolyam,
                                 Rogzito = Felvitel_Cegek.rogzito,
                                 RogzitesDatum = DateTime.Now
                             };
@@ -279,7 +280,7 @@ namespace Ixnenex
                             {
                                 FokszamId = _context.FokonyviSzamlak.Where(x => x.Fokszam == Eszk_sor.Eszkszla).FirstOrDefault().FokonyviSzamlakId,
                                 Tetelmegnev = eszkneve.Text,
-                                Tartozik = decimal.Parse(bekertek.Text.Replace(" ", "").ToString()),
+                                Tartozik = decimal.Parse(bekertek.Text.Replace(" ", "")),
                                 Kovetel = 0,
                                 BizonylatId = bizid
                             };
@@ -292,7 +293,7 @@ namespace Ixnenex
                                 FokszamId = int.Parse(_context.AlapBeallitas.Where(x => x.Megnevezes == "BeruhazasSzamlaszama").FirstOrDefault().Ertek),
                                 Tetelmegnev = eszkneve.Text,
                                 Tartozik = 0,
-                                Kovetel = decimal.Parse(bekertek.Text.Replace(" ", "").ToString()),
+                                Kovetel = decimal.Parse(bekertek.Text.Replace(" ", "")),
                                 BizonylatId = bizid
 
                             };
@@ -327,7 +328,7 @@ namespace Ixnenex
                             Napok_szama = Convert.ToInt32(maradonap),
                             Ecs_nov = Convert.ToInt32(maradonap * netto),
                             Halm_Ecs = Ecshal,
-                            Netto_ertek = Ecshal2 - Ecshal,
+                            Netto_ertek = uj_brutto - Ecshal,
                             Elszamolva = 1,
                             TargyiEszkId = Eszk_sor.TargyiEszkId
                         });
@@ -345,7 +346,7 @@ namespace Ixnenex
                                 Napok_szama = Convert.ToInt32(maradonap),
                                 Ecs_nov = Convert.ToInt32(maradonap * netto),
                                 Halm_Ecs = Ecshal,
-                                Netto_ertek = Ecshal2 - Ecshal,
+                                Netto_ertek = uj_brutto - Ecshal,
                                 Elszamolva = 1,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -357,7 +358,7 @@ namespace Ixnenex
                         // The regular schedule resumes on the day after the split period ends.
                         DateTime regid_dt = utolso_ell.Datum.Value.AddDays(1);
 
-                        int? nettoertormarad = Ecshal2 - Ecshal;
+                        int? nettoertormarad = uj_brutto - Ecshal;
 
                         // Days needed to write off the remaining net value at the daily rate;
                         // AddDays accepts the fraction. Example: 730,000 remaining at 1,000 a day
@@ -373,8 +374,7 @@ namespace Ixnenex
                             DateTime kar = datum;
                             // Each period ends at year end for a yearly frequency and at month end
                             // otherwise.
-                            DateTime vageg = Eszk_sor.Gyakorisag == "Éves" ? new DateTime(datum.Year, 12, 31) : new DateTime(datum.Year, datum.Month, DateTime.DaysInMonth(datum.Year, datum.Month));
-                            DateTime vegeg = vageg;
+                            DateTime vegeg = Eszk_sor.Gyakorisag == "Éves" ? new DateTime(datum.Year, 12, 31) : new DateTime(datum.Year, datum.Month, DateTime.DaysInMonth(datum.Year, datum.Month));
 
                             // Both ends of the period are counted. Example: the 1st to the 31st is
                             // 31 days.
@@ -400,11 +400,9 @@ namespace Ixnenex
                             // rounding of the earlier periods.
                             if (vegeg > end)
                             {
-                                var arr = end - kar;
-                                total = arr.TotalDays;
+                                total = (end - kar).TotalDays;
                                 vegeg = end;
-                                int? temperr = Ecshal2 - Eszk_sor.Maradvanyertek - Ecshal;
-                                iy = temperr;
+                                iy = uj_brutto - Eszk_sor.Maradvanyertek - Ecshal;
                             }
                             Ecshal += iy;
                             aktivalas_elotti.Add(new TargyiEszkEcsadatok
@@ -418,7 +416,7 @@ namespace Ixnenex
                                 Napok_szama = (int)total,
                                 Ecs_nov = iy,
                                 Halm_Ecs = Ecshal,
-                                Netto_ertek = Ecshal2 - Ecshal,
+                                Netto_ertek = uj_brutto - Ecshal,
                                 Elszamolva = 1,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -435,7 +433,7 @@ namespace Ixnenex
                                     Napok_szama = (int)total,
                                     Ecs_nov = iy,
                                     Halm_Ecs = Ecshal,
-                                    Netto_ertek = Ecshal2 - Ecshal,
+                                    Netto_ertek = uj_brutto - Ecshal,
                                     Elszamolva = 1,
                                     TargyiEszkId = Eszk_sor.TargyiEszkId
                                 });
@@ -453,7 +451,7 @@ namespace Ixnenex
 
                         // Tax schedule: the same steps repeated on the type 2 rows read before the
                         // deletion.
-                        foreach (TargyiEszkEcsadatok dt3 in ellenszamla2.Where(x => x.Datum < aktivalasdt.SelectedDate.Value.Date).OrderBy(x => x.Datum))
+                        foreach (TargyiEszkEcsadatok dt3 in eszk_ecs_adotv.Where(x => x.Datum < aktivalasdt.SelectedDate.Value.Date).OrderBy(x => x.Datum))
                         {
 
                             if (chckrogzit1.IsChecked == true)
@@ -478,15 +476,15 @@ namespace Ixnenex
                         // charges already recorded. The tax side has no residual value.
                         Ecshal3 = aktivalas_elotti2.Sum(x => x.Ecs_nov) + Eszk_sor.Fejltartalek;
                         int? bekert2 = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString());
-                        var utolso_ell2 = ellenszamla2.Where(x => x.Datum >= aktivalasdt.SelectedDate.Value.Date).FirstOrDefault();
+                        var utolso_ell2 = eszk_ecs_adotv.Where(x => x.Datum >= aktivalasdt.SelectedDate.Value.Date).FirstOrDefault();
 
                         double? evnapi_ertek2 = aktivalas_elotti2.Sum(x => x.Brutto_ertek_nov) * (Eszk_sor.Ado_ecsszazalek / 100) / ev_napok;
 
                         DateTime regend2 = aktivalasdt.SelectedDate.Value;
                         double regidonap2 = (regend2.Date - datumkezd3.Value).TotalDays;
                         double maradonap2 = utolso_ell2.Napok_szama - regidonap2;
-                        int? Ecshalkivezetett = aktivalas_elotti2.Sum(x => x.Brutto_ertek_nov) + bekert2;
-                        double? netto2 = Ecshalkivezetett * (utolso_ell2.Ecs_kulcs / 100) / ev_napok;
+                        int? uj_brutto2 = aktivalas_elotti2.Sum(x => x.Brutto_ertek_nov) + bekert2;
+                        double? netto2 = uj_brutto2 * (utolso_ell2.Ecs_kulcs / 100) / ev_napok;
 
                         int? osszecs2 = Convert.ToInt32(regidonap2 * evnapi_ertek2);
                         // The tax catch-up is capped at the old gross value minus accumulated
@@ -547,7 +545,7 @@ namespace Ixnenex
                             Napok_szama = 0,
                             Ecs_nov = 0,
                             Halm_Ecs = Ecshal3,
-                            Netto_ertek = Ecshalkivezetett - Ecshal3,
+                            Netto_ertek = uj_brutto2 - Ecshal3,
                             Elszamolva = 1,
                             TargyiEszkId = Eszk_sor.TargyiEszkId
                         });
@@ -566,7 +564,7 @@ namespace Ixnenex
                                 Napok_szama = 0,
                                 Ecs_nov = 0,
                                 Halm_Ecs = Ecshal3,
-                                Netto_ertek = Ecshalkivezetett - Ecshal3,
+                                Netto_ertek = uj_brutto2 - Ecshal3,
                                 Elszamolva = 2,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -589,7 +587,7 @@ namespace Ixnenex
                             Napok_szama = Convert.ToInt32(maradonap2),
                             Ecs_nov = Convert.ToInt32(maradonap2 * netto2),
                             Halm_Ecs = Ecshal3,
-                            Netto_ertek = Ecshalkivezetett - Ecshal3,
+                            Netto_ertek = uj_brutto2 - Ecshal3,
                             Elszamolva = 1,
                             TargyiEszkId = Eszk_sor.TargyiEszkId
                         });
@@ -607,7 +605,7 @@ namespace Ixnenex
                                 Napok_szama = Convert.ToInt32(maradonap2),
                                 Ecs_nov = Convert.ToInt32(maradonap2 * netto2),
                                 Halm_Ecs = Ecshal3,
-                                Netto_ertek = Ecshalkivezetett - Ecshal3,
+                                Netto_ertek = uj_brutto2 - Ecshal3,
                                 Elszamolva = 1,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -615,7 +613,7 @@ namespace Ixnenex
                         }
 
 
-                        int? nettoertormarad2 = Ecshalkivezetett - Ecshal3;
+                        int? nettoertormarad2 = uj_brutto2 - Ecshal3;
 
                         DateTime reg2 = utolso_ell2.Datum.Value.AddDays(1);
 
@@ -629,8 +627,7 @@ namespace Ixnenex
                         while (datum2 <= end2)
                         {
                             DateTime kar = datum2;
-                            DateTime vageg = Eszk_sor.Gyakorisag == "Éves" ? new DateTime(datum2.Year, 12, 31) : new DateTime(datum2.Year, datum2.Month, DateTime.DaysInMonth(datum2.Year, datum2.Month));
-                            DateTime vegeg = vageg;
+                            DateTime vegeg = Eszk_sor.Gyakorisag == "Éves" ? new DateTime(datum2.Year, 12, 31) : new DateTime(datum2.Year, datum2.Month, DateTime.DaysInMonth(datum2.Year, datum2.Month));
 
                             double total = (vegeg - kar).TotalDays + 1;
 
@@ -653,11 +650,10 @@ namespace Ixnenex
                             // the gross value.
                             if (vegeg > end2)
                             {
-                                var arr = end2 - kar;
-                                total = arr.TotalDays;
+                                total = (end2 - kar).TotalDays;
                                 vegeg = end2;
 
-                                iy3 = Ecshalkivezetett - Ecshal3;
+                                iy3 = uj_brutto2 - Ecshal3;
                             }
                             Ecshal3 = Ecshal3 + iy3;
                             aktivalas_elotti2.Add(new TargyiEszkEcsadatok
@@ -671,7 +667,7 @@ namespace Ixnenex
                                 Napok_szama = (int)total,
                                 Ecs_nov = iy3,
                                 Halm_Ecs = Ecshal3,
-                                Netto_ertek = Ecshalkivezetett - Ecshal3,
+                                Netto_ertek = uj_brutto2 - Ecshal3,
                                 Elszamolva = 1,
                                 TargyiEszkId = Eszk_sor.TargyiEszkId
                             });
@@ -690,7 +686,7 @@ namespace Ixnenex
                                     Napok_szama = (int)total,
                                     Ecs_nov = iy3,
                                     Halm_Ecs = Ecshal3,
-                                    Netto_ertek = Ecshalkivezetett - Ecshal3,
+                                    Netto_ertek = uj_brutto2 - Ecshal3,
                                     Elszamolva = 1,
                                     TargyiEszkId = Eszk_sor.TargyiEszkId
                                 });

@@ -12,7 +12,8 @@ using System.Windows.Media;
 namespace Ixnenex
 {
     /// <summary>
-    /// Interaction logic for TargyiEszkoz.xaml
+    /// Part of the fixed-asset window; its controls are built in code (InitializeComponent in
+    /// TargyiEszkoz.Felulet.cs).
     /// </summary>
     public partial class TargyiEszkoz : Window
     {
@@ -23,7 +24,7 @@ namespace Ixnenex
         private void TervKeszites_Click(object sender, RoutedEventArgs e)
         {
             // Exchange rate for the voucher, which is always HUF, so the rate is 1.
-            var ig = 1;
+            var arfolyam = 1;
             border_megnevezes.Stroke = new SolidColorBrush(Colors.Transparent);
             border_mennyiseg.Stroke = new SolidColorBrush(Colors.Transparent);
             border_bekertek.Stroke = new SolidColorBrush(Colors.Transparent);
@@ -90,9 +91,7 @@ namespace Ixnenex
                     return;
                 }
 
-                DateTime? dBekdt = null;
-
-                var mqn = new TargyiEszk
+                var ujEszkoz = new TargyiEszk
                 {
                     TeTipus = tipus_cmb.SelectedItem.ToString(),
                     Szallito = szallito.Text,
@@ -107,7 +106,7 @@ namespace Ixnenex
                     Bekertek = decimal.Parse(bekertek.Text.Replace(" ", "").ToString()),
                     Bekdt =(DateTime) bekdt.SelectedDate,
                     Aktivalasdt=(DateTime) aktivalasdt.SelectedDate,
-                    Nyitodt=ecs_nyito_dt.SelectedDate==null ? dBekdt : ecs_nyito_dt.SelectedDate,
+                    Nyitodt = ecs_nyito_dt.SelectedDate,
                     Nyitoecs = decimal.Parse(nyitoecs.Text.Replace(" ", "").ToString()),
 
                     Sztv_ecsszazalek = tipus_cmb.SelectedItem.ToString() == "Tárgyi eszköz" || tipus_cmb.SelectedItem.ToString() == "Immateriális javak" ? (sztv_ecsszazalek.Text != "" ? double.Parse(sztv_ecsszazalek.Text) : 0) : double.Parse("100"),
@@ -124,7 +123,7 @@ namespace Ixnenex
                     Gyakorisag = (bool)eves_chk.IsChecked ? "Éves" : "Havi",
                     BeoSzamlakTetelId = this.BeoSzamlakTetel_Id,
                     };
-                _context.TargyiEszk.Add(mqn);
+                _context.TargyiEszk.Add(ujEszkoz);
                 // The asset is saved before the transaction so that its generated key is available
                 // for the schedule rows below.
                 _context.SaveChanges();
@@ -147,7 +146,7 @@ namespace Ixnenex
                                 BizonylatSzam = bizszam.Text,
                                 IktatoSzam = IktatoszamBeallítas(),
                                 Devizanem = "HUF",
-                                Arfolyam = ig,
+                                Arfolyam = arfolyam,
                                 Rogzito = Felvitel_Cegek.rogzito,
                                 RogzitesDatum = DateTime.Now
                             };
@@ -222,7 +221,7 @@ namespace Ixnenex
 
                 foreach (TargyiEszkEcsadatok targyiEszkEcsadatok in sztv_ecs_table.ToList())
                 {
-                    targyiEszkEcsadatok.TargyiEszkId = mqn.TargyiEszkId;
+                    targyiEszkEcsadatok.TargyiEszkId = ujEszkoz.TargyiEszkId;
                     // For one-sum assets every row is linked to the voucher and marked as posted
                     // by the system. For normal assets only the activation row is, so the later
                     // depreciation rows still have to be posted.
@@ -242,7 +241,7 @@ namespace Ixnenex
 
                 foreach (TargyiEszkEcsadatok targyiEszkEcsadatok in ado_ecs_table.ToList())
                 {
-                    targyiEszkEcsadatok.TargyiEszkId = mqn.TargyiEszkId;
+                    targyiEszkEcsadatok.TargyiEszkId = ujEszkoz.TargyiEszkId;
                     if (tipus_cmb.SelectedItem.ToString() == "Egy össz. elsz. tárgyieszk." || tipus_cmb.SelectedItem.ToString() == "Egy össz. elsz. immat.")
                     {
                         targyiEszkEcsadatok.Bizonylat_Id = ujBizID;
@@ -300,18 +299,18 @@ namespace Ixnenex
                 int Maradvany_ert = string.IsNullOrEmpty(maradvanyertek.Text) ? 0 : int.Parse(decimal.Parse(maradvanyertek.Text.Replace(" ", "")).ToString());
                 int Nyitoecs = string.IsNullOrEmpty(nyitoecs.Text) ? 0 : int.Parse(decimal.Parse(nyitoecs.Text.Replace(" ", "")).ToString());
 
-                double EcsExcel = double.Parse(sztv_ecsszazalek.Text);
+                double sztvSzazalek = double.Parse(sztv_ecsszazalek.Text);
                 // Converts the yearly percentage into the number of days the asset takes to write
                 // off in full: at 20 %, 100 / 20 * 365 = 1825 days. A rate of 0 divides by zero
                 // and gives infinity, so the end date cannot be computed.
-                double EcsKulcs = Math.Round((double)100 / (Convert.ToDouble(EcsExcel)) * 365, 2);
+                double elettartamNapok = Math.Round((double)100 / sztvSzazalek * 365, 2);
                 // Daily depreciation fraction, the reciprocal of the day count: at 1825 days, 1 /
                 // 1825 ≈ 0.000548 of the gross value per day.
-                double To = ((double)100 / EcsKulcs) / 100;
+                double napiArany = ((double)100 / elettartamNapok) / 100;
                 DateTime dt1 = Aktdt;
                 // End of the write-off period; the loop below walks every day from activation up
                 // to this date.
-                DateTime dt2 = dt1.AddDays(EcsKulcs);
+                DateTime dt2 = dt1.AddDays(elettartamNapok);
                 double akkor_ecs = 0;
                 double napokszama_2 = 0;
                 if (Nyitoecs > 0)
@@ -332,7 +331,7 @@ namespace Ixnenex
 
                 DateTime elsofordulonap =
                         new DateTime(dt1.Year, eloznap, napokszama);
-                var napokszama_1 = ((TimeSpan)(elsofordulonap - kezdo_datum)).TotalDays;
+                var napokszama_1 = (elsofordulonap - kezdo_datum).TotalDays;
                 // testdt is the next closing date, and a schedule row is written only on the day
                 // the loop reaches it.
                 var testdt = dt1.AddDays(napokszama_1);
@@ -344,19 +343,20 @@ namespace Ixnenex
                 {
                     // Day count of the current period, counting both ends: from 1 March to 31
                     // March gives 30 + 1 = 31 days.
-                    double napokszama_elso = ((TimeSpan)(testdt - kezdo_datum)).TotalDays;
+                    double napokszama_elso = (testdt - kezdo_datum).TotalDays;
                     double napokszama_ert = napokszama_elso + 1;
-                    double ecs_ertek = Convert.ToDouble(Brutto_ert) * To * napokszama_ert;
-                    // Caps the charge so the accumulated depreciation never goes below the
-                    // residual value. For example, with gross 1 000 000, residual 100 000 and 850
-                    // 000 already charged, at most 50 000 is charged.
+                    double ecs_ertek = Convert.ToDouble(Brutto_ert) * napiArany * napokszama_ert;
+                    // Caps the charge so the accumulated depreciation never exceeds gross minus
+                    // residual (the net value never drops below the residual value). For example,
+                    // with gross 1 000 000, residual 100 000 and 850 000 already charged, at most
+                    // 50 000 is charged.
                     if (akkor_ecs + (ecs_ertek) > Brutto_ert - Maradvany_ert)
                     {
                         ecs_ertek = Brutto_ert - Maradvany_ert - akkor_ecs;
                     }
                     // A row is written on every closing date and also when the closing date has
                     // been pushed to the end date, so the last, shorter period is still recorded.
-                    if ((Convert.ToDateTime(dt) == testdt) || (dt2 == testdt))
+                    if ((dt == testdt) || (dt2 == testdt))
                     {
                         if (Nyitoecs > 0)
                         {
@@ -373,7 +373,7 @@ namespace Ixnenex
                                 // In the period that closes on the opening date, the charge is the
                                 // straight-line amount from activation to that day minus the
                                 // opening depreciation, so the two together match the plan.
-                                ecs_ertek = (double)((Brutto_ert - Maradvany_ert) * To * nyitonapdb) - Nyitoecs;
+                                ecs_ertek = (Brutto_ert - Maradvany_ert) * napiArany * nyitonapdb - Nyitoecs;
                             }
                         }
                         // In the final period, whatever has not been charged yet is charged here,
@@ -386,11 +386,11 @@ namespace Ixnenex
                         akkor_ecs = akkor_ecs + ecs_ertek;
                             // The closing date of the last period is the end date, and that day is
                             // taken off its day count so it is not counted twice.
-                            sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Értékcsökkenés", Datum = dt2 != testdt ? Convert.ToDateTime(dt) : testdt, Idoszak = (kezdo_datum.ToString().Replace(" ", "")).Substring(0, 10) + " - " + (testdt.ToString().Replace(" ", "")).Substring(0, 10), Ecs_kulcs = double.Parse(sztv_ecsszazalek.Text), Napok_szama = testdt != dt2 ? Convert.ToInt32(napokszama_ert) : Convert.ToInt32(napokszama_ert) - 1, Ecs_nov = Convert.ToInt32(ecs_ertek), Halm_Ecs = Convert.ToInt32(akkor_ecs), Netto_ertek = Brutto_ert - Convert.ToInt32(akkor_ecs), Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
+                            sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Értékcsökkenés", Datum = dt2 != testdt ? dt : testdt, Idoszak = (kezdo_datum.ToString().Replace(" ", "")).Substring(0, 10) + " - " + (testdt.ToString().Replace(" ", "")).Substring(0, 10), Ecs_kulcs = double.Parse(sztv_ecsszazalek.Text), Napok_szama = testdt != dt2 ? Convert.ToInt32(napokszama_ert) : Convert.ToInt32(napokszama_ert) - 1, Ecs_nov = Convert.ToInt32(ecs_ertek), Halm_Ecs = Convert.ToInt32(akkor_ecs), Netto_ertek = Brutto_ert - Convert.ToInt32(akkor_ecs), Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
                             
                         // The next period starts the day after the closing date, and its length is
                         // a calendar year (365 or 366 days) or a calendar month.
-                        kezdo_datum = Convert.ToDateTime(dt).AddDays(1);
+                        kezdo_datum = dt.AddDays(1);
                         int napokszama1 = 0;
                         if ((bool)eves_chk.IsChecked)
                         {
@@ -403,12 +403,12 @@ namespace Ixnenex
                         // If the remaining days fit inside a full period, the next closing date is
                         // the end of that period; otherwise it is the end of the whole write-off
                         // period.
-                        if (EcsKulcs - napokszama_2 > napokszama1)
+                        if (elettartamNapok - napokszama_2 > napokszama1)
                         {
                             testdt = kezdo_datum.AddDays(napokszama1 - 1);
                         }
                         else
-                        { testdt = kezdo_datum.AddDays(EcsKulcs - napokszama_2); }
+                        { testdt = kezdo_datum.AddDays(elettartamNapok - napokszama_2); }
 
                     }
                 }
@@ -419,8 +419,8 @@ namespace Ixnenex
             if (tipus_cmb.SelectedItem.ToString() == "Egy össz. elsz. tárgyieszk." || tipus_cmb.SelectedItem.ToString() == "Egy össz. elsz. immat.")
             { 
                 sztv_ecs_table.Clear();
-                sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Aktiválás", Datum = Convert.ToDateTime(aktivalasdt.SelectedDate.Value), Ecs_kulcs = 100, Brutto_ertek_nov = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Netto_ertek = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
-                sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Értékcsökkenés", Datum = Convert.ToDateTime(aktivalasdt.SelectedDate.Value), Ecs_kulcs = 100, Ecs_nov = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Halm_Ecs = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Netto_ertek = 0, Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
+                sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Aktiválás", Datum = aktivalasdt.SelectedDate.Value, Ecs_kulcs = 100, Brutto_ertek_nov = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Netto_ertek = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
+                sztv_ecs_table.Add(new TargyiEszkEcsadatok { Ecs_Tipus = 1, Darab = int.Parse(decimal.Parse(mennyiseg.Text.Replace(" ", "")).ToString()), TetelNev = "Értékcsökkenés", Datum = aktivalasdt.SelectedDate.Value, Ecs_kulcs = 100, Ecs_nov = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Halm_Ecs = int.Parse(decimal.Parse(bekertek.Text.Replace(" ", "")).ToString()), Netto_ertek = 0, Elszamolva = (byte)TargyiEszkEcsadatok.Elszamolvatype2.USER }); ;
 
             }
 

@@ -14,7 +14,8 @@ using System.Data;
 namespace Ixnenex
 {
     /// <summary>
-    /// Interaction logic for TargyiEszkoz.xaml
+    /// Part of the fixed-asset window; its controls are built in code (InitializeComponent in
+    /// TargyiEszkoz.Felulet.cs).
     /// </summary>
     public partial class TargyiEszkoz : Window
     {

@@ -16,7 +16,8 @@ using Ixnenex.Model;
 namespace Ixnenex
 {
     /// <summary>
-    /// Interaction logic for TargyiEszkoz.xaml
+    /// Part of the fixed-asset window; its controls are built in code (InitializeComponent in
+    /// TargyiEszkoz.Felulet.cs).
     /// </summary>
     public partial class TargyiEszkoz : Window
     {
@@ -33,7 +34,7 @@ namespace Ixnenex
         List<Tetel> teteldata = new List<Tetel>();
 
         private int? BeoSzamlakTetel_Id;
-        private bool eszk_felvitel_btn;
+        private bool eszk_felvitel_lathato;
 
 
         private const int WM_SYSCOMMAND = 0x112;
@@ -90,12 +91,11 @@ namespace Ixnenex
 
             // The window style is chosen by name from user preferences and loaded as
             // /Styles/<name>.xaml.
-            string resourceToUse = userPrefs.WindowStilus;
-            ResourceDictionary nev = new ResourceDictionary { Source = new Uri("/Ixnenex;component/Styles/" + resourceToUse + ".xaml", UriKind.RelativeOrAbsolute) };
+            ResourceDictionary stilusSzotar = new ResourceDictionary { Source = new Uri("/Ixnenex;component/Styles/" + userPrefs.WindowStilus + ".xaml", UriKind.RelativeOrAbsolute) };
             // Clearing first leaves only the chosen style dictionary merged, so keys resolve from
             // it alone.
             Resources.MergedDictionaries.Clear();
-            Resources.MergedDictionaries.Add(nev);
+            Resources.MergedDictionaries.Add(stilusSzotar);
             // SetResourceReference keeps the colours dynamic, so they follow the dictionary that
             // was just merged.
             windowsborder.SetResourceReference(BorderBrushProperty, userPrefs.Alapszin);
@@ -103,16 +103,16 @@ namespace Ixnenex
 
             // The new style is based on the close button's current style, so only the mouse-over
             // background is added on top of it.
-            Style match = new Style(typeof(Button), CloseButton.Style);
+            Style bezaroGombStilus = new Style(typeof(Button), CloseButton.Style);
             Trigger trigger = new Trigger { Property = IsMouseOverProperty, Value = true };
             Setter setter = new Setter();
             setter.Property = BackgroundProperty;
             // FindResource throws if the preferred key is missing from the merged dictionary.
             setter.Value = FindResource(userPrefs.VilagosAlaszin);
             trigger.Setters.Add(setter);
-            match.Triggers.Add(trigger);
+            bezaroGombStilus.Triggers.Add(trigger);
 
-            CloseButton.Style = match;
+            CloseButton.Style = bezaroGombStilus;
             #endregion
 
             viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret};
@@ -226,9 +226,8 @@ namespace Ixnenex
 
                 WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
 
-                // Flag 0x0002 is SWP_NOSIZE, so a pure move carries no size to check and is left
-                // alone.
-                if ((pos.flags & 0x0002) != 0)
+                // Changes that do not move the window (SWP_NOMOVE set) are passed through unchanged.
+                if ((pos.flags & (int)SWP.NOMOVE) != 0)
 
                 {
 
@@ -386,10 +385,9 @@ namespace Ixnenex
             {
                 eszkozokDataGrid.ItemsSource = null;
             };
-            List<TargyiEszkS> valtozo2 = new List<TargyiEszkS>();
             // This queries the TargyiEszk set itself rather than its Local view, so the query runs
             // against the database again.
-            valtozo2 = (from e in _context.TargyiEszk
+            List<TargyiEszkS> eszkozok = (from e in _context.TargyiEszk
 
                         select new TargyiEszkS
                         {
@@ -423,10 +421,10 @@ namespace Ixnenex
                             Nyitodt = e.Nyitodt,
                         }).ToList(); ;
 
-            eszkozokDataGrid.ItemsSource = valtozo2;
+            eszkozokDataGrid.ItemsSource = eszkozok;
             // The first row is selected and scrolled into view only when there is at least one
             // asset, because Items[0] would throw on an empty list.
-            if (valtozo2.Count > 0)
+            if (eszkozok.Count > 0)
             {
                 eszkozokDataGrid.SelectedItem = eszkozokDataGrid.Items[0];
                 eszkozokDataGrid.ScrollIntoView(eszkozokDataGrid.Items[0]);

@@ -218,7 +218,7 @@ namespace Ixnenex
                 // unchanged.
                 case 0x0046: /* WM_WINDOWPOSCHANGING */
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                    if ((pos.flags & 0x0002) != 0) /* SWP_NOMOVE */
+                    if ((pos.flags & (int)SWP.NOMOVE) != 0) /* SWP_NOMOVE */
                     {
                         return IntPtr.Zero;
                     }
@@ -374,29 +374,29 @@ namespace Ixnenex
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             KurzorWait();
-            string Operator_Ertek_tul2 = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop5'").FirstOrDefault();
-            if (string.IsNullOrEmpty(Operator_Ertek_tul2))
+            string beallitasErtek = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop5'").FirstOrDefault();
+            if (string.IsNullOrEmpty(beallitasErtek))
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a bankszámlaszámokat.", "", "Rendben");
                 return;
             }
-            Operator_Ertek_tul2 = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop2'").FirstOrDefault();
-            if (string.IsNullOrEmpty(Operator_Ertek_tul2))
+            beallitasErtek = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop2'").FirstOrDefault();
+            if (string.IsNullOrEmpty(beallitasErtek))
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Vevők valamennyi számlaszámát.", "", "Rendben");
                 return;
             }
-            Operator_Ertek_tul2 = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop14'").FirstOrDefault();
-            if (string.IsNullOrEmpty(Operator_Ertek_tul2))
+            beallitasErtek = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop14'").FirstOrDefault();
+            if (string.IsNullOrEmpty(beallitasErtek))
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Szállítók valamennyi számlaszámát.", "", "Rendben");
                 return;
             }
-            Operator_Ertek_tul2 = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop15'").FirstOrDefault();
-            if (string.IsNullOrEmpty(Operator_Ertek_tul2))
+            beallitasErtek = _context.Database.SqlQuery<string>(@"SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop15'").FirstOrDefault();
+            if (string.IsNullOrEmpty(beallitasErtek))
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Pénztár valamennyi számlaszámát.", "", "Rendben");
@@ -404,20 +404,20 @@ namespace Ixnenex
             }
 
             // The view depends on KapcsTablaMi; with zero links neither query could return rows.
-            int Operator_Ertek_tul1 = _context.Database.SqlQuery<int>(@"SELECT Count(KapcsTablaId) FROM KapcsTablaMi").FirstOrDefault();
-            if (Operator_Ertek_tul1 == 0)
+            int kapcsolatokSzama = _context.Database.SqlQuery<int>(@"SELECT Count(KapcsTablaId) FROM KapcsTablaMi").FirstOrDefault();
+            if (kapcsolatokSzama == 0)
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy a Teljesség alternatív tesztelésével rendelje össze a számlákat a könyveléssel, hogy használni tudja ezt a nézetet.", "", "Rendben");
                 return;
             }
 
-            var FlyToAnimation = new System.Windows.Media.Animation.DoubleAnimation();
-            FlyToAnimation.From = 0;
-            FlyToAnimation.To = 1;
-            FlyToAnimation.Duration = new Duration(TimeSpan.FromSeconds(2));
+            var fadeIn = new System.Windows.Media.Animation.DoubleAnimation();
+            fadeIn.From = 0;
+            fadeIn.To = 1;
+            fadeIn.Duration = new Duration(TimeSpan.FromSeconds(2));
             eszkoztar.Visibility = Visibility.Visible;
-            eszkoztar.BeginAnimation(UIElement.OpacityProperty, FlyToAnimation);
+            eszkoztar.BeginAnimation(UIElement.OpacityProperty, fadeIn);
             // Handlers are detached and the worker disposed so a second Loaded cannot run these
             // checks again.
             backgroundWorker.RunWorkerCompleted -= BackgroundWorker_RunWorkerCompleted;
@@ -478,7 +478,7 @@ namespace Ixnenex
             // "Vegosszeg >= 0 or Vegosszeg <= 0", which matches every non-null amount but still
             // drops rows whose header amount is NULL. Ertek is 0 when the text box is empty, so an
             // empty threshold with the filter on means ">= 0" or "<= 0".
-            var Mqueried_Vevoszlatfej = chklenyegesseg.IsChecked == true ? OperatorCmb.SelectedIndex == 0 ? "and ( a.Vegosszeg >= {2})" : "and ( a.Vegosszeg <= {2})" : "and ( a.Vegosszeg >= 0 or a.Vegosszeg <= 0)";
+            var osszegFeltetel = chklenyegesseg.IsChecked == true ? OperatorCmb.SelectedIndex == 0 ? "and ( a.Vegosszeg >= {2})" : "and ( a.Vegosszeg <= {2})" : "and ( a.Vegosszeg >= 0 or a.Vegosszeg <= 0)";
             // Line-item rows (SzlaJel = 2) reuse the header-shaped columns: quantity goes into
             // EredetiSzlasorszam, unit into Szladatum, product name into Partner, tax rate into
             // Penznem and net HUF into VegOssz. The *Rend columns carry the parent invoice's
@@ -489,7 +489,7 @@ namespace Ixnenex
             PartnerRend = a.EladoNev, PenznemRend = a.Penznem, CASE WHEN EredetiSzlaszam is null THEN NULL ELSE EredetiSzlaszam END AS EredetiSzlaFelt, Konyveles = '' 
             FROM BeolvSzamlak a join BeolvSzamlakTetel b on a.BeolvSzamlakId = b.BeolvSzamlakId
             left join KapcsTablaMi c on a.BeolvSzamlakId = c.BeolvSzamlakId
-            where (c.sz like {0} or c.sz like {1} )" + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
+            where (c.sz like {0} or c.sz like {1} )" + osszegFeltetel, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
             // Invoice header rows (SzlaJel = 1). The two patterns match the account number after a
             // "T " or "K " prefix anywhere in c.sz; an empty account box matches every linked row
             // that contains either prefix.
@@ -499,7 +499,7 @@ namespace Ixnenex
             Fizetesi_mod = Fiz_mod, IdoszakosElszJelzes, PenzugyiAfa, SzlasorszamRend = a.Szlasorszam, FORMAT(a.Szladatum, 'yyyy-MM-dd') as SzladatumRend, 
             PartnerRend = a.EladoNev, PenznemRend = a.Penznem, CASE WHEN EredetiSzlaszam is null THEN NULL ELSE EredetiSzlaszam END AS EredetiSzlaFelt, Konyveles = c.sz  
             FROM BeolvSzamlak a left join KapcsTablaMi c on a.BeolvSzamlakId = c.BeolvSzamlakId
-            where (c.sz like {0} or c.sz like {1} ) " + Mqueried_Vevoszlatfej, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
+            where (c.sz like {0} or c.sz like {1} ) " + osszegFeltetel, "%T " + Fkszla_txt.Text + "%", "%K " + Fkszla_txt.Text + "%", Ertek).ToList();
             // Union removes duplicates by the row type's equality, which for a class without an
             // override is reference equality, so in practice it acts as a concatenation of the two
             // lists.
@@ -519,13 +519,13 @@ namespace Ixnenex
         }
         private void Szamlakep_Click(object sender, RoutedEventArgs e)
         {
-            TetelekSor SelectedRIecord = tetelekDataGrid.SelectedItem as TetelekSor;
-            if (SelectedRIecord == null)
+            TetelekSor sorAdat = tetelekDataGrid.SelectedItem as TetelekSor;
+            if (sorAdat == null)
             {
                 CustomMessageBox.ShowOK("Kérm, hogy válasszon ki egy sort.", "", "Rendben");
                 return;
             }
-            Beolvasas_Szamlak beolvasas_Szamlak_Window = new Beolvasas_Szamlak(SelectedRIecord.BeolvSzamlakId, false)
+            Beolvasas_Szamlak beolvasas_Szamlak_Window = new Beolvasas_Szamlak(sorAdat.BeolvSzamlakId, false)
             {
                 ShowInTaskbar = true,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -750,24 +750,24 @@ namespace Ixnenex
         /// </summary>
         private void Kijeloltsorokosszege_Click(object sender, RoutedEventArgs e)
         {
-            decimal? Beszallitoossszesitonetto11 = 0;
+            decimal? osszeg = 0;
             foreach (var row in tetelekDataGrid.SelectedItems)
             {
                 var r = row as TetelekSor;
-                Beszallitoossszesitonetto11 = Beszallitoossszesitonetto11 + r.VegOssz;
+                osszeg = osszeg + r.VegOssz;
             }
-            CustomMessageBox.ShowOK(String.Format("{0:n2}", Beszallitoossszesitonetto11), "", "Rendben");
+            CustomMessageBox.ShowOK(String.Format("{0:n2}", osszeg), "", "Rendben");
         }
 
         private void KonyvelesiKarton_Click(object sender, RoutedEventArgs e)
         {
-            TetelekSor SelectedRIecord = tetelekDataGrid.SelectedItem as TetelekSor;
-            if (SelectedRIecord == null)
+            TetelekSor sorAdat = tetelekDataGrid.SelectedItem as TetelekSor;
+            if (sorAdat == null)
             {
                 CustomMessageBox.ShowOK("Kérm, hogy válasszon ki egy sort.", "", "Rendben");
                 return;
             }
-            Lekerdezes_Alltalanos ab = new Lekerdezes_Alltalanos("", "", "", SelectedRIecord.KonyvelesiAzonosito)
+            Lekerdezes_Alltalanos ab = new Lekerdezes_Alltalanos("", "", "", sorAdat.KonyvelesiAzonosito)
             {
                 ShowInTaskbar = true,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -777,8 +777,8 @@ namespace Ixnenex
 
         private void SzamlNyomtattas_Click(object sender, RoutedEventArgs e)
         {
-            TetelekSor SelectedRIecord = tetelekDataGrid.SelectedItem as TetelekSor;
-            if (SelectedRIecord == null)
+            TetelekSor sorAdat = tetelekDataGrid.SelectedItem as TetelekSor;
+            if (sorAdat == null)
             {
                 CustomMessageBox.ShowOK("Kérm, hogy válasszon ki egy sort.", "", "Rendben");
                 return;
@@ -787,7 +787,7 @@ namespace Ixnenex
             {
                 // Constructing the print view throws when its runtime components are absent; the
                 // catch then downloads and installs them.
-                Beolvasas_Szamlakep Beolvasas_Szamlakep_Window = new Beolvasas_Szamlakep(_context, SelectedRIecord.BeolvSzamlakId, SelectedRIecord.Konyveles)
+                Beolvasas_Szamlakep Beolvasas_Szamlakep_Window = new Beolvasas_Szamlakep(_context, sorAdat.BeolvSzamlakId, sorAdat.Konyveles)
                 {
                     ShowInTaskbar = true,
                     WindowStartupLocation = WindowStartupLocation.CenterScreen,

@@ -156,9 +156,9 @@ namespace Ixnenex
             if (vevoAdoszamText != null)
                 vevoAdoszamText.Text = $"Adószám: {vevoAdoszam}";
 
-            var fizetesiHatarToText = FindChild<TextBlock>(grid, "FizetesiHataridoText");
-            if (fizetesiHatarToText != null)
-                fizetesiHatarToText.Text = $"{fizetesiHatarido:yyyy.MM.dd.}";
+            var fizetesiHataridoText = FindChild<TextBlock>(grid, "FizetesiHataridoText");
+            if (fizetesiHataridoText != null)
+                fizetesiHataridoText.Text = $"{fizetesiHatarido:yyyy.MM.dd.}";
 
             var tetelekLista = FindChild<ItemsControl>(grid, "TetelekLista");
             if (tetelekLista != null)
@@ -216,10 +216,10 @@ namespace Ixnenex
         {
             using (var doc = new XpsDocument(xpsPath, FileAccess.Read))
             {
-                var printQueues = new LocalPrintServer();
+                var printServer = new LocalPrintServer();
                 PrintQueue pdfPrinterQueue = null;
 
-                foreach (var printer in printQueues.GetPrintQueues())
+                foreach (var printer in printServer.GetPrintQueues())
                 {
                     if (printer.Name.Contains("Microsoft Print to PDF"))
                     {

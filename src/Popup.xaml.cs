@@ -37,15 +37,15 @@ namespace Ixnenex
             // ActualHeight are only known after layout, which SizeToContent computes.
             Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, (Action)(() =>
             {
-                System.Drawing.Rectangle resolution = Screen.PrimaryScreen.WorkingArea;
+                System.Drawing.Rectangle munkaterulet = Screen.PrimaryScreen.WorkingArea;
                 // WorkingArea is given in device pixels and is converted to WPF units so the
                 // position stays right on high-DPI screens.
                 Matrix matrix = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
-                System.Windows.Point dpi = matrix.Transform(new System.Windows.Point(resolution.Right, resolution.Bottom));
+                System.Windows.Point sarok = matrix.Transform(new System.Windows.Point(munkaterulet.Right, munkaterulet.Bottom));
                 // The window is placed at the bottom-right corner of the primary screen, above the
                 // taskbar and 100 units in from the right edge.
-                this.Left = dpi.X - this.ActualWidth - 100;
-                this.Top = dpi.Y - this.ActualHeight;
+                this.Left = sarok.X - this.ActualWidth - 100;
+                this.Top = sarok.Y - this.ActualHeight;
             }));
 
             viewModel = new Model.ViewModel() { FontSize = UserPreferences.BetuMeret };

@@ -258,11 +258,10 @@ namespace Ixnenex
 
                     // Rows are sorted in memory by account, then by date. This gives the same
                     // order in every branch and in the "KönyvelésiAzonosító" reset.
-                    List<Adatx> orderedList1 = DataGridAdat
+                    DataGridAdat = DataGridAdat
                        .OrderBy(x => x.fk)
                        .ThenBy(x => x.dt)
                        .ToList();
-                    DataGridAdat = orderedList1;
 
                     this.tetelekDataGrid.ItemsSource = this.DataGridAdat;
                 }
@@ -325,12 +324,10 @@ namespace Ixnenex
                     // parameters. Only the fixed condition text from MainWindow is concatenated.
                     this.DataGridAdat = _context.Database.SqlQuery<Adatx>("SELECT a.az,fk,a.a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg = Szlasorszam,rel,ev,pd,aid,a.dt,kcs,a.pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, \r\n                    er, a.eer, aer, a.der, a.sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, \r\n                    e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 \r\n                    FROM Adatx a left join KapcsTablaMi b on a.az = b.az\r\n                    where fk = @fk and fl = 0 and a.sz not like '%491%' " + MainWindow.feltetel.Replace("and sz not like", "and a.sz not like") + szl.Replace("and sz not like", "and a.sz not like"), szlParameterek.ToArray()).ToList();
 
-                List<Adatx> orderedList = DataGridAdat
+                this.DataGridAdat = DataGridAdat
                            .OrderBy(x => x.fk)
                            .ThenBy(x => x.dt)
                            .ToList();
-
-                this.DataGridAdat = orderedList;
 
                 this.tetelekDataGrid.ItemsSource = this.DataGridAdat;
                 }
@@ -349,12 +346,10 @@ namespace Ixnenex
                 // Szlasorszam with surrounding spaces trimmed on both sides.
                 this.DataGridAdat = _context.Database.SqlQuery<Adatx>("SELECT a.az,fk,a.a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg = Szlasorszam,rel,ev,pd,aid,dt,kcs,a.pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, \r\n                    er, a.eer, aer, a.der, a.sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, \r\n                    e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 \r\n                    FROM Adatx a left join BeolvSzamlak b on RTRIM(LTRIM(a.bs)) = RTRIM(LTRIM(b.Szlasorszam))\r\n                    where fk = @fk and fl = 0 " + MainWindow.feltetel.Replace("and sz not like", "and a.sz not like"), new SqlParameter("@fk", FkValasztCmb.SelectedItem?.ToString() ?? "")).ToList();
 
-                    List<Adatx> orderedList2 = DataGridAdat
+                    DataGridAdat = DataGridAdat
                                    .OrderBy(x => x.fk)
                                    .ThenBy(x => x.dt)
                                    .ToList();
-
-                DataGridAdat = orderedList2;
 
                 this.tetelekDataGrid.ItemsSource = this.DataGridAdat;
 
@@ -406,12 +401,10 @@ namespace Ixnenex
 
 
 
-                    List<Adatx> orderedList1 = DataGridAdat
+                    DataGridAdat = DataGridAdat
                            .OrderBy(x => x.fk)
                            .ThenBy(x => x.dt)
                            .ToList();
-
-                    DataGridAdat = orderedList1;
 
                     this.tetelekDataGrid.ItemsSource = this.DataGridAdat;
                 }
@@ -882,11 +875,11 @@ namespace Ixnenex
                     // Searches run over the loaded DataGridAdat list, not the database. Text
                     // comparisons ignore case by upper-casing both sides, and each key release
                     // refilters.
-                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.pk.ToUpper().ToString().Contains(textBoxszures.Text.ToUpper())).ToList();
+                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.pk.ToUpper().Contains(textBoxszures.Text.ToUpper())).ToList();
 
                     break;
                 case "SzámlaSzám":
-                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.bs.ToUpper().ToString().Contains(textBoxszures.Text.ToUpper())).ToList();
+                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.bs.ToUpper().Contains(textBoxszures.Text.ToUpper())).ToList();
 
                     break;
                 case "Számla kelt":
@@ -907,11 +900,11 @@ namespace Ixnenex
                     }
                     break;
                 case "Megnevezés":
-                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.tn.ToUpper().ToString().Contains(textBoxszures.Text.ToUpper())).ToList();
+                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.tn.ToUpper().Contains(textBoxszures.Text.ToUpper())).ToList();
 
                     break;
                 case "Számlavázlat":
-                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.sz.ToUpper().ToString().Contains(textBoxszures.Text.ToUpper())).ToList();
+                    tetelekDataGrid.ItemsSource = DataGridAdat.Where(b => b.sz.ToUpper().Contains(textBoxszures.Text.ToUpper())).ToList();
 
                     break;
             }
@@ -1350,7 +1343,8 @@ namespace Ixnenex
                 // Freezes the name row and the header row.
                 worksheet.View.FreezePanes(3, 1);
 
-                // Auto-fit covers only A to M. Later columns keep their default width.
+                // Auto-fit covers only A to M. Later columns keep their default width, except N
+                // (14), set to 30.
                 worksheet.Cells["A2:M" + row].AutoFitColumns();
                 worksheet.Column(2).Width = 2;
                 worksheet.Column(5).Width = 2;

@@ -23,7 +23,7 @@ namespace Ixnenex
 
         #region Monitor Variables
         /// <summary>
-        /// Point diameter structure.
+        /// Win32 POINT (x, y).
         /// </summary>
         public struct POINT
         {
@@ -396,7 +396,6 @@ namespace Ixnenex
         }
 
         private void Alaplekerdezes() //Akk indul amikor megnyomjuk a gombot és akkor kell, ha nincs rá filterezve "Kijelölt" checkbox
-        //Az _emitted_MutatKijeloltTetelek_Completed-be kerülnek bele
         {
             MainWindow.Cursors_Wait();
 
@@ -406,26 +405,24 @@ namespace Ixnenex
             // with fl = 0. "kivetel" as the scheme means only rows whose pd is 0 or null. Any
             // other scheme keeps rows whose sz equals it. An empty scheme with an fk keeps the
             // rows of that fk.
-            if (kapott_szlavaz == "" && kapott_fk == "") //Akk jön, amikor csak simán meghívjuk - a Listazemeny ablakban /Ezt nem használjuk, mert teljes tranzakcióra
+            if (kapott_szlavaz == "" && kapott_fk == "") //Akkor jön, amikor üres paraméterekkel hívjuk (MainWindow, ElemzesMintavetel)
             {
                 DataGridAdat = _context.Database.SqlQuery<Adatx>(@"SELECT az,fk,a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg,rel,ev,pd,aid,dt,kcs,pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, 
                 er, eer, aer, der, sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, 
                 e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
                 FROM Adatx a join sz b on a.fk = b.celfk where fl = 0 ").ToList();
-                List<Adatx> bal = DataGridAdat.OrderBy(x => x.fk).ThenBy(x => x.dt).ToList();
-                DataGridAdat = bal.ToList();
+                DataGridAdat = DataGridAdat.OrderBy(x => x.fk).ThenBy(x => x.dt).ToList();
                 tetelekDataGrid.ItemsSource = DataGridAdat;
             }
 
-            if (kapott_szlavaz == "kivetel" && kapott_fk == "") //Akk jön, amikor csak simán meghívjuk - a Listazemeny ablakban /Ezt nem használjuk, mert teljes tranzakcióra
+            if (kapott_szlavaz == "kivetel" && kapott_fk == "") //Akkor jön, amikor szlavaz = "kivetel"
             {
                 //Itt csak azok kellenek ahol a kontírozási napló176 hátuljára a levélogatásnál bepipáltuk a pirost
                 DataGridAdat = _context.Database.SqlQuery<Adatx>(@"SELECT az,fk,a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg,rel,ev,pd,aid,dt,kcs,pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, 
                 er, eer, aer, der, sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, 
                 e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
                 FROM Adatx a join sz b on a.fk = b.celfk where fl = 0 and (pd = 0 or pd is null)").ToList();
-                List<Adatx> bal = DataGridAdat.OrderBy(x => x.fk).ThenBy(x => x.dt).ToList();
-                DataGridAdat = bal.ToList();
+                DataGridAdat = DataGridAdat.OrderBy(x => x.fk).ThenBy(x => x.dt).ToList();
                 tetelekDataGrid.ItemsSource = DataGridAdat;
                 Title = "A leválogatás után fennmaradó tételek";
             }
@@ -436,11 +433,9 @@ namespace Ixnenex
                 er, eer, aer, der, sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, 
                 e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
                 FROM Adatx a join sz b on a.fk = b.celfk where fl = 0").ToList();
-                // The scheme filter runs in memory after all fl = 0 rows are fetched, using arl
-                // for exact, case-sensitive equality on sz.
-                var bal = DataGridAdat.Where(arl).OrderBy(x => x.fk).ThenBy(x => x.dt);
-
-                DataGridAdat = bal.ToList();
+                // The scheme filter runs in memory after all fl = 0 rows are fetched, using
+                // SzlavazEgyezik for exact, case-sensitive equality on sz.
+                DataGridAdat = DataGridAdat.Where(SzlavazEgyezik).OrderBy(x => x.fk).ThenBy(x => x.dt).ToList();
                 tetelekDataGrid.ItemsSource = DataGridAdat;
             }
             if (kapott_szlavaz == "" && !string.IsNullOrEmpty(kapott_fk)) //Akk jön, amikor az Adatx adatsorra klikkelünk
@@ -452,8 +447,7 @@ namespace Ixnenex
                 e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
                 FROM Adatx a where fl = 0 and a.fk = @p0", kapott_fk).ToList();
 
-                var bal = DataGridAdat.OrderBy(x => x.dt);
-                DataGridAdat = bal.ToList();
+                DataGridAdat = DataGridAdat.OrderBy(x => x.dt).ToList();
                 tetelekDataGrid.ItemsSource = DataGridAdat;
             }
 
@@ -502,8 +496,7 @@ namespace Ixnenex
             MainWindow.Cursors_Null();
         }
 
-        private void KivalasztottEljaras() //Akk jön, amikor nincs a Listazemeny-ben feljelőlve a Checkbox és akkor kell, ha rá filterezve "Kijelölt" checkbox
-        //Az _emitted_MutatKijeloltTetelek_Completed-be kerülnek bele
+        private void KivalasztottEljaras() //Akkor jön, amikor a "Kijelölt" checkboxra kattintunk (vagy betöltéskor, ha be van jelölve); bejelölve a kijelölt tételeket mutatja, különben Alaplekerdezes()
         {
             MainWindow.Cursors_Wait();
             kereses_txt.Text = string.Empty;
@@ -602,7 +595,7 @@ namespace Ixnenex
                     WINDOWPOS position = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
                     // When the NOMOVE flag (0x0002) is set, the size is passed through without
                     // clamping to MinWidth and MinHeight.
-                    if ((position.flags & 0x0002) != 0)
+                    if ((position.flags & (int)SWP.NOMOVE) != 0)
                     {
                         return IntPtr.Zero;
                     }
@@ -1166,7 +1159,7 @@ namespace Ixnenex
             CustomMessageBox.ShowOK(String.Format("{0:n2}", sum), "", "Rendben");
         }
 
-        private bool arl(Adatx x)
+        private bool SzlavazEgyezik(Adatx x)
         {
             return x.sz == kapott_szlavaz;
         }

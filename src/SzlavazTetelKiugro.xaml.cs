@@ -39,7 +39,7 @@ namespace Ixnenex
         /// Largest number of times an sz combination may occur and still be listed. With 1, only
         /// combinations posted exactly once appear.
         /// </summary>
-        byte part_Tex = 1;
+        byte maxElofordulas = 1;
 
         List<Adatx> DataGridAdat = new List<Adatx>();
 
@@ -156,16 +156,16 @@ namespace Ixnenex
             // unchecked, the clause is true for every non-null aer, so the threshold is ignored.
             string aer = chklenyegesseg.IsChecked.GetValueOrDefault(false) ? OperatorCmb.SelectedIndex == 0 ? " aer >= {1}" : " aer <= {1}" : "(aer >= 0 or aer <= 0)";
 
-            // Parameter {0} is part_Tex and {1} is the parsed threshold. The inner query keeps
-            // only the sz combinations that occur at most part_Tex times among rows with a = 0, bn
-            // <> 'N' and no "491" in sz. The outer query lists every matching row of those
-            // combinations. chk is turned into the strings 'true'/'false' for the checkbox column.
-            // Rows are sorted by fk, then by aer from largest to smallest.
+            // Parameter {0} is maxElofordulas and {1} is the parsed threshold. The inner query
+            // keeps only the sz combinations that occur at most maxElofordulas times among rows
+            // with a = 0, bn <> 'N' and no "491" in sz. The outer query lists every matching row
+            // of those combinations. chk is turned into the strings 'true'/'false' for the
+            // checkbox column. Rows are sorted by fk, then by aer from largest to smallest.
             DataGridAdat = _context.Database.SqlQuery<Adatx>(@"SELECT az,fk,a,fl,CASE WHEN chk= '1'THEN 'true' ELSE 'false' END chk,meg,rel,ev,pd,aid,dt,kcs,pk,bs,ikt,bn,tn,fkn,fk1,fkn1,dn,tk, 
             er, eer, aer,der, a.sz, mina, maxa, f1, n1, e1, f2, n2, e2, f3, n3, e3, f4, n4, e4, f5, n5, e5, f6, n6, e6, f7, n7, e7, f8, n8, e8, f9, n9, 
             e9, f10, n10, e10, f11, n11, e11, f12, n12, e12, f13, n13, e13, f14, n14, e14, f15, n15, e15, f16, n16, e16, f17, n17, e17, f18, n18, e18, f19, n19, e19 
             FROM Adatx a join (SELECT sz FROM Adatx where a = 0 and bn <> 'N' and sz not like '%491%' group by sz having Count(sz) <= {0}) b on a.sz = b.sz 
-            where fl = 0 and a = 0  and bn <> 'N' and a.sz not like '%491%' and " + aer + @"  order by fk,aer desc", part_Tex, part).ToList();
+            where fl = 0 and a = 0  and bn <> 'N' and a.sz not like '%491%' and " + aer + @"  order by fk,aer desc", maxElofordulas, part).ToList();
 
             tetelekDataGrid.ItemsSource = DataGridAdat;
 
@@ -487,7 +487,7 @@ namespace Ixnenex
 
                         // Flag 0x0002 is SWP_NOMOVE. Such position changes are passed on
                         // untouched.
-                        if ((pos.flags & 0x0002) != 0)
+                        if ((pos.flags & (int)SWP.NOMOVE) != 0)
                             return IntPtr.Zero;
 
                         var source = HwndSource.FromHwnd(hwnd);
@@ -615,19 +615,19 @@ namespace Ixnenex
             Regex number8 = new Regex(@"^\d\s\d\d\d\s\d\d\d\d");
             Regex number9 = new Regex(@"^\d\d\s\d\d\d\s\d\d\d\d");
             Regex number10 = new Regex(@"^\d\d\d\s\d\d\d\s\d\d\d\d");
-            bool IsThemed4 = number4.IsMatch(result);
-            bool IsThemed5 = number5.IsMatch(result);
-            bool IsThemed6 = number6.IsMatch(result);
-            bool IsThemed7 = number7.IsMatch(result);
-            bool IsThemed8 = number8.IsMatch(result);
-            bool IsThemed9 = number9.IsMatch(result);
-            bool IsThemed10 = number10.IsMatch(result);
+            bool egyezik4 = number4.IsMatch(result);
+            bool egyezik5 = number5.IsMatch(result);
+            bool egyezik6 = number6.IsMatch(result);
+            bool egyezik7 = number7.IsMatch(result);
+            bool egyezik8 = number8.IsMatch(result);
+            bool egyezik9 = number9.IsMatch(result);
+            bool egyezik10 = number10.IsMatch(result);
 
             // Each branch rewrites the text into space-separated thousand groups and puts the
             // caret at the end. Setting Text raises this event again. The rewritten text no longer
             // matches the branch that produced it, so the chain stops. For example, "1234" becomes
             // "1 234".
-            if (IsThemed4 == true)
+            if (egyezik4 == true)
             {
                 result = Regex.Replace(result,
                                          @"^.",
@@ -640,7 +640,7 @@ namespace Ixnenex
 
             // "1 2345" has its spaces removed to give "12345", and the first two digits are moved
             // in front of a space, giving "12 345".
-            if (IsThemed5 == true)
+            if (egyezik5 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -652,7 +652,7 @@ namespace Ixnenex
                 return;
             }
 
-            if (IsThemed6 == true)
+            if (egyezik6 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -665,7 +665,7 @@ namespace Ixnenex
             }
 
             // "123 4567" becomes "1234567", which is regrouped into "1 234 567".
-            if (IsThemed7 == true)
+            if (egyezik7 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -677,7 +677,7 @@ namespace Ixnenex
                 return;
             }
 
-            if (IsThemed8 == true)
+            if (egyezik8 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -689,7 +689,7 @@ namespace Ixnenex
                 return;
             }
 
-            if (IsThemed9 == true)
+            if (egyezik9 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -703,7 +703,7 @@ namespace Ixnenex
 
             // This is the last rewrite. Longer inputs match none of the patterns and are left as
             // typed.
-            if (IsThemed10 == true)
+            if (egyezik10 == true)
             {
                 result = result.Replace(" ", "");
                 result = Regex.Replace(result,
@@ -926,8 +926,7 @@ namespace Ixnenex
                         File.Delete(fileName);
                     }
 
-                    FileStream objFileStrm = File.Create(fileName);
-                    objFileStrm.Close();
+                    File.Create(fileName).Close();
                     File.WriteAllBytes(fileName, pck.GetAsByteArray());
                     CustomMessageBox.ShowOK("Kész!", "", "Értem");
                 }

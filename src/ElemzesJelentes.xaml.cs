@@ -142,8 +142,8 @@ namespace Ixnenex
                             return IntPtr.Zero;
                         bool changedPos = false;
                         // While the window is resized, the size is clamped to MinWidth and
-                        // MinHeight. The structure is written back only when it changed. Moves
-                        // without a size change (NOMOVE set) are left alone.
+                        // MinHeight. The structure is written back only when it changed. Changes
+                        // that do not move the window (SWP_NOMOVE set) are passed through unchanged.
                         if (pos.cx < MinWidth) { pos.cx = (int)MinWidth; changedPos = true; }
                         if (pos.cy < MinHeight) { pos.cy = (int)MinHeight; changedPos = true; }
                         if (!changedPos)
@@ -1910,7 +1910,7 @@ namespace Ixnenex
                if(string.IsNullOrEmpty(Elemszam_txt.Text)) { CustomMessageBox.ShowOK("Kérem, hogy állítsa be a feltételeket.", "", "Rendben"); return; }
 
                 
-                var jelentes = new ElemzesMintavetel(
+                var mintavetel = new ElemzesMintavetel(
                      _context,
                      fk_cmb.SelectedValue.ToString(),
                      tk_jel,
@@ -1918,10 +1918,10 @@ namespace Ixnenex
                      lenyeg) { ShowInTaskbar = true,
                     WindowStartupLocation = WindowStartupLocation.CenterScreen };
 
-                if (jelentes == null) { CustomMessageBox.ShowOK("Kérem, hogy állítsa be a feltételeket.", "", "Rendben"); return; }
+                if (mintavetel == null) { CustomMessageBox.ShowOK("Kérem, hogy állítsa be a feltételeket.", "", "Rendben"); return; }
 
                 MainWindow.ElemzesMintavetel = true;
-                jelentes.Show();
+                mintavetel.Show();
             }
         }
         /// <summary>

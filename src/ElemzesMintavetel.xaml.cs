@@ -283,7 +283,8 @@ namespace Ixnenex
                 case 0x0046:
 
                     ElemzesMintavetel.WINDOWPOS wp = (ElemzesMintavetel.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(ElemzesMintavetel.WINDOWPOS));
-                    // Moves that carry NOMOVE are passed through unchanged.
+                    // Changes that do not move the window (SWP_NOMOVE set) are passed through
+                    // unchanged.
                     if ((wp.flags & (int)ElemzesMintavetel.SWP.NOMOVE) != 0) return IntPtr.Zero;
                     Window wnd = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
                     if (wnd == null) return IntPtr.Zero;
@@ -434,7 +435,7 @@ namespace Ixnenex
             // The database name is taken as the five characters that start one past the first "=3"
             // in the connection string, so it includes the "3"; if "=3" is absent, IndexOf returns
             // -1 and the slice starts at index 0.
-            string adatbazisnev = Felvitel_Cegek.Connstring.ToString().Substring(Felvitel_Cegek.Connstring.ToString().IndexOf(@"=3")+1, 5);
+            string adatbazisnev = Felvitel_Cegek.Connstring.Substring(Felvitel_Cegek.Connstring.IndexOf(@"=3")+1, 5);
         
 
             // The column name comes from the caller, so it is bracket-quoted with any closing

@@ -141,8 +141,8 @@ namespace Ixnenex
 
                 case 0x0046: // WM_WINDOWPOSCHANGING code
                     WINDOWPOS wp = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                    // Pure moves are left alone. Only a size change is clamped to MinWidth and
-                    // MinHeight.
+                    // Changes that do not move the window (SWP_NOMOVE set) are passed through
+                    // unchanged. Only a size change is clamped to MinWidth and MinHeight.
                     if ((wp.flags & (int)SWP.NOMOVE) != 0) return IntPtr.Zero;
 
                     Window model = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
@@ -435,7 +435,7 @@ namespace Ixnenex
             // number plus the first ten characters of the invoice date with spaces removed, which
             // must equal Adatx.dt exactly. Only Adatx rows with a == 0 take part. An invoice with
             // no match still appears, with an empty Konyveles.
-            var Allalampok = from s in _context.BeolvSzamlak.Local
+            var SzamlaFejek = from s in _context.BeolvSzamlak.Local
                              join t in csakTeljesenTerm on s.BeolvSzamlakId equals t.BeolvSzamlakId
                              join Konyv in _context.Adatx.Local.Where(x => x.a == 0)
                                  on new { Sorszam = s.Szlasorszam.Trim(), Datum = s.Szladatum.ToString().Replace(" ", "").Substring(0, 10) }
@@ -467,7 +467,7 @@ namespace Ixnenex
                                  SzladatumRend = s.Szladatum.ToString().Replace(" ", "").Substring(0, 10),
                                  PartnerRend = s.EladoNev,
                                  PenznemRend = s.Penznem,
-                                 EredetiSzlaFelt = s.EredetiSzlaszam == null ? null : s.EredetiSzlaszam,
+                                 EredetiSzlaFelt = s.EredetiSzlaszam,
                                  Konyveles = sub_kapcs == null ? "" : sub_kapcs.sz,
                              };
 
@@ -479,7 +479,7 @@ namespace Ixnenex
             // product name, currency holds the tax rate. This join reads BeolvSzamlakTetel rather
             // than its Local collection. Members of Tetelekx are read without a null check in
             // several places, so an invoice without lines would fail here.
-            var Allalampok2 =
+            var SzamlaTetelek =
                                 from Bizonylatok in _context.BeolvSzamlak.Local
                                 join t in csakTeljesenTerm on Bizonylatok.BeolvSzamlakId equals t.BeolvSzamlakId
                                 join Tetelek in _context.BeolvSzamlakTetel on Bizonylatok.BeolvSzamlakId equals Tetelek.BeolvSzamlakId into joined
@@ -501,14 +501,14 @@ namespace Ixnenex
                                     Penznem = Tetelekx.Adokulcs,
                                     VegOssz = Tetelekx.Nettoarhuf,
                                     NettoAr = Tetelekx.Nettoar,
-                                    Esedekesseg = Bizonylatok.Esedekesseg != null ? Bizonylatok.Esedekesseg : null,
+                                    Esedekesseg = Bizonylatok.Esedekesseg,
                                     Fiz_hatarido = Bizonylatok.Fiz_hatarido,
                                     Fizetesi_mod = "",
                                     SzlasorszamRend = Bizonylatok.Szlasorszam,
                                     SzladatumRend = Bizonylatok.Szladatum.ToString().Replace(" ", "").Substring(0, 10),
                                     PartnerRend = Bizonylatok.EladoNev,
                                     PenznemRend = Bizonylatok.Penznem,
-                                    EredetiSzlaFelt = Bizonylatok.EredetiSzlaszam == null ? null : Bizonylatok.EredetiSzlaszam,
+                                    EredetiSzlaFelt = Bizonylatok.EredetiSzlaszam,
                                     Konyveles=""
                                 };
 
@@ -516,17 +516,10 @@ namespace Ixnenex
             // Union removes duplicates by TetelekSor equality, which for a class without its own
             // Equals is reference equality, so every row is kept. Sorting by BeolvSzamlakId later
             // puts each header next to its lines, but the order within one id is not fixed.
-            teljes_allaomany = Allalampok.Union(Allalampok2).ToList();
+            teljes_allaomany = SzamlaFejek.Union(SzamlaTetelek).ToList();
 
 
-            if (teljes_allaomany != null)
-            {
-                return teljes_allaomany;
-            }
-            else
-            {
-                return null;
-            }
+            return teljes_allaomany;
         }
 
 
@@ -652,7 +645,7 @@ namespace Ixnenex
             }
             // BeolvSzamlakId is the invoice key on both header and line rows, so any selected row
             // opens its invoice's image.
-            new Beolvasas_Szamlak((int)adat.BeolvSzamlakId, false) { ShowInTaskbar = true, WindowStartupLocation = WindowStartupLocation.CenterScreen }.Show();
+            new Beolvasas_Szamlak(adat.BeolvSzamlakId, false) { ShowInTaskbar = true, WindowStartupLocation = WindowStartupLocation.CenterScreen }.Show();
 
 
 

@@ -82,16 +82,16 @@ namespace Ixnenex
             string aAfaBevGyak = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas WHERE Megnevezes = 'aAfaBevGyak'").FirstOrDefault();
             if (!string.IsNullOrEmpty(aAfaBevGyak))
             {
-                // Picks the company saved under the 'aAfaBevGyak' setting. This happens before the
-                // SelectionChanged handler is attached to the window's data flow, but the handler
-                // still fires and writes the same value back to AlapBeallitas.
+                // Picks the company saved under the 'aAfaBevGyak' setting. The SelectionChanged
+                // handler (attached in the XAML) fires here and writes the same value back to
+                // AlapBeallitas.
                 Ceg_valaszto.SelectedValue = aAfaBevGyak;
                 // The prior-year database name is "30" plus the company id padded to three digits,
                 // e.g. id 7 gives "30007" and id 125 gives "30125". An id of 1000 or more is not
                 // padded and gives a longer name such as "301000".
                 if (Ceg_valaszto.SelectedItem is Model.Ugyfelek mentettCeg)
                 {
-                    elozo_ev_database = "30" + mentettCeg.id.ToString().PadLeft(3, '0');
+                    elozo_ev_database = "30" + mentettCeg.id.PadLeft(3, '0');
                 }
             }
             MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
@@ -246,9 +246,9 @@ namespace Ixnenex
             }
             try
             {
-                // All previous groupings are removed. The removal and the new rows are only
-                // written by the SaveChangesAsync call in the ledger step that follows, so if that
-                // step fails, neither is written.
+                // All previous groupings are removed. The removal and the new rows are written by
+                // the ledger step's first SaveChanges, together with the Fokonyv delete; if that
+                // step fails before it, neither is written.
                 var ToRemove3 = await _context.AdatxPrew.ToListAsync();
                 _context.AdatxPrew.RemoveRange(ToRemove3);
 
@@ -400,7 +400,7 @@ namespace Ixnenex
             try
             {
                 var elozo_alapbeallitas = _context.Database.SqlQuery<AlapBeallitas>(
-                    $"SELECT BeallitasId, Megnevezes, Ertek FROM [{elozo_ev_database}].dbo.AlapBeallitas WHERE Megnevezes IN ('NavFelhaszn', 'NavPassword', 'NavSignKey', 'NavAdoszam')").ToDictionary(row => (string)row.Megnevezes, row => (string)row.Ertek);
+                    $"SELECT BeallitasId, Megnevezes, Ertek FROM [{elozo_ev_database}].dbo.AlapBeallitas WHERE Megnevezes IN ('NavFelhaszn', 'NavPassword', 'NavSignKey', 'NavAdoszam')").ToDictionary(row => row.Megnevezes, row => row.Ertek);
                 var alapbeallitasok = _context.AlapBeallitas
                     .Where(ab => frissitendoMezok.Contains(ab.Megnevezes))
                     .ToList();
@@ -450,8 +450,9 @@ namespace Ixnenex
                 case 0x46:
                     WINDOWPOS wp = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
 
-                    // When the move-only flag 0x0002 is set, the message is ignored.
-                    if ((wp.flags & 0x0002) != 0)
+                    // Changes that do not move the window (SWP_NOMOVE set) are passed through
+                    // unchanged.
+                    if ((wp.flags & (int)SWP.NOMOVE) != 0)
                     {
                         return IntPtr.Zero;
                     }
@@ -722,7 +723,7 @@ namespace Ixnenex
                 );
                 // Kept in step with the name built in the constructor. Both places must produce
                 // the same database name, or a later step reads from a different database.
-                elozo_ev_database = "30" + (Ceg_valaszto.SelectedItem as Model.Ugyfelek).id.ToString().PadLeft(3, '0');
+                elozo_ev_database = "30" + (Ceg_valaszto.SelectedItem as Model.Ugyfelek).id.PadLeft(3, '0');
             }
         }
     }

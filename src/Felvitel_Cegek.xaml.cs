@@ -31,9 +31,10 @@ namespace Ixnenex
         };
 
         /// <summary>
-        /// The fixed-asset settings hold FokonyviSzamlakIds (TargyiEszkoz.4/.6, TargyiEszk): the
-        /// ids of these accounts of the default chart, the investment account and the accounts of
-        /// planned and of one-sum depreciation.
+        /// The fixed-asset settings hold FokonyviSzamlakIds (TargyiEszkoz.SzamvTerv,
+        /// TargyiEszkoz.Elszamolas, TargyiEszkoz.Raaktivalas): the ids of these accounts of the
+        /// default chart, the investment account and the accounts of planned and of one-sum
+        /// depreciation.
         /// </summary>
         private static readonly Dictionary<string, string> AlapSzamlak = new Dictionary<string, string>
         {

@@ -304,7 +304,7 @@ namespace Ixnenex
 
             if (openFileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(openFileDialog.FileName.ToString());
+                FileInfo fileInfo = new FileInfo(openFileDialog.FileName);
                 // The file is opened with FileShare.None, so it counts as locked whenever another
                 // process has it open, such as an open spreadsheet window.
                 if (IsFileLocked(fileInfo) == true)
@@ -327,7 +327,7 @@ namespace Ixnenex
                 tbl.Columns.Add(new DataColumn("tech", typeof(string)));
                 List<Cell> Cellaki = new List<Cell>();
 
-                foreach (var sheet in Workbook.Worksheets(openFileDialog.FileName.ToString()))
+                foreach (var sheet in Workbook.Worksheets(openFileDialog.FileName))
                 {
                     foreach (var row in sheet.Rows)
                     {
@@ -497,7 +497,7 @@ namespace Ixnenex
                     worksheet.Column(5).Width = 12;
                     worksheet.Column(6).Width = 12;
 
-                    string excelName = String.Format("{0}", saveFileDialog1.FileName);
+                    string excelName = saveFileDialog1.FileName;
                     try
                     {
                         if (File.Exists(excelName))
@@ -626,7 +626,7 @@ namespace Ixnenex
         {
             // 61440 is 0xF000, SC_SIZE; adding the direction value 1..8 picks the edge or corner
             // of the system-menu sizing mode sent with WM_SYSCOMMAND.
-            SendMessage(hwndSource.Handle, 0x112, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
+            SendMessage(hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
         }
 
         protected virtual bool IsFileLocked(FileInfo file)

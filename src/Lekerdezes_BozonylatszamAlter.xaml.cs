@@ -177,7 +177,7 @@ namespace Ixnenex
         {
             // 0x112 is the system-command message; 61440 plus a ResizeDirection value starts a
             // resize from that edge. hwndSource is set only by InitializeWindowSource.
-            SendMessage(hwndSource.Handle, 0x112, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
+            SendMessage(hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
         }
 
         [DllImport("user32")]
@@ -340,29 +340,29 @@ namespace Ixnenex
             // The window's startup work runs here, on the UI thread, after an empty DoWork; each
             // of the four settings checks returns early with the grid still hidden and the cursor
             // reset, so the list is never loaded until every account-number setting is filled in.
-            var log = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop5'").FirstOrDefault();
-            if (String.IsNullOrEmpty(log))
+            var bankszla_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop5'").FirstOrDefault();
+            if (String.IsNullOrEmpty(bankszla_feltetel))
             {
                 Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a bankszámlaszámokat. Ha segítségre van szüksége akkor kattintson ennek a képernyőnek a jobb felső sarkában található Segítség feliratra.", "", "Rendben");
                 return;
             }
-            var log3 = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop2'").FirstOrDefault();
-            if(String.IsNullOrEmpty(log3))
+            var vevo_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop2'").FirstOrDefault();
+            if(String.IsNullOrEmpty(vevo_feltetel))
             {
                 Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Vevők valamennyi számlaszámát.", "", "Rendben");
                 return;
             }
-            var log2 = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop14'").FirstOrDefault();
-            if (String.IsNullOrEmpty(log2))
+            var szallito_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop14'").FirstOrDefault();
+            if (String.IsNullOrEmpty(szallito_feltetel))
             {
                 Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Szállítók valamennyi számlaszámát.", "", "Rendben");
                 return;
             }
-            var log1 = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop15'").FirstOrDefault();
-            if (String.IsNullOrEmpty(log1))
+            var penztar_feltetel = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'Prop15'").FirstOrDefault();
+            if (String.IsNullOrEmpty(penztar_feltetel))
             {
                 Mouse.OverrideCursor = null;
                 CustomMessageBox.ShowOK("Kérm, hogy adja meg a könyvelési tételek nézetnél (a főkönyvi kivonaton) a Pénztár valamennyi számlaszámát.", "", "Rendben");
@@ -436,10 +436,10 @@ namespace Ixnenex
 
                 // Loading always switches the main window to the "MI" mode and stores it in
                 // FizMod, because OsszesTetel and HianyzoTetel return null in any other mode.
-                MainWindow econt = (MainWindow)Application.Current.MainWindow;
-                econt.Mi_chk.IsChecked = true;
+                MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
+                mainWindow.Mi_chk.IsChecked = true;
                 MainWindow.adat_kapcsolo = "MI";
-                if ((bool)econt.Mi_chk.IsChecked)
+                if ((bool)mainWindow.Mi_chk.IsChecked)
                     _context.Database.ExecuteSqlCommand("UPDATE AlapBeallitas SET Ertek = 'MI' WHERE Megnevezes = 'FizMod'");
                 // Prop7 set to "1" asks for the matching table to be rebuilt once; it is reset to
                 // "0" right after the rebuild so the next load skips it.
@@ -449,8 +449,7 @@ namespace Ixnenex
                     _context.Database.ExecuteSqlCommand("UPDATE AlapBeallitas SET Ertek = '0' WHERE Megnevezes = 'Prop7'");
                 }
                 // The full list is loaded first; the missing-only and no-storno filters then
-                // replace it, and the grid is bound here only when neither filter is checked, so
-                // each path sets ItemsSource exactly once.
+                // replace it, and the grid is bound here only when neither filter is checked.
                 Alaplekerdezes = OsszesTetel().ToList();
                 if (chkCsakaHianyzok.IsChecked == true)
                 {
@@ -561,13 +560,13 @@ namespace Ixnenex
             switch (oszlop_cmb.Text)
             {
                 case "Számlaszám":
-                    tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.Szlasorszam.ToString().ToUpper().Contains(kereses_txt.Text.ToUpper()) && (b.Szladatum >= kezdo_datum && b.Szladatum <= zaro_datum)).ToList();
+                    tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.Szlasorszam.ToUpper().Contains(kereses_txt.Text.ToUpper()) && (b.Szladatum >= kezdo_datum && b.Szladatum <= zaro_datum)).ToList();
                     break;
                 case "Partner Neve":
                     tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.EladoNev.ToUpper().Contains(kereses_txt.Text.ToUpper()) && (b.Szladatum >= kezdo_datum && b.Szladatum <= zaro_datum)).ToList();
                     break;
                 case "Típus":
-                    tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.VevoSzallJelzes.ToString().ToUpper().Contains(kereses_txt.Text.ToUpper()) && (b.Szladatum >= kezdo_datum && b.Szladatum <= zaro_datum)).ToList();
+                    tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.VevoSzallJelzes.ToUpper().Contains(kereses_txt.Text.ToUpper()) && (b.Szladatum >= kezdo_datum && b.Szladatum <= zaro_datum)).ToList();
                     break;
             }
 
@@ -778,58 +777,58 @@ namespace Ixnenex
         /// </summary>
         private void Separator_x(object sender, TextChangedEventArgs e)
         {
-            var szamlaszam = LenyegessegTxt.Text;
-            var szamlaszam_regi = szamlaszam;
-            if (new Regex(@"^\d\d\d\d").IsMatch(szamlaszam))
+            var szoveg = LenyegessegTxt.Text;
+            var szoveg_regi = szoveg;
+            if (new Regex(@"^\d\d\d\d").IsMatch(szoveg))
             {
 
-                szamlaszam = Regex.Replace(szamlaszam, @"^.", $"{szamlaszam[0]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = Regex.Replace(szoveg, @"^.", $"{szoveg[0]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
-            else if (new Regex(@"^\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
+                szoveg = szoveg.Replace(" ", "");
 
-                szamlaszam = Regex.Replace(szamlaszam, @"^..", $"{szamlaszam[0]}{szamlaszam[1]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = Regex.Replace(szoveg, @"^..", $"{szoveg[0]}{szoveg[1]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
-            else if (new Regex(@"^\d\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
+                szoveg = szoveg.Replace(" ", "");
 
-                szamlaszam = Regex.Replace(szamlaszam, @"^...", $"{szamlaszam[0]}{szamlaszam[1]}{szamlaszam[2]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = Regex.Replace(szoveg, @"^...", $"{szoveg[0]}{szoveg[1]}{szoveg[2]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
-            else if (new Regex(@"^\d\d\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\d\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
-                szamlaszam = Regex.Replace(szamlaszam, @"^.\d\d\d", $"{szamlaszam[0]} {szamlaszam[1]}{szamlaszam[2]}{szamlaszam[3]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = szoveg.Replace(" ", "");
+                szoveg = Regex.Replace(szoveg, @"^.\d\d\d", $"{szoveg[0]} {szoveg[1]}{szoveg[2]}{szoveg[3]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
 
-            else if (new Regex(@"^\d\s\d\d\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\s\d\d\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
-                szamlaszam = Regex.Replace(szamlaszam, @"^\d\d\d\d\d", $"{szamlaszam[0]}{szamlaszam[1]} {szamlaszam[2]}{szamlaszam[3]}{szamlaszam[4]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = szoveg.Replace(" ", "");
+                szoveg = Regex.Replace(szoveg, @"^\d\d\d\d\d", $"{szoveg[0]}{szoveg[1]} {szoveg[2]}{szoveg[3]}{szoveg[4]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
-            else if (new Regex(@"^\d\d\s\d\d\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\d\s\d\d\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
-                szamlaszam = Regex.Replace(szamlaszam, @"^\d\d\d\d\d\d", $"{szamlaszam[0]}{szamlaszam[1]}{szamlaszam[2]} {szamlaszam[3]}{szamlaszam[4]}{szamlaszam[5]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = szoveg.Replace(" ", "");
+                szoveg = Regex.Replace(szoveg, @"^\d\d\d\d\d\d", $"{szoveg[0]}{szoveg[1]}{szoveg[2]} {szoveg[3]}{szoveg[4]}{szoveg[5]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
-            else if (new Regex(@"^\d\d\d\s\d\d\d\s\d\d\d\d").IsMatch(szamlaszam))
+            else if (new Regex(@"^\d\d\d\s\d\d\d\s\d\d\d\d").IsMatch(szoveg))
             {
-                szamlaszam = szamlaszam.Replace(" ", "");
-                szamlaszam = Regex.Replace(szamlaszam, @"^\d\d\d\d\d\d\d", $"{szamlaszam[0]} {szamlaszam[1]}{szamlaszam[2]}{szamlaszam[3]} {szamlaszam[4]}{szamlaszam[5]}{szamlaszam[6]} ");
-                LenyegessegTxt.Text = szamlaszam;
+                szoveg = szoveg.Replace(" ", "");
+                szoveg = Regex.Replace(szoveg, @"^\d\d\d\d\d\d\d", $"{szoveg[0]} {szoveg[1]}{szoveg[2]}{szoveg[3]} {szoveg[4]}{szoveg[5]}{szoveg[6]} ");
+                LenyegessegTxt.Text = szoveg;
                 LenyegessegTxt.Select(LenyegessegTxt.Text.Length, 0);
             }
         }

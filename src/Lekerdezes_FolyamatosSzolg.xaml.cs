@@ -115,9 +115,9 @@ namespace Ixnenex
             // Seeds exactly one row per seller, in seller name order. The month loop below fills
             // these rows first and appends extra rows only when a seller has more than one invoice
             // in the same month.
-            var afa = tetelek_use.GroupBy(u => u.EladoNev).OrderBy(q => q.Key).ToList();
+            var eladok = tetelek_use.GroupBy(u => u.EladoNev).OrderBy(q => q.Key).ToList();
             osszegyujt.Clear();
-            foreach (var ev in afa) {
+            foreach (var ev in eladok) {
                 osszegyujt.Add(new SegedAdatokHavonta() { Partnerx = ev.Key });
             }
 
@@ -203,9 +203,9 @@ namespace Ixnenex
             foreach (var item in osszegyujt.ToList()) {
                 // Only this seller's January entries count. The same applies to each month block
                 // below.
-                List<SegedAdatokHavonta> ures = tetelekJan.Where(x => !String.IsNullOrEmpty(x.Jan) && x.Partnerx == item.Partnerx).ToList();
-                if (ures.Count != 0) {
-                    foreach (var ev in ures) {
+                List<SegedAdatokHavonta> kitoltottJan = tetelekJan.Where(x => !String.IsNullOrEmpty(x.Jan) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottJan.Count != 0) {
+                    foreach (var ev in kitoltottJan) {
                         // Takes the first row of this seller with an empty January cell. For
                         // example, with three January invoices and one February invoice, January
                         // fills the seed row and adds two rows, and February then fills the seed
@@ -222,9 +222,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresFeb = tetelekFeb.Where(x => !String.IsNullOrEmpty(x.Feb) && x.Partnerx == item.Partnerx).ToList();
-                if (uresFeb.Count != 0) {
-                    foreach (var ev in uresFeb) {
+                List<SegedAdatokHavonta> kitoltottFeb = tetelekFeb.Where(x => !String.IsNullOrEmpty(x.Feb) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottFeb.Count != 0) {
+                    foreach (var ev in kitoltottFeb) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Feb) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Feb = ev.Feb;
@@ -234,9 +234,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresMar = tetelekMar.Where(x => !String.IsNullOrEmpty(x.Mar) && x.Partnerx == item.Partnerx).ToList();
-                if (uresMar.Count != 0) {
-                    foreach (var ev in uresMar) {
+                List<SegedAdatokHavonta> kitoltottMar = tetelekMar.Where(x => !String.IsNullOrEmpty(x.Mar) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottMar.Count != 0) {
+                    foreach (var ev in kitoltottMar) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Mar) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Mar = ev.Mar;
@@ -246,9 +246,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresApr = tetelekApr.Where(x => !String.IsNullOrEmpty(x.Apr) && x.Partnerx == item.Partnerx).ToList();
-                if (uresApr.Count != 0) {
-                    foreach (var ev in uresApr) {
+                List<SegedAdatokHavonta> kitoltottApr = tetelekApr.Where(x => !String.IsNullOrEmpty(x.Apr) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottApr.Count != 0) {
+                    foreach (var ev in kitoltottApr) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Apr) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Apr = ev.Apr;
@@ -258,9 +258,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresMaj = tetelekMaj.Where(x => !String.IsNullOrEmpty(x.Maj) && x.Partnerx == item.Partnerx).ToList();
-                if (uresMaj.Count != 0) {
-                    foreach (var ev in uresMaj) {
+                List<SegedAdatokHavonta> kitoltottMaj = tetelekMaj.Where(x => !String.IsNullOrEmpty(x.Maj) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottMaj.Count != 0) {
+                    foreach (var ev in kitoltottMaj) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Maj) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Maj = ev.Maj;
@@ -270,9 +270,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresJun = tetelekJun.Where(x => !String.IsNullOrEmpty(x.Jun) && x.Partnerx == item.Partnerx).ToList();
-                if (uresJun.Count != 0) {
-                    foreach (var ev in uresJun) {
+                List<SegedAdatokHavonta> kitoltottJun = tetelekJun.Where(x => !String.IsNullOrEmpty(x.Jun) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottJun.Count != 0) {
+                    foreach (var ev in kitoltottJun) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Jun) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Jun = ev.Jun;
@@ -282,9 +282,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresJul = tetelekJul.Where(x => !String.IsNullOrEmpty(x.Jul) && x.Partnerx == item.Partnerx).ToList();
-                if (uresJul.Count != 0) {
-                    foreach (var ev in uresJul) {
+                List<SegedAdatokHavonta> kitoltottJul = tetelekJul.Where(x => !String.IsNullOrEmpty(x.Jul) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottJul.Count != 0) {
+                    foreach (var ev in kitoltottJul) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Jul) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Jul = ev.Jul;
@@ -294,9 +294,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresAug = tetelekAug.Where(x => !String.IsNullOrEmpty(x.Aug) && x.Partnerx == item.Partnerx).ToList();
-                if (uresAug.Count != 0) {
-                    foreach (var ev in uresAug) {
+                List<SegedAdatokHavonta> kitoltottAug = tetelekAug.Where(x => !String.IsNullOrEmpty(x.Aug) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottAug.Count != 0) {
+                    foreach (var ev in kitoltottAug) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Aug) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Aug = ev.Aug;
@@ -306,9 +306,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresSzept = tetelekSzept.Where(x => !String.IsNullOrEmpty(x.Szept) && x.Partnerx == item.Partnerx).ToList();
-                if (uresSzept.Count != 0) {
-                    foreach (var ev in uresSzept) {
+                List<SegedAdatokHavonta> kitoltottSzept = tetelekSzept.Where(x => !String.IsNullOrEmpty(x.Szept) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottSzept.Count != 0) {
+                    foreach (var ev in kitoltottSzept) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Szept) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Szept = ev.Szept;
@@ -318,9 +318,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresOkt = tetelekOkt.Where(x => !String.IsNullOrEmpty(x.Okt) && x.Partnerx == item.Partnerx).ToList();
-                if (uresOkt.Count != 0) {
-                    foreach (var ev in uresOkt) {
+                List<SegedAdatokHavonta> kitoltottOkt = tetelekOkt.Where(x => !String.IsNullOrEmpty(x.Okt) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottOkt.Count != 0) {
+                    foreach (var ev in kitoltottOkt) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Okt) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Okt = ev.Okt;
@@ -330,9 +330,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresNov = tetelekNov.Where(x => !String.IsNullOrEmpty(x.Nov) && x.Partnerx == item.Partnerx).ToList();
-                if (uresNov.Count != 0) {
-                    foreach (var ev in uresNov) {
+                List<SegedAdatokHavonta> kitoltottNov = tetelekNov.Where(x => !String.IsNullOrEmpty(x.Nov) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottNov.Count != 0) {
+                    foreach (var ev in kitoltottNov) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Nov) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Nov = ev.Nov;
@@ -342,9 +342,9 @@ namespace Ixnenex
                         }
                     }
                 }
-                List<SegedAdatokHavonta> uresDec = tetelekDec.Where(x => !String.IsNullOrEmpty(x.Dec) && x.Partnerx == item.Partnerx).ToList();
-                if (uresDec.Count != 0) {
-                    foreach (var ev in uresDec) {
+                List<SegedAdatokHavonta> kitoltottDec = tetelekDec.Where(x => !String.IsNullOrEmpty(x.Dec) && x.Partnerx == item.Partnerx).ToList();
+                if (kitoltottDec.Count != 0) {
+                    foreach (var ev in kitoltottDec) {
                         SegedAdatokHavonta seged_row = osszegyujt.Where(x => String.IsNullOrEmpty(x.Dec) && x.Partnerx == item.Partnerx).FirstOrDefault();
                         if (seged_row != null) {
                             seged_row.Dec = ev.Dec;
@@ -561,7 +561,7 @@ namespace Ixnenex
                 case 0x0046:
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
                     // 0x0002 is SWP_NOMOVE. Messages carrying it pass through untouched.
-                    if ((pos.flags & 0x0002) != 0) {
+                    if ((pos.flags & (int)SWP.NOMOVE) != 0) {
                         return IntPtr.Zero;
                     };
                     var source = HwndSource.FromHwnd(hwnd);
@@ -570,20 +570,20 @@ namespace Ixnenex
                     if (source.RootVisual == null) {
                         return IntPtr.Zero;
                     };
-                    bool retVal = false;
+                    bool changedPos = false;
                     // Clamps the new size to MinWidth and MinHeight. For example, a drag to 600
                     // wide becomes 800.
                     if (pos.cx < this.MinWidth) {
                         pos.cx = (int)this.MinWidth;
-                        retVal = true;
+                        changedPos = true;
                     };
                     if (pos.cy < this.MinHeight) {
                         pos.cy = (int)this.MinHeight;
-                        retVal = true;
+                        changedPos = true;
                     };
                     // The structure is written back, and the message marked handled, only when a
                     // value was actually changed.
-                    if (!retVal)
+                    if (!changedPos)
                         return IntPtr.Zero;
 
                     Marshal.StructureToPtr(pos, lParam, true);
@@ -662,7 +662,7 @@ namespace Ixnenex
         /// the window be opened again.
         /// </summary>
         protected override void OnClosed(EventArgs e) {
-            MainWindow.LekerdezesMunkaszOpen = false;
+            MainWindow.LekerdezesFolyamatosSzolgOpen = false;
             _context.Dispose();
             base.OnClosed(e);
         }

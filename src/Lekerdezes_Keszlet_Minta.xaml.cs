@@ -79,7 +79,7 @@ namespace Ixnenex
             {
                 // This handler runs after the one above has already toggled WindowState, so the
                 // icon reflects the new state.
-                MaxImage.Source = (ImageSource)((WindowState == WindowState.Maximized) ? new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute)));
+                MaxImage.Source = ((WindowState == WindowState.Maximized) ? new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("/Ixnenex;component/Images/NagyMeret1.png", UriKind.RelativeOrAbsolute)));
                 MinimizeButton.Visibility = Visibility.Visible;
                 wingombok.Margin = new Thickness(0.0, 0.0, 0.0, 0.0);
             };
@@ -143,8 +143,7 @@ namespace Ixnenex
             DataGridAdat.Clear();
             // Rows map to Keszlet by column name, so the selected columns must match the property
             // names.
-            var keszlet = _context.Database.SqlQuery<Keszlet>("SELECT Id,Cikksz,Nev,Db,Ertek,Raktar FROM Keszlet").ToList();
-            DataGridAdat = keszlet;
+            DataGridAdat = _context.Database.SqlQuery<Keszlet>("SELECT Id,Cikksz,Nev,Db,Ertek,Raktar FROM Keszlet").ToList();
 
             tetelekDataGrid.ItemsSource = DataGridAdat;
 
@@ -190,11 +189,11 @@ namespace Ixnenex
                     WmGetMinMaxInfo(hwnd, lParam);
                     handled = true;
                     break;
-                // WM_WINDOWPOSCHANGING: the new size is raised to MinWidth and MinHeight; moves
-                // that carry the no-size flag are left alone.
+                // WM_WINDOWPOSCHANGING: the new size is raised to MinWidth and MinHeight. Changes
+                // that do not move the window (SWP_NOMOVE set) are passed through unchanged.
                 case 0x46:
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                    if ((pos.flags & 0x0002) != 0)
+                    if ((pos.flags & (int)SWP.NOMOVE) != 0)
                         return IntPtr.Zero;
 
                     Window window = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
@@ -449,8 +448,7 @@ namespace Ixnenex
                 Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 openFileDialog.Filter = "XLSX fájlok (*.xlsx)|*.xlsx";
 
-                var result2 = openFileDialog.ShowDialog();
-                if (result2 == true)
+                if (openFileDialog.ShowDialog() == true)
                 {
                     // kiürítjük a mintavételeket a teljes statisztikához.
                     using (var link = new Context(Felvitel_Cegek.Connstring))

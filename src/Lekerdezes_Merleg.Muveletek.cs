@@ -255,8 +255,8 @@ namespace Ixnenex
                     WmGetMinMaxInfo(hwnd, lParam);
                     handled = true;
                     break;
-                // 0x0046 is WM_WINDOWPOSCHANGING. When the SWP_NOSIZE bit (0x0002) is set the size
-                // is not changing, so there is nothing to clamp.
+                // 0x0046 is WM_WINDOWPOSCHANGING. Changes that do not move the window (SWP_NOMOVE,
+                // 0x0002, set) are passed through unchanged.
                 case 0x0046:
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
                     if ((pos.flags & 0x0002) != 0)
@@ -375,7 +375,7 @@ namespace Ixnenex
                 // the threshold in absolute value, so large negative balances count as well. Group
                 // by removes duplicate codes.
                 kodok = _context.Database.SqlQuery<string>("Select MMerlegkod From MentettMerleg where MTipus = '2' and MEvszam = {0} and (ABS(MEgyenlegE) > {1}) group by MMerlegkod",
-                    Convert.ToString(aktualYear) ?? string.Empty, Lenyegesseg.Value).ToList();
+                    aktualYear ?? string.Empty, Lenyegesseg.Value).ToList();
             }
 
             if (MerlegTabControl.SelectedIndex == 1)

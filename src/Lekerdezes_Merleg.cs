@@ -137,7 +137,7 @@ namespace Ixnenex
         /// </summary>
         private IEnumerable<DataGridRow> GetDataGridRowsForButtons(DataGrid grid)
         {
-            var grid_items = grid.ItemsSource as System.Collections.IEnumerable;
+            var grid_items = grid.ItemsSource;
             if (grid_items == null) yield return null;
             foreach (var gridItem in grid_items)
             {
@@ -148,7 +148,7 @@ namespace Ixnenex
 
         private void Button_Click_nov(object sender, RoutedEventArgs e)
         {
-            int szazalekosszeg = 1;
+            int lepes = 1;
             string merlegkod_kijelolt = "";
             for (Visual ld = sender as Visual; ld != null; ld = VisualTreeHelper.GetParent(ld) as Visual)
             {
@@ -171,7 +171,7 @@ namespace Ixnenex
                 // The unit change goes to EgyenlegE of the first row whose Merlegkod matches in
                 // the list for the current sheet type.
                 var tl_jelenleg = Osszesitett.Where(x => x.Merlegkod == merlegkod_kijelolt).FirstOrDefault();
-                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE + (decimal)szazalekosszeg;
+                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE + (decimal)lepes;
                 tetelekDataGrid.CancelEdit();
                 tetelekDataGrid.CancelEdit();
                 // Refresh rebuilds the view so the grid shows the changed balance. CancelEdit is
@@ -181,7 +181,7 @@ namespace Ixnenex
             if (MainWindow.MerlegTipus == 1)
             {
                 var tl_jelenleg = Osszesitettx.Where(x => x.Merlegkod == merlegkod_kijelolt).FirstOrDefault();
-                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE + (decimal)szazalekosszeg;
+                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE + (decimal)lepes;
                 tetelekDataGrid.CancelEdit();
                 tetelekDataGrid.CancelEdit();
                 CollectionViewSource.GetDefaultView(tetelekDataGrid.ItemsSource).Refresh();
@@ -196,7 +196,7 @@ namespace Ixnenex
 
         private void Button_Click_csok(object sender, RoutedEventArgs e)
         {
-            int szazalekosszeg = 1;
+            int lepes = 1;
             string merlegkod_kijelolt = "";
             for (Visual ld = sender as Visual; ld != null; ld = VisualTreeHelper.GetParent(ld) as Visual)
             {
@@ -217,7 +217,7 @@ namespace Ixnenex
                 // This mirrors the raise handler but subtracts one unit, e.g. 150.00 becomes
                 // 149.00.
                 var tl_jelenleg = Osszesitett.Where(x => x.Merlegkod == merlegkod_kijelolt).FirstOrDefault();
-                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE - (decimal)szazalekosszeg;
+                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE - (decimal)lepes;
                 tetelekDataGrid.CancelEdit();
                 tetelekDataGrid.CancelEdit();
                 CollectionViewSource.GetDefaultView(tetelekDataGrid.ItemsSource).Refresh();
@@ -225,7 +225,7 @@ namespace Ixnenex
             if (MainWindow.MerlegTipus == 1)
             {
                 var tl_jelenleg = Osszesitettx.Where(x => x.Merlegkod == merlegkod_kijelolt).FirstOrDefault();
-                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE - (decimal)szazalekosszeg;
+                tl_jelenleg.EgyenlegE = tl_jelenleg.EgyenlegE - (decimal)lepes;
                 tetelekDataGrid.CancelEdit();
                 tetelekDataGrid.CancelEdit();
                 CollectionViewSource.GetDefaultView(tetelekDataGrid.ItemsSource).Refresh();

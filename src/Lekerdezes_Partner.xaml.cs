@@ -558,7 +558,7 @@ namespace Ixnenex
             public int x, y, cx, cy, flags;
         }
 
-        private bool kimarad_kapcsolo = false;
+        private bool sajatOsszerendelesLathato = false;
 
         private void Kijeloltsorokosszege_Click(object sender, RoutedEventArgs e)
         {
@@ -793,15 +793,15 @@ namespace Ixnenex
 
         private void SajatOsszerendeles_click(object sender, RoutedEventArgs e)
         {
-            if (kimarad_kapcsolo == false)
+            if (sajatOsszerendelesLathato == false)
             {
-                kimarad_kapcsolo = true;
+                sajatOsszerendelesLathato = true;
             }
             else
             {
-                kimarad_kapcsolo = false;
+                sajatOsszerendelesLathato = false;
             }
-            if (kimarad_kapcsolo == true)
+            if (sajatOsszerendelesLathato == true)
             {
                 var kapcsellenoriz = _context.Database.SqlQuery<TorlesSeged>(@"SELECT KapcsPartnerId, nev1, nev2, flag FROM KapcsPartner where flag = '1'").ToList();
                 ListaGrid.ItemsSource = kapcsellenoriz;

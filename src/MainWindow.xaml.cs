@@ -78,7 +78,7 @@ namespace Ixnenex
                            SzlakeretOpen = false,
                            LekerdezesAltalanosOpen = false,
                            LekerdezesSzlavazOpen = false,
-                           LekerdezesMunkaszOpen = false,
+                           LekerdezesFolyamatosSzolgOpen = false,
                            LekerdezesBizonylatszam = false,
                            LekerdezesBizonylatszamAlter = false,
                            Teljesseg_a_Konyvelesben = false,
@@ -912,11 +912,11 @@ namespace Ixnenex
                     adat_kapcsolo = "MI";
                 }
 
-                var denit = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'MerlegSema'").FirstOrDefault();
-                if (denit != null)
+                var dokTorlesErtek = _context.Database.SqlQuery<string>("SELECT Ertek FROM AlapBeallitas where Megnevezes = 'MerlegSema'").FirstOrDefault();
+                if (dokTorlesErtek != null)
                 {
-                    bool deniteles;
-                    if (Boolean.TryParse(denit, out deniteles) && deniteles)
+                    bool dokTorles;
+                    if (Boolean.TryParse(dokTorlesErtek, out dokTorles) && dokTorles)
                         TorlesChk.IsChecked = true;
                     else
                         TorlesChk.IsChecked = false;
@@ -1102,14 +1102,14 @@ namespace Ixnenex
 
         private void Lekerdezes_FolyamatosSzolg_click(object sender, RoutedEventArgs e)
         {
-            if (!LekerdezesMunkaszOpen)
+            if (!LekerdezesFolyamatosSzolgOpen)
             {
                 Lekerdezes_FolyamatosSzolg lekerdezes_FolyamatosSzolg = new Lekerdezes_FolyamatosSzolg
                 {
                     ShowInTaskbar = true,
                     WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
                 };
-                LekerdezesMunkaszOpen = true;
+                LekerdezesFolyamatosSzolgOpen = true;
                 lekerdezes_FolyamatosSzolg.Show();
             }
         }
@@ -1235,13 +1235,13 @@ namespace Ixnenex
         {
             if (!AdofolyoszlaOpen)
             {
-                Lekerdezes_AdoFolyoSzla lekerdezes_PersonTAOAdatbazis = new Lekerdezes_AdoFolyoSzla
+                Lekerdezes_AdoFolyoSzla lekerdezes_AdoFolyoSzla = new Lekerdezes_AdoFolyoSzla
                 {
                     ShowInTaskbar = true,
                     WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
                 };
                 AdofolyoszlaOpen = true;
-                lekerdezes_PersonTAOAdatbazis.Show();
+                lekerdezes_AdoFolyoSzla.Show();
             }
         }
 
@@ -1319,13 +1319,13 @@ namespace Ixnenex
         {
             if (!KeszletMintaOpen)
             {
-                Lekerdezes_Keszlet_Minta lekerdezes_Egyeb = new Lekerdezes_Keszlet_Minta
+                Lekerdezes_Keszlet_Minta lekerdezes_Keszlet_Minta = new Lekerdezes_Keszlet_Minta
                 {
                     ShowInTaskbar = true,
                     WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
                 };
                 KeszletMintaOpen = true;
-                lekerdezes_Egyeb.Show();
+                lekerdezes_Keszlet_Minta.Show();
             }
         }
 
@@ -1761,8 +1761,7 @@ namespace Ixnenex
                     else
                     {
                         tetelekDataGrid.ItemsSource = null;
-                        List<Fok> list = _context.Database.SqlQuery<Fok>("SELECT * FROM fok").ToList();
-                        tetelekDataGrid.ItemsSource = list;
+                        tetelekDataGrid.ItemsSource = _context.Database.SqlQuery<Fok>("SELECT * FROM fok").ToList();
                         if (tetelekDataGrid.Items.Count > 0)
                         {
                             tetelekDataGrid.SelectedIndex = 0;
@@ -2034,13 +2033,13 @@ namespace Ixnenex
                     new SqlParameter { ParameterName = "fk", Value = fok.fk });
             }
             NavigalasPanel.Visibility = Visibility.Hidden;
-            SzlavazTetel szlavazKivonat = new SzlavazTetel("", "")
+            SzlavazTetel szlavazTetel = new SzlavazTetel("", "")
             {
                 ShowInTaskbar = true,
                 WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
             };
             LordebexTetelOpen = true;
-            szlavazKivonat.Show();
+            szlavazTetel.Show();
         }
 
         //##################### Bizonylatok ######################################################
@@ -2242,12 +2241,12 @@ namespace Ixnenex
                 _context.Entry(adat).Reload();
             }
 
-            ListBox_1.ItemsSource = null;
-            ListBox_1.ItemsSource = filementes;
+            UgyfelAdatokLista.ItemsSource = null;
+            UgyfelAdatokLista.ItemsSource = filementes;
 
             var konyvvizsg = _context.File_mentes.Where(x => x.OriginalName == "Konyvvizsg").ToList();
-            ListBox_2.ItemsSource = null;
-            ListBox_2.ItemsSource = konyvvizsg;
+            KonyvvizsgaloAdatokLista.ItemsSource = null;
+            KonyvvizsgaloAdatokLista.ItemsSource = konyvvizsg;
         }
 
         private void Lekerdezes_AfaBevallas_Osszehasonlítasa_click(object sender, RoutedEventArgs e)
@@ -2408,7 +2407,7 @@ namespace Ixnenex
             _context.SaveChanges();
         }
 
-        //#################### KIUGRÓ #####################################################
+        //#################### SZÁMLÁK ÖSSZEVONÁSA ÉS MEGJELÖLÉSE #########################
         private void SzlakOsszeVonasa_Click(object sender, RoutedEventArgs e)
         {
             if (CustomMessageBox.ShowYesNo("Ezzel a menüponttal főkönyvi számlaszámokat vonhat össze (tipikusan a külön főkönyvi számlákra könyvelt vevőket és szállítókat). Az összevonással keletkező új számlaszámot és megnevezést önnek kell megadnia a felugró beviteli mezőben.  Indíthatom a frissítést?", "", "Igen", "Nem") == MessageBoxResult.Yes)
@@ -2482,8 +2481,7 @@ namespace Ixnenex
                 SzlaOsszevonas.Visibility = Visibility.Hidden;
                 SzlaOsszevonas.IsEnabled = true;
                 tetelekDataGrid.IsEnabled = true;
-                var result = tetelekDataGrid.Items[0];
-                tetelekDataGrid.ScrollIntoView(result);
+                tetelekDataGrid.ScrollIntoView(tetelekDataGrid.Items[0]);
                 _context.SaveChanges();
             }
             else

@@ -190,8 +190,7 @@ namespace Ixnenex.Modszerek
             string[] cells = line.Split(new string[] { "\",\"" }, StringSplitOptions.None);
             cells[0] = cells[0].TrimStart('"');
             cells[cells.Length - 1] = cells[cells.Length - 1].TrimEnd('"');
-            List<String> result = new List<string>(cells);
-            return result.ToArray();
+            return cells;
         }
     }
 }

@@ -748,14 +748,14 @@ WHERE Rangsor <= (SELECT CEILING(COUNT(*) * 0.1) FROM VevoForgalom)",
                 View.AlapDoc.datum_feltetel);
 
 
-                string legokosabb;
+                string arbevetel;
 
                 using (var context = new Context(Felvitel_Cegek.Connstring))
                 {
                     // When there is no row, FirstOrDefault yields 0m, which "N" formats as "0,00"
                     // under a Hungarian-style culture; that exact string is what the prompt checks
                     // to ask for manual entry. Under another culture the check will not match.
-                    legokosabb = context.Database.SqlQuery<decimal>("SELECT MEgyenlegE FROM MentettMerleg where MEvszam=@p0 and MMerlegkod ='Eksor_e107'", MainWindow.aktualYear ?? "").FirstOrDefault().ToString("N");
+                    arbevetel = context.Database.SqlQuery<decimal>("SELECT MEgyenlegE FROM MentettMerleg where MEvszam=@p0 and MMerlegkod ='Eksor_e107'", MainWindow.aktualYear ?? "").FirstOrDefault().ToString("N");
                 }
 
                 // Detects the collective private-person partner case-insensitively and, if it is
@@ -767,7 +767,7 @@ WHERE Rangsor <= (SELECT CEILING(COUNT(*) * 0.1) FROM VevoForgalom)",
 
                 if (View.AlapDoc.egyedi_hivas)
                 {
-                    string introText = GetIntroText("Ezek az {0} fő vevői. A lista az összes vevőből rangsorban a legfelső 10%-ot tartalmazza. Az árbevétel: " + (legokosabb != "0,00" ? legokosabb : "(Kérem töltse ki az árbevétel összegét)") + $" ezer forint.{magánszemély}A könyvvizsgálati dokumentációmhoz milyen következtetést tudsz levonni erre az ügyfélkörre vonatkozóan?\r\n");
+                    string introText = GetIntroText("Ezek az {0} fő vevői. A lista az összes vevőből rangsorban a legfelső 10%-ot tartalmazza. Az árbevétel: " + (arbevetel != "0,00" ? arbevetel : "(Kérem töltse ki az árbevétel összegét)") + $" ezer forint.{magánszemély}A könyvvizsgálati dokumentációmhoz milyen következtetést tudsz levonni erre az ügyfélkörre vonatkozóan?\r\n");
                     CopyToClipboardAndSaveToDatabase(results, introText, row => $"{row["Vevők"]}:\t {row["Összesen"]} Ft", true);
                 }
                 else
@@ -917,7 +917,7 @@ GROUP BY YEAR(Szladatum), MONTH(Szladatum)ORDER BY Év, Hó
                 new[] { "FőkönyviSzám", "Megnevezés", "Egyenleg" },
                 item => new object[]
                 {
-                    item.Keys.FirstOrDefault(k => k.EndsWith("FőkönyviSzám")) is string evKulcs ? item[evKulcs]?.ToString() : "",
+                    item.Keys.FirstOrDefault(k => k.EndsWith("FőkönyviSzám")) is string fokszamKulcs ? item[fokszamKulcs]?.ToString() : "",
                     item.Keys.FirstOrDefault(k => k.EndsWith("Megnevezés")) is string megnevezesKulcs ? item[megnevezesKulcs]?.ToString() : "",
                     item.Keys.FirstOrDefault(k => k.EndsWith("Egyenleg")) is string egyenlegKulcs && item[egyenlegKulcs] != null ? Convert.ToDecimal(item[egyenlegKulcs]).ToString("N0") : "0"
                 });
@@ -937,7 +937,7 @@ GROUP BY YEAR(Szladatum), MONTH(Szladatum)ORDER BY Év, Hó
                 new[] { "FőkönyviSzám", "Megnevezés", "Egyenleg" },
                 item => new object[]
                 {
-                    item.Keys.FirstOrDefault(k => k.EndsWith("FőkönyviSzám")) is string evKulcs ? item[evKulcs]?.ToString() : "",
+                    item.Keys.FirstOrDefault(k => k.EndsWith("FőkönyviSzám")) is string fokszamKulcs ? item[fokszamKulcs]?.ToString() : "",
                     item.Keys.FirstOrDefault(k => k.EndsWith("Megnevezés")) is string megnevezesKulcs ? item[megnevezesKulcs]?.ToString() : "",
                     item.Keys.FirstOrDefault(k => k.EndsWith("Egyenleg")) is string egyenlegKulcs && item[egyenlegKulcs] != null ? Convert.ToDecimal(item[egyenlegKulcs]).ToString("N0") : "0"
                 });
@@ -1026,16 +1026,16 @@ GROUP BY YEAR(Szladatum), MONTH(Szladatum)ORDER BY Év, Hó
                     // character of body text. If the control's default font size changes, IndexOf
                     // returns -1, start becomes 7 and the slice begins inside the header.
                     int start = richTextBox.Rtf.IndexOf("\\f0\\fs17") + 8;
-                    // end is a length, not a position: it runs from start up to the last "\par",
+                    // hossz is a length, not a position: it runs from start up to the last "\par",
                     // so the trailing paragraph mark and closing brace are dropped. The text
                     // always ends with a newline from AppendLine, which is what puts a final
                     // "\par" there.
-                    int end = richTextBox.Rtf.LastIndexOf("\\par") - start;
+                    int hossz = richTextBox.Rtf.LastIndexOf("\\par") - start;
 
                     // A fresh minimal header is prepended to the sliced body, so the saved RTF
                     // carries no font or colour table from the control. The closing brace is not
                     // added back.
-                    string cleanedRtf = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033" + richTextBox.Rtf.Substring(start, end).Trim();
+                    string cleanedRtf = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033" + richTextBox.Rtf.Substring(start, hossz).Trim();
 
                     // The row updated is chosen by AlapDoc.miIndex, not by the query kind, so that
                     // index must point at the intended File_mentes row before EgyediMi is called;

@@ -226,8 +226,9 @@ namespace Ixnenex.Modszerek
         }
 
         /// <summary>
-        /// Each known child takes the value of the node right after its start tag; an empty or
-        /// missing child leaves the property null, which is stored as NULL.
+        /// Each known child takes the value of the node right after its start tag; an empty child
+        /// gives an empty string and a missing child leaves the property null, which is stored as
+        /// NULL.
         /// </summary>
         private SzamlaszamObjektum BeolvasSzamlaszamot(XmlReader reader)
         {

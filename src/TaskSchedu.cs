@@ -202,12 +202,12 @@ namespace Ixnenex
                         return;
                 }
             }
-            var test = "";
+            var arguments = "";
             string executablePath = autoSzamlaCheckBox.IsChecked == true ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "NAVConnect", "NAVConnect.exe") : null;
 
             try
             {
-                _scheduler.CreateTask(taskName, startDate, repititionInterval, test, executablePath);
+                _scheduler.CreateTask(taskName, startDate, repititionInterval, arguments, executablePath);
 
                 CustomMessageBox.ShowOK("Feladat sikeresen hozzáadva a Windows Feladatütemezőhöz!", "", "Rendben");
                 LoadTasks();

@@ -475,7 +475,7 @@ namespace Ixnenex
             try
             {
                 XDocument doc = XDocument.Load(xmlPath);
-                HashSet<string> partnerKeresztnev = new HashSet<string>(); // Avoid duplicates
+                HashSet<string> latottSzlaSzamok = new HashSet<string>(); // Avoid duplicates
 
                 var szlaSzamok = doc.Descendants("SZLA_ADAT");
 
@@ -483,9 +483,9 @@ namespace Ixnenex
                 {
                     string szlaSzam = szlaSzamElement.Element("SZAMLASZAM")?.Value; // Safe null check
 
-                    if (!string.IsNullOrEmpty(szlaSzam) && !partnerKeresztnev.Contains(szlaSzam))
+                    if (!string.IsNullOrEmpty(szlaSzam) && !latottSzlaSzamok.Contains(szlaSzam))
                     {
-                        partnerKeresztnev.Add(szlaSzam);
+                        latottSzlaSzamok.Add(szlaSzam);
                         Partner partner = new Partner
                         {
                             Bank1 = szlaSzam,

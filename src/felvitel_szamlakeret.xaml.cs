@@ -1960,8 +1960,8 @@ DROP TABLE #TempFokonyv
         {
             // On exit, groups without a reclassification line are cleared. This enforces the rule
             // that a group always comes with an Áthelyezés.
-            var asd = _context.Fokonyv.Where(x => !String.IsNullOrEmpty(x.Csoport) && String.IsNullOrEmpty(x.Athelyezes)).ToList();
-            foreach (var item in asd)
+            var athelyezesNelkuliCsoportok = _context.Fokonyv.Where(x => !String.IsNullOrEmpty(x.Csoport) && String.IsNullOrEmpty(x.Athelyezes)).ToList();
+            foreach (var item in athelyezesNelkuliCsoportok)
             {
                 item.Csoport = "";
             }

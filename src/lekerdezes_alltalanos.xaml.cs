@@ -77,7 +77,7 @@ namespace Ixnenex
             setter.Property = Button.BackgroundProperty;
             setter.Value = this.FindResource(userPrefs.VilagosAlaszin);
             trigger.Setters.Add(setter);
-            CloseButtonStyle.Triggers.Add((TriggerBase)trigger);
+            CloseButtonStyle.Triggers.Add(trigger);
             CloseButton.Style = CloseButtonStyle;
             viewModel = new Model.ViewModel { FontSize = UserPreferences.BetuMeret };
             if (!string.IsNullOrEmpty(bizonylat_szam))
@@ -380,7 +380,7 @@ namespace Ixnenex
                     exp_rowcount++;
                 }
 
-                // Column widths are fitted only to the first two data rows, rows 9 and 10.
+                // Column widths are fitted only to rows 9 and 10, the second and third data rows.
                 ws.Cells["A9:N10"].AutoFitColumns();
                 // Debit and credit (M, N) get a thousands format with no decimals; columns E to L
                 // are forced to text so codes such as account numbers keep leading zeros.
@@ -613,7 +613,8 @@ namespace Ixnenex
                     const int SWP_NOMOVE = 0x0002;
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
 
-                    // Moves that carry no size change pass through untouched.
+                    // Changes flagged SWP_NOMOVE (the position stays) pass through untouched; only
+                    // the others are clamped.
                     if ((pos.flags & SWP_NOMOVE) != 0) return IntPtr.Zero;
                     var wnd = (Window)HwndSource.FromHwnd(hwnd).RootVisual;
 
@@ -695,7 +696,7 @@ namespace Ixnenex
         {
             // 0x112 is WM_SYSCOMMAND; 61440 is SC_SIZE, and adding the direction (1 to 8) starts a
             // system resize from that edge or corner.
-            SendMessage(hwndSource.Handle, 0x112, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
+            SendMessage(hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
         }
         #endregion
 

@@ -157,7 +157,8 @@ ORDER BY b.a DESC, a.VevoSzallJelzes,a.Szladatum,a.Szlasorszam";
                     break;
                 case 0x0046:
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                    // Pure moves carry no new size, so only size changes are clamped.
+                    // Changes flagged SWP_NOMOVE (the position stays) pass through untouched; only
+                    // the others are clamped.
                     if ((pos.flags & (int)SWP.NOMOVE) != 0)
                         return IntPtr.Zero;
 
@@ -439,8 +440,7 @@ ORDER BY b.a DESC, a.VevoSzallJelzes,a.Szladatum,a.Szlasorszam";
         /// </summary>
         private void szures_txt(object sender, KeyEventArgs e)
         {
-            string comboboxtext = oszlop_cmb.Text;
-            switch (comboboxtext)
+            switch (oszlop_cmb.Text)
             {
                 case "Számlaszám":
                     tetelekDataGrid.ItemsSource = Alaplekerdezes.Where(b => b.Szlasorszam.ToString().ToUpper().Contains(kereses_txt.Text.ToUpper())

@@ -328,8 +328,7 @@ namespace Ixnenex
             foreach (KonyvelesEllenorzes item in tetelekDataGrid.SelectedItems)
             {
                 tetelekDataGrid.Items.IndexOf(item);
-                KonyvelesEllenorzes selected_row = item as KonyvelesEllenorzes;
-                BeolvSzamlak afafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == selected_row.BeolvSzamlakId).FirstOrDefault();
+                BeolvSzamlak afafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == item.BeolvSzamlakId).FirstOrDefault();
                 // Column index 18 is zero-based and points to the BlokkoltAfa column in the XAML.
                 // It always uses SelectedIndex, so only the current row's cell is written
                 // directly, while the other selected rows change through their data.
@@ -342,7 +341,7 @@ namespace Ixnenex
                 if (afafej != null)
                 {
                     afafej.BlokkoltAfa = true;
-                    selected_row.BlokkoltAfa = true;
+                    item.BlokkoltAfa = true;
                 }
             }
             _context.SaveChanges();
@@ -354,15 +353,14 @@ namespace Ixnenex
             foreach (KonyvelesEllenorzes item in tetelekDataGrid.SelectedItems)
             {
                 tetelekDataGrid.Items.IndexOf(item);
-                KonyvelesEllenorzes selected_row = item as KonyvelesEllenorzes;
-                BeolvSzamlak afafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == selected_row.BeolvSzamlakId).FirstOrDefault();
+                BeolvSzamlak afafej = _context.BeolvSzamlak.Local.Where(x => x.BeolvSzamlakId == item.BeolvSzamlakId).FirstOrDefault();
                 // Index 18 is the BlokkoltAfa column, as in the blocking handler.
                 DataGridCell celltartalom = dgrid.GetCell(tetelekDataGrid, tetelekDataGrid.SelectedIndex, 18);
                 celltartalom.Content = false;
                 if (afafej != null)
                 {
                     afafej.BlokkoltAfa = false;
-                    selected_row.BlokkoltAfa = false;
+                    item.BlokkoltAfa = false;
                 }
             }
 
@@ -715,7 +713,7 @@ namespace Ixnenex
                     WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
                     // 0x0002 is SWP.NOMOVE. In that case, and for non-window roots, the message is
                     // left to default handling.
-                    if ((pos.flags & 0x0002) != 0)
+                    if ((pos.flags & (int)SWP.NOMOVE) != 0)
                         return IntPtr.Zero;
                     if ((HwndSource.FromHwnd(hwnd).RootVisual as Window) == null)
                         return IntPtr.Zero;
@@ -820,7 +818,7 @@ namespace Ixnenex
             // 0x112 is WM_SYSCOMMAND, and 61440 is SC_SIZE. Adding the direction (1 to 8) selects
             // the edge or corner to drag. hwndSource must have been set by InitializeWindowSource
             // first.
-            SendMessage(hwndSource.Handle, 0x112, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
+            SendMessage(hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)(61440 + (int)direction), IntPtr.Zero);
         }
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]

@@ -379,10 +379,10 @@ namespace Ixnenex
             }
 
         }
-        async void YoutubeInitializeAsync(string yuo_url)
+        async void YoutubeInitializeAsync(string url)
         {
             await wbMain.EnsureCoreWebView2Async(null);
-            wbMain.CoreWebView2.Navigate(yuo_url);
+            wbMain.CoreWebView2.Navigate(url);
             await wbMain.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.postMessage(window.document.URL);");
             await wbMain.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.chrome.webview.addEventListener('message', event => alert(event.data));");
         }
@@ -540,11 +540,11 @@ namespace Ixnenex
         }
         private async void CegjMasolas_Click(object sender, RoutedEventArgs e)
         {
-            var url = await wbMain.ExecuteScriptAsync("document.documentElement.innerHTML");
-            url = Regex.Unescape(url);
+            var html = await wbMain.ExecuteScriptAsync("document.documentElement.innerHTML");
+            html = Regex.Unescape(html);
             // Only an opened stored extract carries this heading text. Any other page stops here
             // with a message, and nothing is written.
-            if (!url.Contains("Tárolt cégkivonat -"))
+            if (!html.Contains("Tárolt cégkivonat -"))
             {
                 CustomMessageBox.ShowOK("Csak egy kikeresett cégről tud adatokat másolni.", "", "Rendben");
                 return;
@@ -552,7 +552,7 @@ namespace Ixnenex
             else
             {
                 HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
-                doc.LoadHtml(url);
+                doc.LoadHtml(html);
 
                 DataTable table = new DataTable();
                 table.Columns.Add("1.");
@@ -818,14 +818,14 @@ namespace Ixnenex
                 // value is null when none matches.
                 string valaszcim = context.Database.SqlQuery<string>("SELECT DataResponse From File_mentes where DataQuestion like '%A cég rövidített elnevezése%'").FirstOrDefault();
                 int oldal = 1;
-                string varosneve = string.Format("https://www.google.com/search?q={0}&num={1}", valaszcim, oldal);
+                string keresesiCim = string.Format("https://www.google.com/search?q={0}&num={1}", valaszcim, oldal);
                 try
                 {
                     var kliens = new HttpClient();
                     kliens.Timeout = TimeSpan.FromSeconds(3);
                     // .Result blocks the calling thread until the reply arrives or the
                     // three-second timeout ends.
-                    using (var html = kliens.GetAsync(varosneve).Result)
+                    using (var html = kliens.GetAsync(keresesiCim).Result)
                     {
                         using (var content = html.Content)
                         {

@@ -15,8 +15,8 @@ namespace Ixnenex.XControls
         /// lands, until Return or Down in Nap resets it to 0.
         /// </summary>
         sbyte elsobelepes = 0;
-        public static readonly RoutedEvent GreetEvent = EventManager.RegisterRoutedEvent(
-"Greet",
+        public static readonly RoutedEvent DatumValtozottEvent = EventManager.RegisterRoutedEvent(
+"DatumValtozott",
 RoutingStrategy.Bubble,
 typeof(RoutedEventHandler),
 typeof(JTextBox));
@@ -55,17 +55,17 @@ typeof(JTextBox));
             }
         }
 
-        public event RoutedEventHandler Greet
+        public event RoutedEventHandler DatumValtozott
         {
-            add { this.AddHandler(GreetEvent, value); }
-            remove { this.RemoveHandler(GreetEvent, value); }
+            add { this.AddHandler(DatumValtozottEvent, value); }
+            remove { this.RemoveHandler(DatumValtozottEvent, value); }
         }
 
         private void SzovegValtozott(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            // Any edit in the year, month or day box is reported as one bubbling Greet event from
-            // the whole control.
-            RaiseEvent(new RoutedEventArgs(GreetEvent, this));
+            // Any edit in the year, month or day box is reported as one bubbling DatumValtozott
+            // event from the whole control.
+            RaiseEvent(new RoutedEventArgs(DatumValtozottEvent, this));
             // Marked handled so the inner TextChanged does not bubble further up past this
             // control.
             e.Handled = true;

@@ -340,8 +340,8 @@ namespace Ixnenex
                 // Rows are rebuilt from a flat cell list: every 8 cells make one row, and the
                 // row's ordinal k is appended as a ninth value in vals so that each row has
                 // exactly nine values for the nine columns (bs..tech). Example: cells
-                // "A1","P","27","100","27","127","V","x" give "A1]P]27]100]27]127]V]x]0" in rowss.
-                int i = 1; int k = 0; string rowss = "";
+                // "A1","P","27","100","27","127","V","x" give "A1","P","27","100","27","127","V","x","0".
+                int i = 1; int k = 0;
                 List<string> vals = new List<string>();
                 // Skip(8) drops the first 8 collected cells, which is the header row of the first
                 // sheet only; the header rows of any later sheets are read as data.
@@ -349,21 +349,19 @@ namespace Ixnenex
                 {
                     // Each cell text is kept whole in vals, so a "]" inside a cell does not add
                     // an extra value.
-                    if (cell != null) { rowss += cell.Text + "]"; vals.Add(cell.Text ?? ""); }
-                    else { rowss += "]"; vals.Add(""); }
+                    if (cell != null) { vals.Add(cell.Text ?? ""); }
+                    else { vals.Add(""); }
                     // i starts at 1 and is incremented after this check, so the check is true on
                     // every 8th cell; resetting i to 0 then incrementing makes the next row count
                     // from 1 again.
                     if (i % 8 == 0)
                     {
                         i = 0;
-                        rowss += k;
                         vals.Add(k.ToString());
                         string[] str = vals.ToArray();
                         vals.Clear();
                         tbl.Rows.Add(str);
                         i = 0;
-                        rowss = "";
                         k++;
                     }
                     i++;

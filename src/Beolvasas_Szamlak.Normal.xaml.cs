@@ -158,12 +158,17 @@ namespace Ixnenex
 
             // An empty stored group tax number means the invoices are not filtered by group
             // member. The user must then confirm that this window is really wanted. Answering No
-            // leaves the handler at this point.
+            // re-enables the main window and leaves the handler at this point.
             if (string.IsNullOrEmpty(lekertAsz))
             {
                 lekertAsz = null;
                 if (CustomMessageBox.ShowYesNo("Ezt a felületet kérem, hogy csak akkor használja ha a csoportos áfá alá tartozó vállalkozás számláit szertné letölteni. Biztos, hogy itt szeretné lekérdezni a NAV Online számlákat?", "", "Igen", "Nem") == MessageBoxResult.No)
-                { return; }
+                {
+                    main_Window.windowcontent.IsEnabled = true;
+                    main_Window.CloseButton.IsEnabled = true;
+                    main_Window.Fopanel_kilepes.IsEnabled = true;
+                    return;
+                }
             }
             else
             { lekertAsz = lekertAsz.Substring(0, 8); }
@@ -249,8 +254,8 @@ namespace Ixnenex
             {
                 // Paging loop. newaviable starts at 1 and i at 0, so the first page is always
                 // requested. i is pre-incremented in the request, so pages are numbered from 1.
-                // After each response, newaviable is set from the response's currentPage, and the
-                // loop goes on while that value is greater than the number of pages already
+                // After each response, newaviable is set from the response's availablePage, and
+                // the loop goes on while that value is greater than the number of pages already
                 // requested.
                 while (newaviable > i)
                 {
@@ -301,11 +306,11 @@ namespace Ixnenex
                     else
                     {
                         // Without group filtering, every invoiceNumber under
-                        // invoiceDigests/invoiceDigest is taken. Elements are matched by local
+                        // invoiceDigestResult/invoiceDigest is taken. Elements are matched by local
                         // name only, so the response namespace does not matter here.
                         foreach (var element in xmlDoc.Root
                                                 .Elements()
-                                                .Where(element => element.Name.LocalName == "invoiceDigests")
+                                                .Where(element => element.Name.LocalName == "invoiceDigestResult")
                                                 .Elements()
                                                 .Where(element => element.Name.LocalName == "invoiceDigest")
                                                 .Elements()
@@ -318,12 +323,12 @@ namespace Ixnenex
 
                     XElement matchingElement = xmlDoc.Root
                                         .Elements()
-                                        .Where(element => element.Name.LocalName == "invoiceDigests")
+                                        .Where(element => element.Name.LocalName == "invoiceDigestResult")
                                         .Elements()
-                                        .Where(element => element.Name.LocalName == "currentPage")
+                                        .Where(element => element.Name.LocalName == "availablePage")
                                         .FirstOrDefault();
 
-                    // int.Parse of the currentPage element ends the loop's control value. If the
+                    // int.Parse of the availablePage element gives the loop's control value. If the
                     // response has no such element, matchingElement is null and the handler stops
                     // with an exception here.
                     newaviable = int.Parse(matchingElement.Value);
@@ -392,9 +397,11 @@ namespace Ixnenex
                 // example " --> 3 / 12".
                 Info_0.Content = " --> " + ixy + " / " + csak_az_uj_szlak.Count();
                 jelenlegiszlaszam_hibauzenethez = item;
+                sikeres_letoltes = false;
 
                 // Each invoice is processed inside one awaited task, so invoices are handled one
-                // after another, never in parallel.
+                // after another, never in parallel. The task runs on the window's thread, because
+                // it reads and sets the window's controls.
                 await Task.Factory.StartNew(() =>
                 {
                     //#################AFA IDAT LEKÉRDEZÉSE NAV-TÓL ##################
@@ -1076,6 +1083,7 @@ namespace Ixnenex
                     if (queryreseult_lefoglalt.Count() > 0 && szamla_xml_kiiras == false)
                     {
                         _context.SaveChanges();
+                        sikeres_letoltes = true;
                         {CustomMessageBox.ShowOK("Nagyon szépen köszönjük a türelmét. \uD83D\uDE0A\uD83D\uDC3C\uD83D\uDC18\uD83D\uDC3D" + Environment.NewLine, "", "Okéé");}
 
                         
@@ -1104,26 +1112,26 @@ namespace Ixnenex
                     { }
                     else
                     {
-                        // An invoice without lines is taken out of the context again, so nothing
-                        // is stored for it.
+                        // An invoice without lines is taken out of the context again (it is only
+                        // there if a line was added for it), so nothing is stored for it.
                         if ((bool)csakhibashonapkey.IsChecked)
                         {
-                            _context.BeolvSzamlak.Remove(_beolv);
+                            _context.Entry(_beolv).State = System.Data.Entity.EntityState.Detached;
                             CustomMessageBox.ShowOK("Nem találunk hibás számlát.", "", "Renben");
                         }
                         else
                         {
-                            _context.BeolvSzamlak.Remove(_beolv);
+                            _context.Entry(_beolv).State = System.Data.Entity.EntityState.Detached;
                             CustomMessageBox.ShowOK("Mielőtt ezt az adatfelvitelt elkezdtük volna beolvasni, olyan hibák történtek az adatok érvényesítése közben, hogy közbe kellett avatkoznom az érvényesítési folyamatba. Ebből adódóan nem tudjuk meghatározni, hogy melyik az érvényesített számla a beolvasási folyamatból kimaradó számlák közűl. Sajnálom...\uD83D\uDE10\uD83E\uDD27\uD83E\uDD27", "", "Rendben");
                         }
                     }
-                });
+                }, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
 
 
-                // While sikeres_letoltes is false, each invoice is recorded as skipped after its
-                // task, and the whole run ends after the first one. The year is the first four
-                // characters of the last loaded invoice date.
+                // sikeres_letoltes is set only when the invoice was saved. Otherwise the invoice
+                // is recorded as skipped, under the year of the period's start, and the whole run
+                // ends.
                 if (sikeres_letoltes == false)
                 {
                     if (csak_az_uj_szlak.Count() > 0)
@@ -1131,7 +1139,7 @@ namespace Ixnenex
                         Ixnenex.Model.BeolvSzamlakKimarad _beolvKim = new Ixnenex.Model.BeolvSzamlakKimarad()
                         {
                             KimSzlaSzama = item,
-                            Evszam = _context.BeolvSzamlak.LastOrDefault().Szladatum.ToString().Substring(0, 4),
+                            Evszam = LastMonthFirstDate.Year.ToString(),
                         };
 
                         _context.BeolvSzamlakKimarad.Add(_beolvKim);

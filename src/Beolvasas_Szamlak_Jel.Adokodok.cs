@@ -97,7 +97,7 @@ namespace Ixnenex {
 
         private void Adokodok_Osszeallitasa_Click(object sender, RoutedEventArgs e) {
             // The earliest LekDatum over all imported invoices bounds which invoices get
-            // reverse-charge lines below.
+            // reverse-charge lines below; invoices that already have them are left out there.
             DateTime? dateTime = (from g in _context.Database.SqlQuery<DateTime?>("SELECT Min(LekDatum) FROM [BeolvSzamlak]", Array.Empty<object>())
                                  select g).FirstOrDefault<DateTime?>();
             // Combo index 0 means "V". Every other index means "S". Reverse-charge lines are only
@@ -265,7 +265,7 @@ namespace Ixnenex {
                                (from a in _context.BeolvSzamlakTetel
                                 join sz in _context.BeolvSzamlak.Where(x => x.LekDatum > lekerd_datum1 && x.VevoSzallJelzes == naplo_tipus) on
                                     a.BeolvSzamlakId equals (int?)sz.BeolvSzamlakId
-                                where a.VSzJelzes == "S" && a.AdoKod == "P2"
+                                where a.VSzJelzes == "S" && a.AdoKod == "P2" && !_context.BeolvSzlaTetelKieg.Any(k => k.BeolvSzamlakId == a.BeolvSzamlakId)
                                 select a).ToList().GetEnumerator()) {
                             while (enumerator.MoveNext()) {
                                 Ixnenex.Model.BeolvSzamlakTetel sor = enumerator.Current;

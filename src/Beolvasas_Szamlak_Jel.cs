@@ -186,6 +186,7 @@ namespace Ixnenex
                 string[] tagok = bizszam.Split(']');
                 Info_0.Content = " --> " + ixy + " / " + csak_az_uj_szlak.Count();
                 jelenlegiszlaszam_hibauzenethez = tagok[0];
+                sikeres_letoltes = false;
                 try
                 {
                     // Each invoice is stored on a worker thread. An empty returned text means
@@ -211,9 +212,8 @@ namespace Ixnenex
 
                 
 
-                // sikeres_letoltes is never reset inside the loop. After one success, later
-                // failures are not caught here. The first failure records the invoice as an
-                // exception and stops the whole run.
+                // sikeres_letoltes is reset for each invoice. The first failure records the
+                // invoice as an exception and stops the whole run.
                 if(sikeres_letoltes==false && csak_az_uj_szlak.Count()>0)
                 {
                     var sz = new BeolvSzamlakKimarad { KimSzlaSzama = tagok[0] + "]" + tagok[1], Evszam = LastMonthFirstDate.Year.ToString() };

@@ -24,6 +24,7 @@ using Application = System.Windows.Application;
 using DataGrid = System.Windows.Controls.DataGrid;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Transactions;
 using Button = System.Windows.Controls.Button;
 
 namespace Ixnenex
@@ -450,65 +451,72 @@ namespace Ixnenex
 
                 if (openFileDialog.ShowDialog() == true)
                 {
-                    // kiürítjük a mintavételeket a teljes statisztikához.
-                    using (var link = new Context(Felvitel_Cegek.Connstring))
+                    // The stock and its samples are deleted and the workbook imported in one
+                    // transaction: a locked file, an empty sheet or a failed bulk copy leaves the
+                    // earlier rows in place.
+                    using (var scope = new TransactionScope(TransactionScopeOption.Required, TransactionManager.MaximumTimeout))
                     {
-                        // The sample items are removed and saved first, which allows for a
-                        // reference from them to Keszlet that would otherwise block deleting the
-                        // stock.
-                        link.KeszletMintavetelTetel.RemoveRange(link.KeszletMintavetelTetel);
-                        link.SaveChanges();
-                        link.Keszlet.RemoveRange(link.Keszlet);
-                        link.SaveChanges();
-                        // Reseeding to 0 makes the next imported row get Id 1.
-                        link.Database.ExecuteSqlCommand("DBCC CHECKIDENT ('Keszlet', RESEED, 0)");
-                    }
-
-                    // Opening with FileShare.None fails while Excel holds the file, which is
-                    // reported before the read is attempted.
-                    if (IsFileLocked(new FileInfo(openFileDialog.FileName)))
-                    {
-                        CustomMessageBox.ShowOK("Kérem, hogy előbb zárja be az Excel fájlt!", "", "Rendben");
-                        return;
-                    }
-
-                    FileStream stream = File.Open(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
-
-                    using (stream)
-                    using (var reader = ExcelReaderFactory.CreateReader(stream))
-                    {
-                        string SheetName = reader.Name;
-
-                        // The first row is consumed here, so it acts as a header and is never
-                        // written to the database.
-                        if (!reader.Read())
+                        // kiürítjük a mintavételeket a teljes statisztikához.
+                        using (var link = new Context(Felvitel_Cegek.Connstring))
                         {
-                            CustomMessageBox.ShowOK("A munkalap üres.", "", "Rendben");
+                            // The sample items are removed and saved first, which allows for a
+                            // reference from them to Keszlet that would otherwise block deleting the
+                            // stock.
+                            link.KeszletMintavetelTetel.RemoveRange(link.KeszletMintavetelTetel);
+                            link.SaveChanges();
+                            link.Keszlet.RemoveRange(link.Keszlet);
+                            link.SaveChanges();
+                            // Reseeding to 0 makes the next imported row get Id 1.
+                            link.Database.ExecuteSqlCommand("DBCC CHECKIDENT ('Keszlet', RESEED, 0)");
+                        }
+
+                        // Opening with FileShare.None fails while Excel holds the file, which is
+                        // reported before the read is attempted.
+                        if (IsFileLocked(new FileInfo(openFileDialog.FileName)))
+                        {
+                            CustomMessageBox.ShowOK("Kérem, hogy előbb zárja be az Excel fájlt!", "", "Rendben");
                             return;
                         }
 
-                        using (var con = new SqlConnection(Felvitel_Cegek.Connstring))
+                        FileStream stream = File.Open(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
+
+                        using (stream)
+                        using (var reader = ExcelReaderFactory.CreateReader(stream))
                         {
-                            con.Open();
-                            using (var bulk = new SqlBulkCopy(con))
+                            string SheetName = reader.Name;
+
+                            // The first row is consumed here, so it acts as a header and is never
+                            // written to the database.
+                            if (!reader.Read())
                             {
-                                bulk.DestinationTableName = "Keszlet";
-                                bulk.BatchSize = 10000;
-                                // Spreadsheet columns 0–4 must be in this order: item number,
-                                // name, quantity, value, warehouse.
-                                bulk.ColumnMappings.Add(0, "Cikksz");
-                                bulk.ColumnMappings.Add(1, "Nev");
-                                bulk.ColumnMappings.Add(2, "Db");
-                                bulk.ColumnMappings.Add(3, "Ertek");
-                                bulk.ColumnMappings.Add(4, "Raktar");
-                                try
+                                CustomMessageBox.ShowOK("A munkalap üres.", "", "Rendben");
+                                return;
+                            }
+
+                            using (var con = new SqlConnection(Felvitel_Cegek.Connstring))
+                            {
+                                con.Open();
+                                using (var bulk = new SqlBulkCopy(con))
                                 {
-                                    var data = new ParsingDataReader(reader, SheetName, result);
-                                    bulk.WriteToServer(data);
-                                }
-                                catch (Exception ex)
-                                {
-                                    CustomMessageBox.ShowOK(ex.Message, "", "Rendben");
+                                    bulk.DestinationTableName = "Keszlet";
+                                    bulk.BatchSize = 10000;
+                                    // Spreadsheet columns 0–4 must be in this order: item number,
+                                    // name, quantity, value, warehouse.
+                                    bulk.ColumnMappings.Add(0, "Cikksz");
+                                    bulk.ColumnMappings.Add(1, "Nev");
+                                    bulk.ColumnMappings.Add(2, "Db");
+                                    bulk.ColumnMappings.Add(3, "Ertek");
+                                    bulk.ColumnMappings.Add(4, "Raktar");
+                                    try
+                                    {
+                                        var data = new ParsingDataReader(reader, SheetName, result);
+                                        bulk.WriteToServer(data);
+                                        scope.Complete();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        CustomMessageBox.ShowOK(ex.Message, "", "Rendben");
+                                    }
                                 }
                             }
                         }

@@ -290,7 +290,7 @@ namespace Ixnenex.Modszerek
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -308,7 +308,7 @@ namespace Ixnenex.Modszerek
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a BKPF importhoz szükséges oszlopokat.\n" +
                                                       $"Hiányzó mezők: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -379,7 +379,7 @@ namespace Ixnenex.Modszerek
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -397,7 +397,7 @@ namespace Ixnenex.Modszerek
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a szükséges oszlopokat.\n" +
                                                      $"Hiányzó oszlopok: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -457,7 +457,7 @@ namespace Ixnenex.Modszerek
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -475,7 +475,7 @@ namespace Ixnenex.Modszerek
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a szükséges oszlopokat.\n" +
                                                      $"Hiányzó oszlopok: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -534,7 +534,7 @@ namespace Ixnenex.Modszerek
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -552,7 +552,7 @@ namespace Ixnenex.Modszerek
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a szükséges oszlopokat.\n" +
                                                      $"Hiányzó oszlopok: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -614,7 +614,7 @@ namespace Ixnenex.Modszerek
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -632,7 +632,7 @@ namespace Ixnenex.Modszerek
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a szükséges oszlopokat.\n" +
                                                      $"Hiányzó oszlopok: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -843,7 +843,7 @@ truncate table [dbo].[adat]
                                 if (!reader.Read())
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap üres.");
-                                    break;
+                                    continue;
                                 }
 
                                 var excelColumns = new List<string>();
@@ -861,7 +861,7 @@ truncate table [dbo].[adat]
                                 {
                                     result.Errors.Add($"A(z) {sheetName} munkalap nem tartalmazza a szükséges oszlopokat.\n" +
                                                      $"Hiányzó oszlopok: {string.Join(", ", missingColumns)}");
-                                    break;
+                                    continue;
                                 }
 
                                 using (var connection = new SqlConnection(sqlConnectionString))
@@ -1061,7 +1061,7 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
 
 ";
 
-                            db.Database.ExecuteSqlCommand(sql, new SqlParameter("@szorzo", _korrigalo));
+                            db.Database.ExecuteSqlCommand(sql, new SqlParameter("@szorzo", _korrigalo.Replace(',', '.')));
 
                             db.Database.CommandTimeout = 960;
                             db.Database.ExecuteSqlCommand(@"EXEC [dbo].[B_005z] ");
@@ -1148,9 +1148,11 @@ ORDER BY bkpf.BLDAT, bkpf.BELNR, bseg.BUZEI;
                     _rowIndex++;
                     return true;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    return false;
+                    // A row that can't be read fails the bulk copy, which reports it, instead of
+                    // ending the data there.
+                    throw new InvalidDataException($"A(z) {_sheetName} munkalap {_rowIndex + 1}. adatsora nem olvasható: {ex.Message}", ex);
                 }
             }
 

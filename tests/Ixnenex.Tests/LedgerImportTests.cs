@@ -81,6 +81,27 @@ namespace Ixnenex.Tests
         }
 
         [Fact]
+        public void SapExcel_UnreadableRowFailsTheImportInsteadOfEndingIt()
+        {
+            byte[] xlsx;
+            using (var package = new ExcelPackage())
+            {
+                package.Workbook.Worksheets.Add("Keszlet").Cells["A1"].LoadFromArrays(new[] {
+                    new object[] { "Cikksz", "Nev", "Db" },
+                    new object[] { "", "", "" },
+                    new object[] { "C-1", "Csavar", 5 } });
+                xlsx = package.GetAsByteArray();
+            }
+            var reader = ExcelReaderFactory.CreateReader(new MemoryStream(xlsx));
+            reader.Read();
+            var lap = new ExcelImport.ParsingDataReader(reader, "Keszlet", new ExcelImport.ImportResult());
+
+            // The blank-row test looks at five cells, which a three-column sheet does not have:
+            // the row after it must not be lost as if the data ended there.
+            Assert.Throws<InvalidDataException>(() => lap.Read());
+        }
+
+        [Fact]
         public void AuditXml_ReadsDeclaredEncodingAndEntryLine()
         {
             string fajl = Path.GetTempFileName();

@@ -24,11 +24,10 @@ namespace Ixnenex
         }
 
         /// <summary>
-        /// Returns true for any bool, including false, so binding back never gives an unchecked
-        /// value.
+        /// Returns the checkbox's own state; anything that is not a bool gives false.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        { if (value is bool)
+        { if (value is bool && (bool)value)
             { return true;
         }
        else 

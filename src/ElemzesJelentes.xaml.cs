@@ -434,8 +434,10 @@ namespace Ixnenex
                 if (itemx.EgyenlegHUF > 0)
                 {
                     // The line looked up here supplies the MerlegKod for the reclassified rows. If
-                    // no account matches Athelyezes, th is null and the assignment below throws.
+                    // no account matches Athelyezes, the rows stay on their own line.
                     var th = _context.FokonyviSzamlak.Where(x => x.MerlegO == itemx.Athelyezes).FirstOrDefault();
+                    if (th == null)
+                        continue;
 
                     foreach (var aer in tetel_l.Where(x => x.Csoport == itemx.Csoport).ToList())
                     {

@@ -432,15 +432,14 @@ namespace Ixnenex
             List<FokIdeigl> mentfokok = new List<FokIdeigl>();
             foreach (var item in clipboardData)
             {
-                // The balance is copied from EgyenlegHUF, which GetExcelClipboardData never sets,
-                // so it stays at the type's default.
+                // The balance is debit minus credit, as in the trial balance.
                 mentfokok.Add(new FokIdeigl
                 {
                     fk = item.Fokszam,
                     fkn = item.Foknev,
                     t = item.Tartozik,
                     k = item.Kovetel,
-                    e = item.EgyenlegHUF
+                    e = item.Tartozik - item.Kovetel
                 });
 
 

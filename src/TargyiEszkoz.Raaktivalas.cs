@@ -119,6 +119,7 @@ namespace Ixnenex
                         // the first day.
                         if (utolso_ell.Napok_szama == 0)
                         {
+                            RollBack();
                             System.Windows.Application.Current.Dispatcher.Invoke(() => Mouse.OverrideCursor = null);
                             CustomMessageBox.ShowOK("Az első napon nem lehet ráaktiválni.", "", "Értem");
                             return;
@@ -358,11 +359,11 @@ namespace Ixnenex
                         // The regular schedule resumes on the day after the split period ends.
                         DateTime regid_dt = utolso_ell.Datum.Value.AddDays(1);
 
-                        int? nettoertormarad = uj_brutto - Ecshal;
+                        int? nettoertormarad = uj_brutto - Eszk_sor.Maradvanyertek - Ecshal;
 
-                        // Days needed to write off the remaining net value at the daily rate;
-                        // AddDays accepts the fraction. Example: 730,000 remaining at 1,000 a day
-                        // ends the schedule 730 days later.
+                        // Days needed to write off the net value left above the residual value at
+                        // the daily rate; AddDays accepts the fraction. Example: 730,000 remaining
+                        // at 1,000 a day ends the schedule 730 days later.
                         DateTime end = regid_dt.AddDays(nettoertormarad.Value / netto.Value);
 
                         DateTime datum = regid_dt;
@@ -731,9 +732,10 @@ namespace Ixnenex
                     }
                     catch (Exception ex)
                     {
-                        // Undoes the deletion and any voucher saved inside the transaction before
-                        // the error is reported.
+                        // Undoes the deletion and any voucher saved inside the transaction, and
+                        // drops the rows still queued in the context, before the error is reported.
                         transaction.Rollback();
+                        RollBack();
                         CustomMessageBox.ShowOK("Nem tudtam könyvelni a tételt a következő miatt: " + ex.Message, "", "Értem");
                         return;
 

@@ -493,8 +493,8 @@ namespace Ixnenex
                                 ? szlaSzamElement.Element("VEVO").Value.Substring(0, 250)
                                 : szlaSzamElement.Element("VEVO")?.Value,
 
-                            Helyiseg = szlaSzamElement.Element("VEVO_IRSZ") != null && szlaSzamElement.Element("VEVO_IRSZ").Value?.Length > 30
-                                ? szlaSzamElement.Element("VEVO_IRSZ").Value.Substring(0, 30)
+                            Iranyitoszam = szlaSzamElement.Element("VEVO_IRSZ") != null && szlaSzamElement.Element("VEVO_IRSZ").Value?.Length > 15
+                                ? szlaSzamElement.Element("VEVO_IRSZ").Value.Substring(0, 15)
                                 : szlaSzamElement.Element("VEVO_IRSZ")?.Value,
 
                             Cim = szlaSzamElement.Element("VEVO_CIM") != null && szlaSzamElement.Element("VEVO_CIM").Value?.Length > 250

@@ -432,14 +432,14 @@ namespace Ixnenex
             List<FokIdeigl> mentfokok = new List<FokIdeigl>();
             foreach (var item in clipboardData)
             {
-                // The balance is debit minus credit, as in the trial balance.
+                // The balance is copied from EgyenlegHUF, debit minus credit.
                 mentfokok.Add(new FokIdeigl
                 {
                     fk = item.Fokszam,
                     fkn = item.Foknev,
                     t = item.Tartozik,
                     k = item.Kovetel,
-                    e = item.Tartozik - item.Kovetel
+                    e = item.EgyenlegHUF
                 });
 
 
@@ -476,6 +476,7 @@ namespace Ixnenex
                             Tartozik = ConvertToDecimal(fields[2]),
                             Kovetel = ConvertToDecimal(fields[3])
                         };
+                        product.EgyenlegHUF = product.Tartozik - product.Kovetel;
                         products.Add(product);
                     }
                 }
